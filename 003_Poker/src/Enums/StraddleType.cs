@@ -1,0 +1,12 @@
+namespace Poker.Enums;
+
+/// <summary>
+/// Off is zero, so a default value means no straddle.
+/// </summary>
+public enum StraddleType
+{
+	Off,
+	Single,
+	Double,
+	Button,
+}

@@ -1,0 +1,13 @@
+namespace Poker.Enums;
+
+/// <summary>
+/// Predeal comes first, so streets compare in dealing order.
+/// </summary>
+public enum Street
+{
+	Predeal,
+	Preflop,
+	Flop,
+	Turn,
+	River,
+}

@@ -1,0 +1,12 @@
+using System.Diagnostics;
+
+namespace Poker.PokerClient;
+
+public static class GgDetector
+{
+    public static bool IsOpen(IEnumerable<Process> processes)
+    {
+        // Prefix match ignoring case; an empty process list returns false.
+        return processes.Where(p => p.ProcessName.StartsWith("GGnet", StringComparison.OrdinalIgnoreCase)).Any();  
+    }
+}

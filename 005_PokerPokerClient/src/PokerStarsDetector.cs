@@ -1,0 +1,41 @@
+using System.Diagnostics;
+
+namespace Poker.PokerClient;
+
+public class PokerStarsDetector
+{
+    public static bool IsOpen(IEnumerable<Process> processes)
+    {
+        // On Windows the process list is ignored and only a window titled "PokerStars Lobby"
+        // counts.
+        if (OperatingSystem.IsWindows())
+        {
+            return IsOpenWindows();
+        }
+
+        return IsOpenMacLinux(processes.Where(p => p.ProcessName.StartsWith("PokerStars", StringComparison.OrdinalIgnoreCase)));
+    }
+
+    private static bool IsOpenWindows()
+    {
+        var pokerStarsLobbyWindow = MsWindowFinder.FindWindow("PokerStars Lobby");
+        return !(pokerStarsLobbyWindow == nint.Zero);
+    }
+
+    private static bool IsOpenMacLinux(IEnumerable<Process> processes)
+    {
+        var isPokerStarsOpen = false;
+        foreach (var p in processes)
+        {
+            var mainModule = p.MainModule;
+            // Compared case-sensitively, unlike the case-insensitive process name filter above.
+            if (mainModule is not null && mainModule.ModuleName.StartsWith("PokerStars"))
+            {
+                isPokerStarsOpen = true;
+                break;
+            }
+        }
+
+        return isPokerStarsOpen;
+    }
+}
