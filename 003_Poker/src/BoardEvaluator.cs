@@ -177,7 +177,7 @@ public static class BoardEvaluator
             // Hands sharing a card with the board cannot be dealt and are marked out of range.
             if (handCards.Any(card => boardCards.Contains(card)))
             {
-                madeHandValues[hand] = MadeHandValue.Nothing;
+                madeHandValues[hand] = MadeHandValue.NotInRange;
                 drawHandValues[hand] = DrawHandValue.NotInRange;
                 return;
             }

@@ -169,18 +169,20 @@ public static class FlopFilter
 			return availableFlops;
 		}
 
-		// Since I want case-insensitive searches
-		searchString = searchString.ToUpperInvariant();
-
 		var ret = new List<string>();
 
-		// If we can specify board ranks, then use that
-		if (PokerHelper.CARD_REGEX.Matches(searchString).Count >= 3)
+		// If we can specify board ranks, then use that, written as the deck writes cards
+		var cardMatches = PokerHelper.CARD_REGEX.Matches(searchString);
+		if (cardMatches.Count >= 3)
 		{
-			var simBoard = PokerHelper.GetSimilarBoardFromList(searchString, availableFlops);
+			var board = string.Concat(cardMatches.Select(m => $"{char.ToUpperInvariant(m.Value[0])}{char.ToLowerInvariant(m.Value[1])}"));
+			var simBoard = PokerHelper.GetSimilarBoardFromList(board, availableFlops);
 			ret.Add(simBoard);
 			return ret;
 		}
+
+		// Since I want case-insensitive searches
+		searchString = searchString.ToUpperInvariant();
 
 		// Special search strings
 		var counts = new Dictionary<string, int>();

@@ -628,7 +628,7 @@ public static class PokerHelper
         var flopSuits = sortedFlop.Select(c => c[1]).ToArray();
 
         // 2 suits are the same
-        bool isTwoSuit = (suitedness == FlopSuitedness.SXS || suitedness == FlopSuitedness.XSS);
+        bool isTwoSuit = (suitedness == FlopSuitedness.SSX || suitedness == FlopSuitedness.SXS || suitedness == FlopSuitedness.XSS);
 
         string newBoard = "";
         foreach (var flop in availableFlops)
@@ -955,7 +955,7 @@ public static class PokerHelper
     /// Returns the positions in preflop acting order. A single straddle moves the first position to
     /// the end, and a double straddle moves the first two.
     /// </summary>
-    public static List<AbsolutePosition> GetAbsolutePositions(int playersCount, StraddleType straddleType)
+    public static List<AbsolutePosition> GetAbsolutePositions(int playersCount, StraddleType straddleType = StraddleType.Off)
     {
         if (playersCount is < 2 or > 10)
         {

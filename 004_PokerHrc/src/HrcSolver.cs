@@ -117,7 +117,7 @@ public class HrcSolver
             terminalNodeIds.Add(terminalReader.ReadString().Replace("x", "c", StringComparison.OrdinalIgnoreCase));
         }
 
-        _allNodeIds.AddRange(_nodeOffsetLookup.Keys);
+        _allNodeIds.AddRange(_nodeOffsetLookup.Keys.Where(k => k != "terminal_nodes"));
         _allNodeIds.AddRange(terminalNodeIds);
 
         return true;
@@ -227,10 +227,9 @@ public class HrcSolver
             }
         }
 
-        List<float> lastSection = new List<float>(169);
-
         if (strategys.Count < evs.Count)
         {
+            List<float> lastSection = new List<float>(169);
             for (int i = 0; i < 169; i++)
             {
                 if (range[i] == 0)
@@ -246,12 +245,9 @@ public class HrcSolver
                     lastSection.Add(1 - sum);
                 }
             }
-        }
 
-        // This list is appended even when no remainder was computed, so when strategies already
-        // match the EV count an empty extra entry is added and the loop below reads one entry past
-        // the EV and action lists.
-        strategys.Add(lastSection);
+            strategys.Add(lastSection);
+        }
 
         reader.Close();
         gZipData.Close();

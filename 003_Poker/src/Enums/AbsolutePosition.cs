@@ -15,4 +15,8 @@ public enum AbsolutePosition
 	HJ, // Hijack
 	CO, // Cutoff
 	BTN, // Button
+	SmallBlind = SB,
+	BigBlind = BB,
+	Button = BTN,
+	WitOrFifthPosition = UTG2, // fifth seat clockwise, posts under a blitz straddle
 }

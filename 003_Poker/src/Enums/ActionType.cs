@@ -12,6 +12,9 @@ public enum ActionType
 	Fold,
 	Check,
 	Call, // includes complete
+	Begin,
+	Deal,
 	Bet, // includes all in, these are all opens
 	Raise, // includes all in
+	AllIn,
 }

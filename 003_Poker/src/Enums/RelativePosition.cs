@@ -7,4 +7,6 @@ public enum RelativePosition
 {
 	OOP,
 	IP,
+	Oop = OOP,
+	Ip = IP,
 }

@@ -9,4 +9,8 @@ public enum StraddleType
 	Single,
 	Double,
 	Button,
+	None = Off,
+	Straddle1 = Single,
+	Straddle2 = Double,
+	BlitzStraddle = Button,
 }

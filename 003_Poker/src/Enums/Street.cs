@@ -10,4 +10,8 @@ public enum Street
 	Flop,
 	Turn,
 	River,
+	PREFLOP = Preflop,
+	FLOP = Flop,
+	TURN = Turn,
+	RIVER = River,
 }
