@@ -4,7 +4,6 @@ using System.Globalization;
 using System.Runtime.InteropServices;
 using System.Text.RegularExpressions;
 using Poker.Enums;
-using PokerSimulator;
 
 namespace Poker.UniversalPokerInterface;
 
@@ -587,7 +586,7 @@ public static class Helpers
         {
             return "f";
         }
-        if (actionType == ActionType.AllIn || actionType == ActionType.Call)
+        if (actionType == ActionType.AllIn || actionType == ActionType.Call || actionType == ActionType.Check)
         {
             return "c";
         }

@@ -32,7 +32,7 @@ namespace Poker.UniversalPokerInterface
         Node ShowNode(string nodeId);
 
         Task<Node> ShowNodeAsync(string nodeId, CancellationToken token = default);
-        Task<Node> TryShowNode(string nodeId, CancellationToken token = default);
+        Task<Node?> TryShowNode(string nodeId, CancellationToken token = default);
         Node[] ShowChildren(string nodeId);
 
         Task<Node[]> ShowChildrenAsync(string nodeId, CancellationToken token = default);

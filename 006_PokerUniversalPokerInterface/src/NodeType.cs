@@ -24,6 +24,10 @@ namespace Poker.UniversalPokerInterface
         /// <summary>
         /// identifies the end node of the tree. nothing should come after this node
         /// </summary>
-        END_NODE = 4
+        END_NODE = 4,
+        PLAYER_OOP = OOP_DEC,
+        PLAYER_IP = IP_DEC,
+        SPLIT = SPLIT_NODE,
+        TERMINAL = END_NODE,
     }
 }

@@ -291,7 +291,7 @@ namespace Poker.UniversalPokerInterface
             // Creating process to call converter application
             ProcessStartInfo si = new ProcessStartInfo()
             {
-                FileName = @".\Resources\converter.exe",
+                FileName = Path.Combine(".", "Resources", "converter.exe"),
                 CreateNoWindow = true,
                 UseShellExecute = false,
                 ErrorDialog = false,

@@ -319,7 +319,11 @@ namespace Poker.UniversalPokerInterface
 					// "set_board Ah Kd 2c" becomes "set_board AhKd2c".
 					var matchBoardCards = Regex.Match(command, @"set_board (.+)", RegexOptions.IgnoreCase);
 					var boardString = matchBoardCards.Groups[1].Value.Replace(" ", "");
-					command = command.Replace(matchBoardCards.Groups[0].Value, "set_board " + boardString);
+					// A script with no set_board line (a preflop script) is left as it is.
+					if (matchBoardCards.Success)
+					{
+						command = command.Replace(matchBoardCards.Groups[0].Value, "set_board " + boardString);
+					}
 
 					// During the solve the end marker is removed, so progress output arrives as
 					// plain lines. The finally block sets it again, so later commands find the
@@ -335,7 +339,10 @@ namespace Poker.UniversalPokerInterface
 					var boardString = matchBoardCards.Groups[1].Value;
 					var cards = PokerHelper.GetCardsFromString(boardString);
 					var spacedCards = string.Join(" ", cards);
-					command = command.Replace(matchBoardCards.Groups[0].Value, "set_board " + spacedCards);
+					if (matchBoardCards.Success)
+					{
+						command = command.Replace(matchBoardCards.Groups[0].Value, "set_board " + spacedCards);
+					}
 				}
 
 				// Each script line is sent separately, and exactly one reply line is read for each
@@ -444,6 +451,23 @@ namespace Poker.UniversalPokerInterface
 		{
 			var response = await SendCommandAsync($"load_tree \"{treeFilePath}\"", token: token);
 			return response.Contains("OK", StringComparison.InvariantCultureIgnoreCase);
+		}
+
+		/// <summary>
+		/// Loads a sim held in memory by writing it to a temporary file and loading that path.
+		/// </summary>
+		public async Task<bool> LoadTreeAsync(byte[] fileBytes, CancellationToken token = default)
+		{
+			var tempFilePath = Path.GetTempFileName();
+			try
+			{
+				await File.WriteAllBytesAsync(tempFilePath, fileBytes, token).ConfigureAwait(false);
+				return await LoadTreeAsync(tempFilePath, token).ConfigureAwait(false);
+			}
+			finally
+			{
+				File.Delete(tempFilePath);
+			}
 		}
 
 		/// <summary>

@@ -1,6 +1,4 @@
-using Enums;
 using Poker.Enums;
-using Poker.PokerStructures;
 using Poker.UniversalPokerInterface;
 using System;
 using System.Collections.Generic;

@@ -474,18 +474,12 @@ public partial class UpiSolverRaw : IUpiSolver
 		}
 
 		_nodeLookup = new Dictionary<string, Node>();
-		// One board list is shared by every node, and cards found along the node ids are appended
-		// to it as the loop goes, in id order.
-		var board = _sim.Board.ToList();
 		foreach (var nodeid in _sim.AllNodeIds)
 		{
 			var nodeType = GetNodeType(nodeid, _sim.EffectiveStack);
-			var lastIdPart = nodeid.Split(':').Last();
-			var lastActionIsCard = Regex.IsMatch(lastIdPart, "[AKQJTakqjt98765432][SDHCsdhc]");
-			if (lastActionIsCard)
-			{
-				board.Add(lastIdPart);
-			}
+			// Each node's board is the sim's board plus the cards dealt in its own id.
+			var board = _sim.Board.ToList();
+			board.AddRange(nodeid.Split(':').Where(part => Regex.IsMatch(part, "^[AKQJTakqjt98765432][SDHCsdhc]$")));
 			var chipsOut = Helpers.ChipsOutOnCurrentStreet(nodeid, _sim.ChipsOutOop, _sim.ChipsOutIp);
 			Node node = new Node()
 			{

@@ -2,6 +2,8 @@
 using Poker;
 using Poker.Hrc;
 using Poker.PokerClient;
+using Poker.UniversalPokerInterface;
+using Poker.UniversalPokerInterface.Scripting;
 
 var board = args.Length > 0 ? args[0] : "Kh7h2c";
 var flop = board[..6];
@@ -21,6 +23,23 @@ if (args.Length > 1)
     foreach (var option in hrc.GetStrategy(root.Id))
     {
         Console.WriteLine($"  {option.ActionType} {option.ActionAmount}: {option.Frequencies.Average():P1} of hands");
+    }
+}
+
+// Solve the board (flop to river) on the solver stand-in built beside this example.
+var betting = new BettingConfiguration { MaxSpr = 100, AllinThresholdCurrentStack = 100, AllinThresholdStartingStack = 100,
+    OopFlopBetSizes = ["50"], IpFlopBetSizes = ["75"], OopTurnBetSizes = ["75"], IpTurnBetSizes = ["75"], OopRiverBetSizes = ["75"], IpRiverBetSizes = ["75"] };
+var range = Enumerable.Repeat(1f, 1326).ToArray();
+var script = Poker.UniversalPokerInterface.Scripting.ScriptGenerator.GenerateScript(
+    [betting], range, range, [PokerHelper.GetCardsFromString(board)], 100, 500, 10, 0, 0, SaveType.NONE);
+using (var solver = new UpiSolver(Path.Combine(AppContext.BaseDirectory, "SolverStandIn")))
+{
+    await solver.SolveScriptAsync(script, new Progress<float>());
+    var full = (await solver.GetFullNode("r:0"))!;
+    Console.WriteLine($"Solved {board}; root strategy of {full.ActingPlayerPosition}:");
+    for (int i = 0; i < full.ActingPlayer.Strategy.Count; i++)
+    {
+        Console.WriteLine($"  {full.ActingPlayer.StrategyActionLabels[i],-10} {full.ActingPlayer.Strategy[i].Average():P1}");
     }
 }
 
