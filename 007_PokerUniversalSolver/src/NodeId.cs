@@ -334,7 +334,7 @@ namespace Poker.UniversalSolver
                         else if (street == Street.River)
                         {
                             defaultChipsOut[position].CurrentStreet = lastAction;
-                            defaultChipsOut[position].Total = lastAction + chipsOutStreet4[position] + chipsOutStreet2[position];
+                            defaultChipsOut[position].Total = lastAction + chipsOutStreet4[position] + chipsOutStreet3[position] + chipsOutStreet2[position];
                         }
                     }
                     else if (id[0] == 'b')
@@ -360,7 +360,7 @@ namespace Poker.UniversalSolver
                         else if (street == Street.River)
                         {
                             defaultChipsOut[position].CurrentStreet = lastAction;
-                            defaultChipsOut[position].Total = lastAction + chipsOutStreet4[position] + chipsOutStreet2[position];
+                            defaultChipsOut[position].Total = lastAction + chipsOutStreet4[position] + chipsOutStreet3[position] + chipsOutStreet2[position];
                         }
                     }
                     // Root markers do not consume a seat, but folds skip this increment because

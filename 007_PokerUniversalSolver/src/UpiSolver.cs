@@ -61,11 +61,11 @@ namespace Poker.UniversalSolver
 
             if(_loadedSimFile.IsPreflop)
             {
-                // Heads-up the button is always in position and the big blind always out of
-                // position, whatever ActivePlayerPositions holds.
+                // Heads-up the small blind holds the button and is always in position, the big
+                // blind always out of position, whatever ActivePlayerPositions holds.
                 if(_loadedSimFile.TableSize == 2)
                 {
-                    _absolutePositionLookup.Add(RelativePosition.IP, AbsolutePosition.BTN);
+                    _absolutePositionLookup.Add(RelativePosition.IP, AbsolutePosition.SB);
                     _absolutePositionLookup.Add(RelativePosition.OOP, AbsolutePosition.BB);
                 }
                 else
@@ -82,7 +82,7 @@ namespace Poker.UniversalSolver
             {
                 if (_loadedSimFile.TableSize == 2)
                 {
-                    _absolutePositionLookup.Add(RelativePosition.IP, AbsolutePosition.BTN);
+                    _absolutePositionLookup.Add(RelativePosition.IP, AbsolutePosition.SB);
                     _absolutePositionLookup.Add(RelativePosition.OOP, AbsolutePosition.BB);
                 }
                 else
@@ -128,7 +128,7 @@ namespace Poker.UniversalSolver
             _absolutePositionLookup.Clear();
 
             // Preflop positions are mapped even when tableSize is 2, unlike LoadSim, which
-            // hard-codes button and big blind heads-up.
+            // hard-codes small blind and big blind heads-up.
             if (rootNode.IsPreflop)
             {
                 var oopRelativePosition = PokerHelper.GetRelativePositionPreflop(positions[0], positions[1]);
@@ -140,7 +140,7 @@ namespace Poker.UniversalSolver
             {
                 if (tableSize == 2)
                 {
-                    _absolutePositionLookup.Add(RelativePosition.IP, AbsolutePosition.BTN);
+                    _absolutePositionLookup.Add(RelativePosition.IP, AbsolutePosition.SB);
                     _absolutePositionLookup.Add(RelativePosition.OOP, AbsolutePosition.BB);
                 }
                 else
@@ -157,15 +157,15 @@ namespace Poker.UniversalSolver
             this._loadedSimFile = simFile;
         }
 
-        private static Poker.Enums.NodeType ConvertUpiNodeType(Poker.UniversalPokerInterface.NodeType nodeType)
+        private static NodeType ConvertUpiNodeType(Poker.UniversalPokerInterface.NodeType nodeType)
         {
             return nodeType switch
             {
-                Poker.UniversalPokerInterface.NodeType.ROOT => Poker.Enums.NodeType.Root,
-                Poker.UniversalPokerInterface.NodeType.PLAYER_IP => Poker.Enums.NodeType.Decision,
-                Poker.UniversalPokerInterface.NodeType.PLAYER_OOP => Poker.Enums.NodeType.Decision,
-                Poker.UniversalPokerInterface.NodeType.SPLIT => Poker.Enums.NodeType.Split,
-                Poker.UniversalPokerInterface.NodeType.TERMINAL => Poker.Enums.NodeType.End,
+                Poker.UniversalPokerInterface.NodeType.ROOT => NodeType.Root,
+                Poker.UniversalPokerInterface.NodeType.PLAYER_IP => NodeType.Decision,
+                Poker.UniversalPokerInterface.NodeType.PLAYER_OOP => NodeType.Decision,
+                Poker.UniversalPokerInterface.NodeType.SPLIT => NodeType.Split,
+                Poker.UniversalPokerInterface.NodeType.TERMINAL => NodeType.End,
                 _ => throw new ArgumentException("Invalid node type", nameof(nodeType)),
             };
         }
@@ -239,7 +239,7 @@ namespace Poker.UniversalSolver
             var actionType = (ActionType)Enum.Parse(typeof(ActionType), actionParts[0], true);
 
             // These actions carry no size, so amount and pot fraction are zero.
-            if (actionType == ActionType.Fold || actionType == ActionType.Check || actionType == ActionType.Begin || actionType == ActionType.Deal)
+            if (actionType == ActionType.Fold || actionType == ActionType.Check || actionType == ActionType.Call || actionType == ActionType.Begin || actionType == ActionType.Deal)
             {
                 node.PlayerAction = new PlayerAction(actionType, 0, 0);
                 return node;

@@ -2,7 +2,9 @@
 using Poker;
 using Poker.Hrc;
 using Poker.PokerClient;
+using Poker.Enums;
 using Poker.UniversalPokerInterface;
+using Poker.UniversalSolver;
 using Poker.UniversalPokerInterface.Scripting;
 
 var board = args.Length > 0 ? args[0] : "Kh7h2c";
@@ -31,8 +33,10 @@ var betting = new BettingConfiguration { MaxSpr = 100, AllinThresholdCurrentStac
     OopFlopBetSizes = ["50"], IpFlopBetSizes = ["75"], OopTurnBetSizes = ["75"], IpTurnBetSizes = ["75"], OopRiverBetSizes = ["75"], IpRiverBetSizes = ["75"] };
 var range = Enumerable.Repeat(1f, 1326).ToArray();
 var script = Poker.UniversalPokerInterface.Scripting.ScriptGenerator.GenerateScript(
-    [betting], range, range, [PokerHelper.GetCardsFromString(board)], 100, 500, 10, 0, 0, SaveType.NONE);
-using (var solver = new UpiSolver(Path.Combine(AppContext.BaseDirectory, "SolverStandIn")))
+    [betting], range, range, [PokerHelper.GetCardsFromString(board)], 100, 500, 10, 0, 0, Poker.UniversalPokerInterface.SaveType.NONE);
+var standInPath = Path.Combine(AppContext.BaseDirectory, "SolverStandIn");
+var simPath = Path.Combine(Path.GetTempPath(), "PokerConsole.cfr");
+using (var solver = new Poker.UniversalPokerInterface.UpiSolver(standInPath))
 {
     await solver.SolveScriptAsync(script, new Progress<float>());
     var full = (await solver.GetFullNode("r:0"))!;
@@ -41,6 +45,15 @@ using (var solver = new UpiSolver(Path.Combine(AppContext.BaseDirectory, "Solver
     {
         Console.WriteLine($"  {full.ActingPlayer.StrategyActionLabels[i],-10} {full.ActingPlayer.Strategy[i].Average():P1}");
     }
+
+    await solver.DumpTree(simPath, Poker.UniversalPokerInterface.UpiSolver.DumpTreeType.full);
 }
+
+// Open the saved sim through the solver facade, heads-up, and print a node in table seats.
+IUniversalSolver facade = new Poker.UniversalSolver.UpiSolver(standInPath, Poker.UniversalSolver.SimFileType.PioSolver);
+await facade.LoadSim(new SimFile(simPath, "example", Poker.UniversalSolver.SimFileType.PioSolver, false, 2, [AbsolutePosition.SB, AbsolutePosition.BB], 2), default);
+var node = await facade.GetNode("r:0:c", default);
+Console.WriteLine($"Node {node.Id}: {node.ActingPlayerPosition} to act, pot {node.TotalPot}, stacks {string.Join(", ", node.PlayerStacks)}");
+facade.Dispose();
 
 Console.WriteLine($"Open poker client: {PokerClientDetector.GetOpenPokerClients() ?? "none"}");

@@ -1,7 +1,7 @@
 using Poker;
 using Poker.Enums;
 
-namespace Tests.Poker;
+namespace Tests.PokerCore;
 
 public class BoardEvaluatorTests
 {

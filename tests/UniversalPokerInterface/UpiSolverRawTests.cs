@@ -13,7 +13,7 @@ public class UpiSolverRawTests
     private static float[] Filled(float value) => Enumerable.Repeat(value, Combos).ToArray();
 
     /// <summary>Writes a gzip file in the layout LoadTreeAsync reads; the last child's strategy of r:0 is left out.</summary>
-    private static byte[] RawSim()
+    internal static byte[] RawSim()
     {
         using var output = new MemoryStream();
         using (var gzip = new GZipStream(output, CompressionLevel.Fastest))

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Poker.UniversalPokerInterface.Scripting;
 
 namespace Poker.UniversalSolver.Scripting
 {

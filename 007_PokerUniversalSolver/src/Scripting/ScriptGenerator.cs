@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Poker.Enums;
+using Poker.UniversalPokerInterface.Scripting;
 
 namespace Poker.UniversalSolver.Scripting
 {

@@ -53,8 +53,8 @@ namespace Poker.UniversalSolver.Solvers
 
             foreach(string id in _allNodeIds)
             {
-                // For "a:b:c" this adds a→a:b, a:b→a:b:c and a:b:c→a:b:c. On the last part Take(i
-                // + 2) runs past the end, so each full id is listed as its own child.
+                // For "a:b:c" this adds a→a:b and a:b→a:b:c, and a:b:c as a key with no
+                // children.
                 string[] parts = id.Split(':');
 
                 for(int i = 0; i < parts.Length; i++)
@@ -69,7 +69,7 @@ namespace Poker.UniversalSolver.Solvers
 
                     // Contains guards against duplicates when several ids share a prefix. It is a
                     // linear scan per insert.
-                    if (!_nodeChildLookup[key].Contains(child))
+                    if (i < parts.Length - 1 && !_nodeChildLookup[key].Contains(child))
                     {
                         _nodeChildLookup[key].Add(child);
                     }
@@ -151,7 +151,7 @@ namespace Poker.UniversalSolver.Solvers
 
             PlayerAction? lastAction = NodeId.GetLastAction(id, _tableSize, _sbChips, _bbChips, _ante, _straddleType);
 
-            // Any id that was passed in is reported as Terminal, and every shorter prefix as
+            // Any id that was passed in is reported as End, and every shorter prefix as
             // Decision. MainPot always holds just the blinds, whatever the action.
             Node result = new Node()
             {
@@ -162,7 +162,7 @@ namespace Poker.UniversalSolver.Solvers
                 MainPot = _sbChips + _bbChips,
                 PlayersChipsOut = latestContribution,
                 PlayerStacks = stacks,
-                Type = _allNodeIds.Contains(id) ? NodeType.Terminal : NodeType.Decision,
+                Type = _allNodeIds.Contains(id) ? NodeType.End : NodeType.Decision,
                 PlayerAction = lastAction
             };
 
@@ -266,14 +266,26 @@ namespace Poker.UniversalSolver.Solvers
 
             Dictionary<AbsolutePosition, float> stacks = new Dictionary<AbsolutePosition, float>();
 
+            int i = 0;
+
             foreach (AbsolutePosition position in positions)
             {
-                // Indexes stacks by the enum value of the position rather than by list order as
-                // GetNode does, and uses _straddleType where GetNode uses none.
-                stacks.Add(position, _stacks[(int)position] * _bbChips);
+                // Stacks follow the position list order, as in GetNode; this uses _straddleType
+                // where GetNode uses none.
+                stacks.Add(position, _stacks[i] * _bbChips);
+
+                i++;
             }
 
             return Task.FromResult(stacks);
+        }
+
+        /// <summary>
+        /// A tree given as node ids has nothing to solve.
+        /// </summary>
+        public Task SolveScript(string script, float bbInChips, int tableSize, List<AbsolutePosition> positions, Progress<float> progress, CancellationToken stopSolveToken, CancellationToken token)
+        {
+            throw new NotSupportedException("A preflop id tree cannot solve scripts");
         }
 
         public Task<bool> IsActivated()
