@@ -56,4 +56,20 @@ var node = await facade.GetNode("r:0:c", default);
 Console.WriteLine($"Node {node.Id}: {node.ActingPlayerPosition} to act, pot {node.TotalPot}, stacks {string.Join(", ", node.PlayerStacks)}");
 facade.Dispose();
 
+// Load the user settings and show the node on a table model, in big blinds.
+Belrirel.Ui.Core.User.UserConfig.Startup();
+Console.WriteLine($"Settings from {Belrirel.Ui.Core.Globals.SETTINGS_FILE_PATH}: bet sizes as {Belrirel.Ui.Core.User.UserConfig.Settings.BetSizeDisplayType}");
+var table = new Belrirel.Ui.Core.Models.PokerTableModel();
+table.SetupTable(2, node.PlayerStacks, AbsolutePosition.BB);
+table.Update(new GameState
+{
+    NodeId = node.Id, BbInChips = 2, MainPot = node.MainPot, TotalPot = node.TotalPot, Board = node.Board, ActingPlayerPosition = node.ActingPlayerPosition,
+    LastActingPlayer = AbsolutePosition.BB, LastAction = node.PlayerAction,
+    Players = node.PlayerStacks.Select(s => new GameStatePlayer { AbsolutePosition = s.Key, ChipsInStack = s.Value, ChipsOut = node.PlayersChipsOut[s.Key], IsActingPlayer = s.Key == node.ActingPlayerPosition }).ToList(),
+}, true);
+foreach (var player in table.Players.Where(p => p.AbsolutePosition != null))
+{
+    Console.WriteLine($"  seat {player.SeatNumber} {player.Username}: {player.ChipStack} bb{(player.IsActing ? ", to act" : "")}{(player.ActionLabel is { } label ? ", " + label : "")}");
+}
+
 Console.WriteLine($"Open poker client: {PokerClientDetector.GetOpenPokerClients() ?? "none"}");

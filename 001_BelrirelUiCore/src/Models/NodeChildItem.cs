@@ -17,7 +17,7 @@ public class NodeChildItem(string id, string actionLabel) : INotifyPropertyChang
     /// </summary>
     public string Id { get; set { if (string.Equals(field, value, StringComparison.Ordinal)) return; field = value; OnPropertyChanged(); } } = id;
     public string ActionLabel { get; set { if (string.Equals(field, value, StringComparison.Ordinal)) return; field = value; OnPropertyChanged(); } } = actionLabel;
-    public Enums.Street Street { get; set { if (field == value) return; field = value; OnPropertyChanged(); } }
+    public Poker.Enums.Street Street { get; set { if (field == value) return; field = value; OnPropertyChanged(); } }
     /// <summary>
     /// New items start enabled and count as having postflop nodes until told otherwise.
     /// </summary>

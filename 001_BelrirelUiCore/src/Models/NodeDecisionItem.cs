@@ -15,7 +15,7 @@ namespace Belrirel.Ui.Core.Models;
  */
 public class NodeDecisionItem() : INotifyPropertyChanged
 {
-    public Enums.Street Street { get; set { if (field == value) return; field = value; OnPropertyChanged(); } }
+    public Poker.Enums.Street Street { get; set { if (field == value) return; field = value; OnPropertyChanged(); } }
     /// <summary>
     /// Position and parent id both start null. Setting null again, or an equal string, raises
     /// nothing.

@@ -118,6 +118,8 @@ public partial class RangeDisplay : INotifyPropertyChanged
 
     public void UpdateRangeOnly(Dictionary<string, float> range)
     {
+        // A range alone has no actions to pick, so any picked action is cleared first.
+        SelectedStrategyIndex = -1;
         Mode = MatrixDisplayType.Range;
         if (range.Count == 0)
         {

@@ -164,9 +164,9 @@ public class UserSettingsObject : INotifyPropertyChanged
 
 
     /// <summary>
-    /// This list is get-only, and adding or removing positions raises no change event.
+    /// Adding or removing positions raises no change event.
     /// </summary>
-    public List<TablePositionInfo> DrillWindowPositions { get; } = new();
+    public List<TablePositionInfo> DrillWindowPositions { get; set; } = new();
 
     public TablePositionInfo BrowserWindow
     { get => field; set { if (Equals(field, value)) return; field = value; OnPropertyChanged(); } } = new();
