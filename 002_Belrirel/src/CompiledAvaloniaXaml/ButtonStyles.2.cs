@@ -12,7 +12,6 @@ using Belrirel.Ui.Core.AvaloniaControls;
 
 namespace CompiledAvaloniaXaml
 {
-    [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Never)]
     public partial class ButtonStyles
     {
         public static void PopulateSpinningCardStyles(global::System.IServiceProvider sp, global::Avalonia.Styling.Styles rootInstance)

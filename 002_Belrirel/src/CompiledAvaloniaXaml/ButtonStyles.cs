@@ -334,7 +334,7 @@ new object[] { bx.Singleton },
             templateSetter.Property = global::Avalonia.Controls.Primitives.TemplatedControl.TemplateProperty;
             var template = new global::Avalonia.Markup.Xaml.Templates.ControlTemplate();
             avaloniaresources.PushParent(template);
-            template.Content = global::Avalonia.Markup.Xaml.XamlIl.Runtime.XamlIlRuntimeHelpers.DeferredTransformationFactoryV2<global::Avalonia.Controls.Control>(XamlClosure_43.Build, avaloniaresources);
+            template.Content = global::Avalonia.Markup.Xaml.XamlIl.Runtime.XamlIlRuntimeHelpers.DeferredTransformationFactoryV2<global::Avalonia.Controls.Control>(PokerCardTemplateBuilder.Build, avaloniaresources);
             avaloniaresources.PopParent();
             templateSetter.Value = template;
             avaloniaresources.PopParent();

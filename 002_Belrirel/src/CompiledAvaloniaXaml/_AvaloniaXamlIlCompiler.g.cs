@@ -12,7 +12,6 @@ using SvgImage = Avalonia.Svg.Skia.Svg;
 
 namespace CompiledAvaloniaXaml
 {
-    [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
     public partial class ButtonStyles
     {
         /// <summary>

@@ -38,7 +38,7 @@ public partial class BoardSelector : UserControl
         // Sorts by each card string's second character; OrderBy is stable, so deck order is kept
         // within each group.
         PokerHelper.GetNewDeck().OrderBy(c => c[1]).ToList()
-            .ForEach(c => { cards.Add(new CardObject(c, true)); });
+            .ForEach(c => { cards.Add(new CardObject(c, true, false)); });
 
         Cards = new List<CardObject>(cards);
 

@@ -406,7 +406,7 @@ public partial class NodeNavigationInfo : ObservableObject
             {
                 if (solution?.PlayerAction != null)
                 {
-                    actionString = solution.PlayerAction.Type < PlayerActionType.Bet
+                    actionString = solution.PlayerAction.Type < ActionType.Bet
                         ? solution.PlayerAction.ToString()
                         : solution.PlayerAction.ToString(true);
                 }

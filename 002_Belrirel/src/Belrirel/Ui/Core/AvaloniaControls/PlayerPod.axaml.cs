@@ -3,6 +3,7 @@ using Avalonia.Controls;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Collections.Specialized;
 using System.Windows.Input;
 
 namespace Belrirel.Ui.Core.AvaloniaControls;
@@ -89,13 +90,18 @@ public partial class PlayerPod : UserControl
         set { SetValue(CardsProperty, value); }
     }
     /// <summary>
-    /// Coercion runs only when Cards is assigned, so adding or removing items in the same
-    /// collection leaves Card1, Card2 and HasFolded unchanged. Assign a new collection to refresh
-    /// them.
+    /// Runs when Cards is assigned and when the assigned collection changes, so emptying it, as
+    /// the table model does for a folded seat, blanks the cards too.
     /// </summary>
     static ObservableCollection<string> UpdateCards(AvaloniaObject @object, ObservableCollection<string> collection)
     {
         if (@object as PlayerPod is not { } playerPod) return collection;
+        if (!ReferenceEquals(playerPod._observedCards, collection))
+        {
+            if (playerPod._observedCards != null) playerPod._observedCards.CollectionChanged -= playerPod.OnCardsChanged;
+            playerPod._observedCards = collection;
+            collection.CollectionChanged += playerPod.OnCardsChanged;
+        }
         // Clearing both cards first makes Card1 and Card2 change even when the new collection
         // holds the same strings, so the bound cards always see an update.
         playerPod.Card1 = null;
@@ -114,6 +120,14 @@ public partial class PlayerPod : UserControl
         playerPod.Card1 = collection[0];
         playerPod.Card2 = collection[1];
         return collection;
+    }
+
+    private ObservableCollection<string>? _observedCards;
+
+    // A collection being refilled passes through one card; it is shown once both are in.
+    private void OnCardsChanged(object? sender, NotifyCollectionChangedEventArgs e)
+    {
+        if (_observedCards!.Count != 1) UpdateCards(this, _observedCards);
     }
 
     public string Card1

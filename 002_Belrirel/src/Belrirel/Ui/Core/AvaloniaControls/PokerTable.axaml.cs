@@ -132,7 +132,7 @@ public partial class PokerTable : UserControl
     /// <summary>
     /// This only hides the overlay. PlayerRange keeps its value for the next time it is shown.
     /// </summary>
-    private void CloseRange_OnClick(object? sender, RoutedEventArgs e)
+    protected void CloseRange_OnClick(object? sender, RoutedEventArgs e)
     {
         IsShowingPlayerRange = false;
     }

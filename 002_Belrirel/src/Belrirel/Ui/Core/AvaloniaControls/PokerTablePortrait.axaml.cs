@@ -4,11 +4,13 @@ using Avalonia.Controls;
 using Avalonia.Input;
 using Avalonia.Interactivity;
 using Belrirel.Ui.Core.AvaloniaControls;
-using Belrirel.Ui.Core.ViewModels;
 
 namespace Belrirel.Ui.Core.AvaloniaControls
 {
-    public partial class PokerTablePortrait : UserControl
+    /// <summary>
+    /// The portrait layout of PokerTable, with the same properties and range overlay.
+    /// </summary>
+    public partial class PokerTablePortrait : PokerTable
     {
     }
 }

@@ -1,0 +1,49 @@
+using Avalonia.Controls;
+using Avalonia.Headless.XUnit;
+using Avalonia.LogicalTree;
+using Avalonia.VisualTree;
+using Belrirel.Ui.Core.AvaloniaControls;
+using ControlsHost;
+using Poker.Enums;
+
+namespace Tests.AvaloniaControls;
+
+public class PokerTableTests
+{
+    private static T Show<T>(T control) where T : Control
+    {
+        var window = new Window { Content = control, Width = 1200, Height = 900 };
+        window.Show();
+        window.UpdateLayout();
+        return control;
+    }
+
+    private static IEnumerable<string?> Texts(Control root) =>
+        root.GetVisualDescendants().OfType<TextBlock>().Where(t => t.IsEffectivelyVisible).Select(t => t.Text);
+
+    [AvaloniaFact]
+    public void MainWindow_ShowsTheTableOfItsModel()
+    {
+        var window = new MainWindow("Kh7h2c", 6);
+        window.Show();
+        window.UpdateLayout();
+
+        var table = window.GetVisualDescendants().OfType<PokerTable>().Single();
+        var pods = table.GetVisualDescendants().OfType<PlayerPod>().Where(p => p.WasDealtIn).ToList();
+        var sb = pods.Single(p => p.Username == "SB");
+        var bb = pods.Single(p => p.Username == "BB");
+        var lj = pods.Single(p => p.Username == "LJ");
+
+        Assert.Equal(6, pods.Count);
+        Assert.Equal(["Kh", "7h", "2c"], table.Board);
+        Assert.True(sb.IsActing);
+        Assert.False(bb.IsActing);
+        Assert.Equal("Qh", sb.Card1);
+        Assert.Equal("Bet 6", bb.Action);
+        Assert.Equal("89", bb.Stack);
+        Assert.True(lj.HasFolded);
+        Assert.False(sb.HasFolded);
+        Assert.Contains(table.GetVisualDescendants().OfType<PokerCard>(), c => c.Card == "Kh" && c.IsEffectivelyVisible);
+        Assert.Equal(16, table.TotalPot);
+    }
+}
