@@ -1,6 +1,5 @@
 using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
-using Avalonia.LogicalTree;
 using Avalonia.VisualTree;
 using Belrirel.Ui.Core.AvaloniaControls;
 using ControlsHost;
@@ -10,17 +9,6 @@ namespace Tests.AvaloniaControls;
 
 public class PokerTableTests
 {
-    private static T Show<T>(T control) where T : Control
-    {
-        var window = new Window { Content = control, Width = 1200, Height = 900 };
-        window.Show();
-        window.UpdateLayout();
-        return control;
-    }
-
-    private static IEnumerable<string?> Texts(Control root) =>
-        root.GetVisualDescendants().OfType<TextBlock>().Where(t => t.IsEffectivelyVisible).Select(t => t.Text);
-
     [AvaloniaFact]
     public void MainWindow_ShowsTheTableOfItsModel()
     {

@@ -12,5 +12,9 @@ namespace Belrirel.Ui.Core.AvaloniaControls
     /// </summary>
     public partial class PokerTablePortrait : PokerTable
     {
+        public PokerTablePortrait()
+        {
+            InitializeComponent();
+        }
     }
 }
