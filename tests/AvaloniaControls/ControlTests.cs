@@ -137,6 +137,20 @@ public class ControlTests
         Assert.Contains(Show(new Card { Content = "x" }).GetVisualDescendants().OfType<Border>(), b => b.Name == "PART_InnerBorder");
     }
 
+    public record ComboCell(string Card1Rank, string Card1Suit, string Card2Rank, string Card2Suit, string Actions, string DisplayValues, float Freqs, string Evs);
+
+    [AvaloniaFact]
+    public void ComboMatrix_DrawsEachComboWithSuitColouredCards()
+    {
+        var matrix = Show(new ComboMatrix { ItemsSource = new[] { new ComboCell("A", "s", "K", "h", "Bet", "50%", 0.5f, "1.2") } });
+
+        var runs = matrix.GetVisualDescendants().OfType<TextBlock>().SelectMany(t => t.Inlines ?? []).OfType<Avalonia.Controls.Documents.Run>().ToList();
+
+        Assert.Equal(Brushes.Black, runs.Single(r => r.Text == "A").Foreground);
+        Assert.Equal(Brushes.Red, runs.Single(r => r.Text == "K").Foreground);
+        Assert.Contains(matrix.GetVisualDescendants().OfType<Label>(), l => Equals(l.Content, "50%"));
+    }
+
     [Fact]
     public void SuitConverter_ColoursEachSuit()
     {

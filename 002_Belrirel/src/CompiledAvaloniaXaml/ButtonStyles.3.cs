@@ -61,7 +61,7 @@ namespace CompiledAvaloniaXaml
 
                     var textBlock = new TextBlock();
                     border.Child = textBlock;
-                    textBlock.Bind(TextBlock.FontFamilyProperty, new TemplateBinding(TemplatedControl.FontFamilyProperty));
+                    textBlock.Bind(TextBlock.FontFamilyProperty, (IBinding)new TemplateBinding(TemplatedControl.FontFamilyProperty));
                     SetTemplateValue(textBlock, TextBlock.FontSizeProperty, 10d);
                     SetTemplateValue(textBlock, TextBlock.FontWeightProperty, FontWeight.SemiBold);
 

@@ -59,10 +59,10 @@ namespace CompiledAvaloniaXaml
             Setters = { new Setter(TemplatedControl.TemplateProperty, new FuncControlTemplate((_, scope) => build(new TemplateScope(scope)))) },
         };
 
-        /// <summary>Hands a template's name scope to a builder outside the compiled-style context.</summary>
-        private sealed class TemplateScope(INameScope scope) : IServiceProvider
+        /// <summary>Hands a template's own name scope to a builder, with any other service from the given provider.</summary>
+        private sealed class TemplateScope(INameScope scope, IServiceProvider? provider = null) : IServiceProvider
         {
-            public object? GetService(Type serviceType) => serviceType == typeof(INameScope) ? scope : null;
+            public object? GetService(Type serviceType) => serviceType == typeof(INameScope) ? scope : provider?.GetService(serviceType);
         }
 
         /// <summary>Buttons with a class template show their content and frame only.</summary>
@@ -142,7 +142,7 @@ namespace CompiledAvaloniaXaml
                 var items = new ItemsControl
                 {
                     ItemsPanel = new FuncTemplate<Panel?>(() => new WrapPanel()),
-                    ItemTemplate = new FuncDataTemplate<object>((_, _) => (Control)XamlClosure_20.Build(sp)),
+                    ItemTemplate = new FuncDataTemplate<object>((_, scope) => (Control)XamlClosure_20.Build(new TemplateScope(scope, sp))),
                 };
                 return Bound(items, ItemsControl.ItemsSourceProperty, ComboMatrix.ItemsSourceProperty);
             }
