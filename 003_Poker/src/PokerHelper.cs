@@ -1001,11 +1001,27 @@ public static class PokerHelper
     public static List<AbsolutePosition> GetAbsolutePositionsPostflopOrder(int playersCount, StraddleType straddleType) => GetAbsolutePositions(playersCount, straddleType).OrderBy(x => (int)x).ToList();
 
     /// <summary>
-    /// Only a case-insensitive exact match is returned, otherwise null. The threshold parameters
-    /// are not read.
+    /// A case-insensitive exact match wins; otherwise the id of the same length whose raise sizes
+    /// stay within the thresholds with the smallest size difference, or null.
     /// </summary>
-    public static string GetClosestMatchingPreflopNodeId(string requestedNodeId, List<string> availableNodeIds, float firstRaiseDiffThreshold = 1f, float raiseDiffThreshold = 2.5f) =>
-            availableNodeIds.FirstOrDefault(id => string.Equals(id, requestedNodeId, StringComparison.InvariantCultureIgnoreCase));
+    public static string GetClosestMatchingPreflopNodeId(string requestedNodeId, List<string> availableNodeIds, float firstRaiseDiffThreshold = 1f, float raiseDiffThreshold = 2.5f)
+    {
+        var exactMatch = availableNodeIds.FirstOrDefault(id => string.Equals(id, requestedNodeId, StringComparison.InvariantCultureIgnoreCase));
+        if (exactMatch != null)
+        {
+            return exactMatch;
+        }
+
+        var requestedSegments = requestedNodeId.ToLowerInvariant().Split(':');
+        return availableNodeIds
+            .Select(id => (Id: id, Segments: id.ToLowerInvariant().Split(':')))
+            .Where(available => available.Segments.Length == requestedSegments.Length)
+            .Select(available => (available.Id, Match: GetMatchingPreflopNode(requestedSegments, available.Segments, firstRaiseDiffThreshold, raiseDiffThreshold)))
+            .Where(available => available.Match.Item1)
+            .OrderBy(available => available.Match.Item2)
+            .Select(available => available.Id)
+            .FirstOrDefault();
+    }
 
     /// <summary>
     /// Segments "r" and "0" in the request are wildcards. A 'c' or 'f' must match exactly, and a

@@ -40,6 +40,8 @@ public class HrcSolver
     {
         _data = data;
         Sim = new RawSim();
+        _nodes.Clear();
+        _allNodeIds.Clear();
 
         using var memoryStream = new MemoryStream(data);
         using var stream = new BufferedStream(memoryStream);

@@ -19,16 +19,15 @@ public class HrcSolverTests
     private static float[] Row(float value) => Enumerable.Repeat(value, Hands).ToArray();
 
     /// <summary>Writes the layout LoadSim reads: header, gzip node blocks, a plain terminal block and the index.</summary>
-    private static byte[] WriteHrcFile()
+    private static byte[] WriteHrcFile(int seats = 2)
     {
         using var stream = new MemoryStream();
         var writer = new BinaryWriter(stream);
         writer.Write(2); // file version
         writer.Write(0); // meta
         writer.Write(150); // pot
-        writer.Write(2);
-        writer.Write(10000);
-        writer.Write(8000);
+        writer.Write(seats);
+        for (int seat = 0; seat < seats; seat++) writer.Write(10000 - 2000 * seat);
         writer.Write(100); // bb
         writer.Write(50); // sb
         writer.Write(0); // ante
@@ -152,5 +151,18 @@ public class HrcSolverTests
         Assert.All(solver.GetPlayerComboGroupRangeAtNode(AbsolutePosition.SB, "r:0:b25"), f => Assert.Equal(0.5f, f));
         Assert.All(solver.GetPlayerComboGroupRangeAtNode(AbsolutePosition.BB, "r:0"), f => Assert.Equal(1f, f));
         Assert.All(solver.GetPlayerComboGroupRangeAtNode(AbsolutePosition.BB, "r:0:b25"), f => Assert.Equal(1f, f));
+    }
+
+    [Fact]
+    public void LoadSim_AgainAnswersFromTheNewFileAlone()
+    {
+        var solver = new HrcSolver();
+        Assert.True(solver.LoadSim(WriteHrcFile(3)));
+        Assert.Equal(AbsolutePosition.BTN, solver.GetNode("r:0")!.Player);
+
+        Assert.True(solver.LoadSim(WriteHrcFile()));
+
+        Assert.Equal(7, solver.GetAllNodeIds().Count);
+        Assert.Equal(AbsolutePosition.SB, solver.GetNode("r:0")!.Player);
     }
 }

@@ -118,6 +118,18 @@ public class PokerHelperTests
     }
 
     [Fact]
+    public void ClosestPreflopNodeId_MatchesSizesWithinTheThresholds()
+    {
+        List<string> ids = ["r:0:b25:c", "r:0:b40:c", "r:0:b26.5:c", "r:0:b25:f"];
+
+        Assert.Equal("r:0:b25:c", PokerHelper.GetClosestMatchingPreflopNodeId("R:0:B25:C", ids));
+        Assert.Equal("r:0:b26.5:c", PokerHelper.GetClosestMatchingPreflopNodeId("r:0:b26:c", ids));
+        Assert.Equal("r:0:b40:c", PokerHelper.GetClosestMatchingPreflopNodeId("r:0:b38:c", ids, firstRaiseDiffThreshold: 2f));
+        Assert.Null(PokerHelper.GetClosestMatchingPreflopNodeId("r:0:b38:c", ids));
+        Assert.Null(PokerHelper.GetClosestMatchingPreflopNodeId("r:0:b26", ids));
+    }
+
+    [Fact]
     public void EnumAliases_KeepTheOriginalNames()
     {
         Assert.Equal("BB", AbsolutePosition.BigBlind.ToString());
