@@ -87,13 +87,18 @@ namespace Poker.UniversalSolver
             return actions;
         }
 
-        public static List<string> GetActionLabelsFromPostflopNodeId(string nodeId, List<AbsolutePosition> positions, StraddleType straddleType)
+        /// <summary>
+        /// Postflop order follows the enum's numeric values, except heads-up, where the big blind
+        /// acts first.
+        /// </summary>
+        private static List<AbsolutePosition> GetPostflopOrder(IEnumerable<AbsolutePosition> positions, int tableSize) =>
+            [.. tableSize == 2 ? positions.OrderByDescending(x => (int)x) : positions.OrderBy(x => (int)x)];
+
+        public static List<string> GetActionLabelsFromPostflopNodeId(string nodeId, List<AbsolutePosition> positions, StraddleType straddleType, int tableSize = 0)
         {
             nodeId = nodeId.ToUpperInvariant();
-            // Postflop order follows the enum's numeric values, which this code treats as acting
-            // order after the flop.
-            positions = positions.OrderBy(x => (int)x).ToList();
-            var playersChipsOut = GetPlayersChipsOutPostflop(nodeId, positions, straddleType);
+            positions = GetPostflopOrder(positions, tableSize);
+            var playersChipsOut = GetPlayersChipsOutPostflop(nodeId, positions, straddleType, tableSize);
             var actions = new List<string>();
             int positionIndex = 0;
             string nodeSoFar = "";
@@ -181,7 +186,7 @@ namespace Poker.UniversalSolver
                 // postflop seat order is built from the default preflop seat list.
                 var positions = RemovePrefopFoldedPlayers(preflopNodeId, tableSize);
 
-                return GetActionLabelsFromPostflopNodeId(postflopNodeId, positions, StraddleType.None);
+                return GetActionLabelsFromPostflopNodeId(postflopNodeId, positions, StraddleType.None, tableSize);
             }
             return GetActionLabelsFromPreflopNodeId(preflopNodeId, tableSize, sbPreChips, bbPreChips, ante, straddleType);
 
@@ -265,7 +270,7 @@ namespace Poker.UniversalSolver
                     foreach (var position2 in positions)
                         chipsOutStreet2[position2] = defaultChipsOut[position2].CurrentStreet;
                     streetCompleted = true;
-                    positions = positions.OrderBy(x => (int)x).ToList();
+                    positions = GetPostflopOrder(positions, tableSize);
                     i = 0;
                     lastAction = 0;
                     ResetCurrentStreetChips(defaultChipsOut);
@@ -473,11 +478,11 @@ namespace Poker.UniversalSolver
             return chips;
         }
 
-        private static Dictionary<string, Dictionary<AbsolutePosition, List<float>>> GetPlayersChipsOutPostflop(string postflopNodeId, List<AbsolutePosition> positions, StraddleType straddleType)
+        private static Dictionary<string, Dictionary<AbsolutePosition, List<float>>> GetPlayersChipsOutPostflop(string postflopNodeId, List<AbsolutePosition> positions, StraddleType straddleType, int tableSize)
         {
             var chips = new Dictionary<string, Dictionary<AbsolutePosition, List<float>>>();
             postflopNodeId = postflopNodeId.ToUpperInvariant();
-            positions = [.. positions.OrderBy(x => (int)x)];
+            positions = GetPostflopOrder(positions, tableSize);
             var dictionary = new Dictionary<AbsolutePosition, List<float>>();
             foreach (var position in positions)
             {
@@ -517,10 +522,12 @@ namespace Poker.UniversalSolver
                 }
                 else
                 {
-                    // A card token starts a new street. The raise resets and the first seat acts,
-                    // but the per-seat totals are not cleared.
+                    // A card token starts a new street: the raise and the per-seat street totals reset
+                    // and the first seat acts.
                     raiseSize = 0;
                     i = 0;
+                    foreach (var seatChips in dictionary.Values)
+                        seatChips[1] = 0;
                     chips[nodeSoFar] = dictionary.ToDictionary(x => x.Key, x => x.Value.ToList());
                     continue;
                 }
@@ -561,9 +568,9 @@ namespace Poker.UniversalSolver
             if (streets.Count > 1)
             {
                 var postflopNodeId = streets[1];
-                var positions = RemovePrefopFoldedPlayers(preflopNodeId, tableSize).OrderBy(x => (int)x).ToList();
+                var positions = RemovePrefopFoldedPlayers(preflopNodeId, tableSize);
 
-                var results = GetPlayersChipsOutPostflop(postflopNodeId, positions, straddleType);
+                var results = GetPlayersChipsOutPostflop(postflopNodeId, positions, straddleType, tableSize);
                 // Greedy match up to the last three-card run, so each postflop key gets back the
                 // full preflop and flop prefix.
                 var preflopNodeIdFull = Regex.Match(nodeId, $".+:{allCardExpression}", RegexOptions.IgnoreCase).Value;
@@ -711,7 +718,7 @@ namespace Poker.UniversalSolver
                     i2 = 0;
                     lastAction = 0;
                     isPreflop = false;
-                    positions = [.. positions.OrderBy(x => (int)x)];
+                    positions = GetPostflopOrder(positions, startingStacks.Count);
                     foreach (var position in positions)
                     {
                         // foldedPositions actually marks whether a seat has acted on this street;
@@ -766,9 +773,10 @@ namespace Poker.UniversalSolver
                 return NodeType.Decision;
             if (remainingActions > 0)
                 return NodeType.Decision;
-            // All remaining stacks at zero means no more betting is possible, so the node is
-            // terminal; otherwise the round is closed and the next card is dealt.
-            if (finalChipsRemaining.All(x => x.Value == 0))
+            // All remaining stacks at zero means no more betting is possible, and a closed river
+            // leaves no card to deal, so the node is terminal; otherwise the round is closed and
+            // the next card is dealt.
+            if (finalChipsRemaining.All(x => x.Value == 0) || GetBoardCards(nodeId).Length == 5)
                 return NodeType.End;
 
             return NodeType.Split;
@@ -814,10 +822,11 @@ namespace Poker.UniversalSolver
             }
             var amount = float.Parse(actionLabel.Split(' ')[1]);
 
-            var actingPosition = GetActingPlayerPosition(nodeId, tableSize, straddleType).Value;
-            // Chips are read from the snapshot just before the last action, so they show the state
-            // the actor faced.
-            var chipsOut = GetPlayersChipsOut2(nodeId, tableSize, sbChips, bbChips, ante, straddleType)[nodeId[..nodeId.LastIndexOf(':')]];
+            // The actor is the seat to act at the parent id, and chips are read from the snapshot
+            // just before the last action, so they show the state the actor faced.
+            var parentId = nodeId[..nodeId.LastIndexOf(':')];
+            var actingPosition = GetActingPlayerPosition(parentId, tableSize, straddleType).Value;
+            var chipsOut = GetPlayersChipsOut2(nodeId, tableSize, sbChips, bbChips, ante, straddleType)[parentId];
             var currentBet = chipsOut[actingPosition].CurrentStreet;
             var playersRemainingStack = chipsOut.Where(p => p.Key != actingPosition).Max(p => p.Value.CurrentStreet) - currentBet;
             var opponentsChipsOut = chipsOut.Sum(p => p.Value.CurrentStreet);

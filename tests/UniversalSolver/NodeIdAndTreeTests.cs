@@ -1,12 +1,14 @@
 using Poker.Enums;
 using Poker.UniversalSolver;
+using Poker.UniversalSolver.Scripting;
 using Poker.UniversalSolver.Solvers;
 
 namespace Tests.UniversalSolver;
 
 public class NodeIdAndTreeTests
 {
-    // Heads-up, blinds 1 and 2: SB raises to 6, BB calls; flop bet 4 and call; turn bet 10 and call; river bet 20.
+    // Heads-up, blinds 1 and 2: SB raises to 6, BB calls; the BB acts first after the flop: bet 4 and call; turn bet 10
+    // and call; river bet 20.
     private const string HandToRiver = "r:0:b6:c:7c6h5d:b4:c:Kd:b10:c:2s:b20";
 
     [Fact]
@@ -14,12 +16,31 @@ public class NodeIdAndTreeTests
     {
         var chips = NodeId.GetPlayersChipsOut2(HandToRiver, 2, 1, 2, 0, StraddleType.None);
 
-        Assert.Equal(20, chips[HandToRiver][AbsolutePosition.SB].CurrentStreet);
-        Assert.Equal(40, chips[HandToRiver][AbsolutePosition.SB].Total);
-        Assert.Equal(20, chips["r:0:b6:c:7c6h5d:b4:c:Kd:b10:c"][AbsolutePosition.BB].Total);
+        Assert.Equal(20, chips[HandToRiver][AbsolutePosition.BB].CurrentStreet);
+        Assert.Equal(40, chips[HandToRiver][AbsolutePosition.BB].Total);
+        Assert.Equal(20, chips["r:0:b6:c:7c6h5d:b4:c:Kd:b10:c"][AbsolutePosition.SB].Total);
         Assert.Equal(2, chips["r:0"][AbsolutePosition.BB].Total);
         Assert.Equal(40, NodeId.GetMainPot(HandToRiver, 2, 1, 2, 0, StraddleType.None));
         Assert.Equal(3, NodeId.GetMainPot("r:0:b6", 2, 1, 2, 0, StraddleType.None));
+    }
+
+    [Fact]
+    public void PostflopChipsOut_FollowTheHeadsUpOrderAndStartEachStreetAtZero()
+    {
+        const string headsUpFlopBet = "r:0:c:c:Js7h2d:b3";
+        const string turnBet = "r:0:c:c:c:Js7h2d:b6:c:c:Kd:b20";
+
+        Assert.Equal(3, NodeId.GetPlayersChipsOut2(headsUpFlopBet, 2, 1, 2, 0, StraddleType.None)[headsUpFlopBet][AbsolutePosition.BB].CurrentStreet);
+        Assert.Equal(3, NodeId.GetPlayersChipsOut(headsUpFlopBet, 2, 1, 2, 0, StraddleType.None)[headsUpFlopBet.ToUpperInvariant()][AbsolutePosition.BB][0]);
+        Assert.Equal([20f, 20f], NodeId.GetPlayersChipsOut(turnBet, 3, 1, 2, 0, StraddleType.None)[turnBet.ToUpperInvariant()][AbsolutePosition.SB]);
+        Assert.Equal("BET 20", NodeId.GetActionLabelsFromNodeId(turnBet, 3, 1, 2, 0, StraddleType.None).Last());
+    }
+
+    [Fact]
+    public void LastAction_IsSizedAgainstThePotItsActorFaced()
+    {
+        Assert.Equal(1f, NodeId.GetLastAction("r:0:f:b6", 3, 1, 2, 0, StraddleType.None).PercentOfPot, 3);
+        Assert.Equal(14f / 12, NodeId.GetLastAction("r:0:b6:b20", 2, 1, 2, 0, StraddleType.None).PercentOfPot, 3);
     }
 
     [Fact]
@@ -49,6 +70,8 @@ public class NodeIdAndTreeTests
         Assert.Equal(NodeType.Split, NodeId.GetNodeType("r:0:b6:c", stacks, 2, 2, StraddleType.None));
         Assert.Equal(NodeType.End, NodeId.GetNodeType("r:0:b6:f", stacks, 2, 2, StraddleType.None));
         Assert.Equal(NodeType.End, NodeId.GetNodeType("r:0:b200:c", stacks, 2, 2, StraddleType.None));
+        Assert.Equal(NodeType.Split, NodeId.GetNodeType("r:0:b6:c:7c6h5d:c:c:Kd:c:c", stacks, 2, 2, StraddleType.None));
+        Assert.Equal(NodeType.End, NodeId.GetNodeType("r:0:b6:c:7c6h5d:c:c:Kd:c:c:2s:b4:c", stacks, 2, 2, StraddleType.None));
     }
 
     private static PreflopTreeSolver SixMaxTree() => new(
@@ -84,11 +107,45 @@ public class NodeIdAndTreeTests
         Assert.Equal(ActionType.Raise, node.PlayerAction!.Type);
         Assert.Equal(5, node.PlayersChipsOut[AbsolutePosition.BTN]);
         Assert.Equal(2, node.PlayersChipsOut[AbsolutePosition.BB]);
+        Assert.Equal(8, node.TotalPot);
+        Assert.Equal(0.6f, node.PlayerAction.PercentOfPot, 3);
         Assert.Equal(70 * 2 - 5, node.PlayerStacks[AbsolutePosition.BTN]);
         Assert.Equal(200, starting[AbsolutePosition.LJ]);
         Assert.Equal(140, starting[AbsolutePosition.BTN]);
         Assert.Equal(100, starting[AbsolutePosition.BB]);
         Assert.All(await tree.GetPlayerStrategy("r:0:f:f:f", false, default), o => Assert.Equal(0f, o.ComboFrequencies["AsAh"]));
+    }
+
+    [Fact]
+    public async Task PreflopTree_PostsItsStraddle()
+    {
+        var tree = new PreflopTreeSolver(["r:0:f:f:f:f:f:c"], 6, 1, 2, 0, [100, 100, 100, 100, 100, 100], StraddleType.Straddle1);
+
+        var root = await tree.GetNode("r:0", default);
+
+        Assert.Equal(AbsolutePosition.HJ, root.ActingPlayerPosition);
+        Assert.Equal(4, root.PlayersChipsOut[AbsolutePosition.LJ]);
+        Assert.Equal(7, root.TotalPot);
+    }
+
+    [Fact]
+    public void ScriptConfiguration_MergesBetSizesWithinTwelvePercent()
+    {
+        var configuration = new ScriptConfiguration
+        {
+            BettingConfigurations = [new()
+            {
+                MaxSpr = 100, AllinThresholdCurrentStack = 100, AllinThresholdStartingStack = 50,
+                OopFlopBetSizes = ["50", "55"], IpFlopBetSizes = ["50"], OopTurnBetSizes = ["50"], IpTurnBetSizes = ["50"],
+                OopRiverBetSizes = ["50"], IpRiverBetSizes = ["50"], OopTurnDonkSizes = ["50"], OopRiverDonkSizes = ["50"],
+            }],
+            OopRange = [1f], IpRange = [1f], Boards = [["Qs", "Jh", "4d"]], StartingPot = 100, StartingEffStack = 300, MinBetInChips = 2,
+        };
+
+        var lines = ScriptGenerator.GenerateScript(configuration).Split(Environment.NewLine);
+
+        Assert.Contains(lines, l => l.StartsWith("add_line 55 "));
+        Assert.DoesNotContain(lines, l => l.StartsWith("add_line 50 "));
     }
 
     [Fact]

@@ -80,6 +80,6 @@ namespace Poker.UniversalSolver.Scripting
         /// <summary>
         /// Defaults to 12%, the minimum relative gap between two bet sizes for both to be kept.
         /// </summary>
-        public float MinPercentBetSizeDiff { get; set; } = .12f;
+        public float MinPercentBetSizeDiff { get; set; } = 12f;
     }
 }

@@ -110,8 +110,8 @@ namespace Poker.UniversalSolver.Solvers
         public Task<Node> GetNode(string id, CancellationToken token)
         {
             // Takes the final entry of the chips-out sequence, which is the state after the last
-            // action in the id. This uses StraddleType.None whatever the constructor was given.
-            KeyValuePair<string, Dictionary<AbsolutePosition, List<float>>> chipsOutLookup = NodeId.GetPlayersChipsOut(id, _tableSize, _sbChips, _bbChips, _ante, StraddleType.None).Last();
+            // action in the id.
+            KeyValuePair<string, Dictionary<AbsolutePosition, List<float>>> chipsOutLookup = NodeId.GetPlayersChipsOut(id, _tableSize, _sbChips, _bbChips, _ante, _straddleType).Last();
 
             Dictionary<AbsolutePosition, List<float>> chipsOut = chipsOutLookup.Value;
 
@@ -129,7 +129,7 @@ namespace Poker.UniversalSolver.Solvers
 
             // The order here must match the order of the stacks list passed to the constructor,
             // because index i pairs the two.
-            List<AbsolutePosition> positions = PokerHelper.GetAbsolutePositions(_tableSize, StraddleType.None);
+            List<AbsolutePosition> positions = PokerHelper.GetAbsolutePositions(_tableSize, _straddleType);
 
             Dictionary<AbsolutePosition, float> stacks = new Dictionary<AbsolutePosition, float>();
 
@@ -152,14 +152,14 @@ namespace Poker.UniversalSolver.Solvers
             PlayerAction? lastAction = NodeId.GetLastAction(id, _tableSize, _sbChips, _bbChips, _ante, _straddleType);
 
             // Any id that was passed in is reported as End, and every shorter prefix as
-            // Decision. MainPot always holds just the blinds, whatever the action.
+            // Decision. Preflop every chip put in is in the chips out, so the main pot is empty.
             Node result = new Node()
             {
-                ActingPlayerPosition = NodeId.GetActingPlayerPosition(id, _tableSize, StraddleType.None),
+                ActingPlayerPosition = NodeId.GetActingPlayerPosition(id, _tableSize, _straddleType),
                 Board = new List<string>(),
                 ChildCount = _nodeChildLookup[id].Count,
                 Id = id,
-                MainPot = _sbChips + _bbChips,
+                MainPot = 0,
                 PlayersChipsOut = latestContribution,
                 PlayerStacks = stacks,
                 Type = _allNodeIds.Contains(id) ? NodeType.End : NodeType.Decision,
@@ -270,8 +270,7 @@ namespace Poker.UniversalSolver.Solvers
 
             foreach (AbsolutePosition position in positions)
             {
-                // Stacks follow the position list order, as in GetNode; this uses _straddleType
-                // where GetNode uses none.
+                // Stacks follow the position list order, as in GetNode.
                 stacks.Add(position, _stacks[i] * _bbChips);
 
                 i++;
