@@ -65,9 +65,9 @@ public static class Helpers
                     {
                         // Any preflop bet is a RAISE because the blinds count as the opening bet.
                         var keyword = betSeen | isPreflop ? "RAISE" : "BET";
-                        // The label shows that player's total for the street, so "b30" then "b90"
-                        // gives "RAISE 90", not the 60 added.
-                        var newAmount = ChipsOutOnCurrentStreet(nodeId, oopPreflopChips, ipPreflopChips)[$"{nextRelPosToAct}"];
+                        // The label shows that player's total for the street after this action, read
+                        // from the id up to it, so "b30" then "b90" gives "RAISE 90", not the 60 added.
+                        var newAmount = ChipsOutOnCurrentStreet(tempNodeId + ":" + action, oopPreflopChips, ipPreflopChips)[$"{nextRelPosToAct}"];
                         actionLabels.Add($"{keyword} {newAmount}");
 
                         betSeen = true;

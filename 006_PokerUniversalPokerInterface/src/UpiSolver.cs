@@ -956,12 +956,12 @@ namespace Poker.UniversalPokerInterface
 
 		public Task<string> DumpTree(string filename, DumpTreeType savetype)
 		{
-			var cmd = $"dump_tree {filename} {savetype}";
+			var cmd = $"dump_tree \"{filename}\" {savetype}";
 			return SendCommandAsync(cmd);
 		}
 		public Dictionary<string, float> ShowAllFreqs(string type)
 		{
-			var freqs = SendCommand("show_all_freqs " + type);
+			var freqs = SendCommand("show_all_freqs " + type, true);
 			var spl = freqs.Split(_splitChars, StringSplitOptions.RemoveEmptyEntries);
 
 			var tmp = new Dictionary<string, float>();
@@ -988,7 +988,7 @@ namespace Poker.UniversalPokerInterface
 
 		public async Task<Dictionary<string, float>> ShowAllFreqsAsync(string type, CancellationToken token = default(CancellationToken))
 		{
-			var freqs = await SendCommandAsync("show_all_freqs " + type, token: token).ConfigureAwait(false);
+			var freqs = await SendCommandAsync("show_all_freqs " + type, true, token).ConfigureAwait(false);
 			var spl = freqs.Split(Environment.NewLine.ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
 
 			var tmp = new Dictionary<string, float>();
@@ -1010,7 +1010,7 @@ namespace Poker.UniversalPokerInterface
 
 		public List<string> PrintAllStrats()
 		{
-			var strats = SendCommand("print_all_strats");
+			var strats = SendCommand("print_all_strats", true);
 			return strats.Split(_splitChars, StringSplitOptions.RemoveEmptyEntries).ToList();
 		}
 
@@ -1018,14 +1018,14 @@ namespace Poker.UniversalPokerInterface
 		{
 			if (street is null)
 			{
-				var response = await SendCommandAsync("show_all_lines", token: token);
+				var response = await SendCommandAsync("show_all_lines", true, token);
 				return response
 					.Split(Environment.NewLine.ToCharArray(), StringSplitOptions.RemoveEmptyEntries)
 					.ToList();
 			}
 
-			// Preflop lines are collected by walking the tree from the root "r". Other streets
-			// throw.
+			// Preflop lines are collected by walking the tree from the root "r". On other streets a
+			// line's street is given by the root's board plus the cards dealt along it.
 			if (street == Street.Preflop)
 			{
 				var lines = new List<string>();
@@ -1033,7 +1033,11 @@ namespace Poker.UniversalPokerInterface
 				return lines;
 			}
 
-			throw new NotImplementedException();
+			var rootBoardCount = (await ShowNodeAsync("r:0", token)).Board.Count;
+			var streetBoardCount = street switch { Street.Flop => 3, Street.Turn => 4, _ => 5 };
+			return (await ShowAllLines(null, token))
+				.Where(line => rootBoardCount + line.Split(':').Count(PokerHelper.CARD_REGEX.IsMatch) == streetBoardCount)
+				.ToList();
 		}
 
 		/// <summary>

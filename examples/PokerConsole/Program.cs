@@ -43,7 +43,8 @@ using (var solver = new Poker.UniversalPokerInterface.UpiSolver(standInPath))
     Console.WriteLine($"Solved {board}; root strategy of {full.ActingPlayerPosition}:");
     for (int i = 0; i < full.ActingPlayer.Strategy.Count; i++)
     {
-        Console.WriteLine($"  {full.ActingPlayer.StrategyActionLabels[i],-10} {full.ActingPlayer.Strategy[i].Average():P1}");
+        var share = full.ActingPlayer.Strategy[i].Zip(full.ActingPlayer.Range, (frequency, weight) => frequency * weight).Sum() / full.ActingPlayer.Range.Sum();
+        Console.WriteLine($"  {full.ActingPlayer.StrategyActionLabels[i],-10} {share:P1}");
     }
 
     await solver.DumpTree(simPath, Poker.UniversalPokerInterface.UpiSolver.DumpTreeType.full);

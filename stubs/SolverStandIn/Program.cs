@@ -1,7 +1,8 @@
 // Stand-in for the outside solver program that Poker.UniversalPokerInterface.UpiSolver drives over
 // stdin/stdout. It is not a solver: it builds the game tree from the script's pot, stack, board and
-// add_line lines, spreads every strategy evenly, narrows ranges down the line by them and rates
-// hands by their showdown strength against the other range on the current board.
+// add_line lines, spreads every strategy evenly unless set_strategy sets one, narrows ranges down
+// the line by them and rates hands by their showdown strength against the other range on the
+// current board.
 // Switches: --v1 answers with the older protocol (no end marker), --activation asks for a key and
 // refuses every key.
 using System.Globalization;
@@ -41,11 +42,12 @@ namespace SolverStandIn
     public class Solver(bool isVersion1)
     {
         private static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
-        private static readonly string[] MultiLine = ["show_node", "show_children", "show_strategy", "calc_ev", "calc_eq_node", "calc_results", "show_categories", "show_all_freqs"];
+        private static readonly string[] MultiLine = ["show_node", "show_children", "show_strategy", "calc_ev", "calc_eq_node", "calc_results", "show_categories", "show_all_freqs", "show_all_lines", "print_all_strats"];
         private readonly float[][] _ranges = [new float[1326], new float[1326]];
         private readonly List<string> _board = new();
         private readonly List<int[]> _lines = new();
         private readonly Dictionary<string, TreeNode> _tree = new();
+        private readonly Dictionary<string, float[][]> _setStrategies = new();
         private readonly object _outputLock = new();
         private string? _endString;
         private int[] _pot = [0, 0, 0];
@@ -131,9 +133,34 @@ namespace SolverStandIn
                 case "show_children":
                     return Children(rest).SelectMany((child, i) => NodeLines(child).Prepend($"child {i}:")).ToList();
                 case "show_strategy":
-                    var (skeleton, board) = Find(rest);
-                    var strategy = string.Join(' ', Strategy(skeleton, board).Select(Format));
-                    return _tree[skeleton].Children.Select(_ => strategy).ToList();
+                    return Rows(rest).Select(row => string.Join(' ', row.Select(Format))).ToList();
+                case "set_strategy":
+                    var strategyArgs = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                    var frequencies = strategyArgs.Skip(1).Select(v => float.Parse(v, Inv)).ToArray();
+                    var rows = Rows(strategyArgs[0]).ToArray();
+                    if (frequencies.Length == 1327)
+                    {
+                        rows[(int)frequencies[0]] = frequencies[1..];
+                    }
+                    else if (frequencies.Length == rows.Length * 1326)
+                    {
+                        rows = frequencies.Chunk(1326).ToArray();
+                    }
+                    else
+                    {
+                        throw new ArgumentException("set_strategy takes a child number and 1326 frequencies, or 1326 for each child");
+                    }
+
+                    _setStrategies[strategyArgs[0]] = rows;
+                    return ["set_strategy ok!"];
+                case "lock_node":
+                    Find(rest);
+                    return ["lock_node ok!"];
+                case "show_all_lines":
+                    return NodeIds("r").ToList();
+                case "print_all_strats":
+                    return NodeIds("r").Where(id => _tree[Find(id).Skeleton].Type.EndsWith("_DEC"))
+                        .Select(id => $"{id}: " + string.Join(' ', Shares(id).Select(s => $"{s.Child[(id.Length + 1)..]} {Format(s.Share)}"))).ToList();
                 case "show_range":
                     var rangeArgs = rest.Split(' ');
                     return [string.Join(' ', Range(Player(rangeArgs[0]), rangeArgs[1]).Select(Format))];
@@ -221,6 +248,7 @@ namespace SolverStandIn
             }
 
             _tree.Clear();
+            _setStrategies.Clear();
             _tree["r"] = new TreeNode { Type = "ROOT", Cards = _board.Count, Children = { "0" } };
             _tree["r:0"] = new TreeNode { Type = "OOP_DEC", Cards = _board.Count };
             AddOptions("r:0", false);
@@ -359,6 +387,28 @@ namespace SolverStandIn
             return PokerHelper.HandOrder.Select(c => Blocked(c, board) || count == 0 ? 0f : 1f / count).ToArray();
         }
 
+        /// <summary>One strategy row for each child: the one set for the node, else the even one.</summary>
+        private float[][] Rows(string nodeId)
+        {
+            if (_setStrategies.TryGetValue(nodeId, out var rows))
+            {
+                return rows;
+            }
+
+            var (skeleton, board) = Find(nodeId);
+            var strategy = Strategy(skeleton, board);
+            return _tree[skeleton].Children.Select(_ => strategy).ToArray();
+        }
+
+        private IEnumerable<string> NodeIds(string nodeId) => Children(nodeId).SelectMany(NodeIds).Prepend(nodeId);
+
+        /// <summary>Each child of a decision node with its action's share of the acting player's range.</summary>
+        private IEnumerable<(string Child, float Share)> Shares(string nodeId)
+        {
+            var range = Range(_tree[Find(nodeId).Skeleton].Actor, nodeId);
+            return Children(nodeId).Zip(Rows(nodeId), (child, row) => (child, Weighted(row, range)));
+        }
+
         /// <summary>The starting range, less blocked combos, times the player's own strategy at each of its decisions down the line.</summary>
         private float[] Range(int player, string nodeId)
         {
@@ -368,11 +418,11 @@ namespace SolverStandIn
             for (int depth = 2; depth < parts.Length; depth++)
             {
                 var parentId = string.Join(':', parts.Take(depth));
-                var (parentSkeleton, parentBoard) = Find(parentId);
+                var (parentSkeleton, _) = Find(parentId);
                 var parent = _tree[parentSkeleton];
                 if (parent.Type.EndsWith("_DEC") && parent.Actor == player)
                 {
-                    var strategy = Strategy(parentSkeleton, parentBoard);
+                    var strategy = Rows(parentId)[parent.Children.IndexOf(parts[depth])];
                     for (int i = 0; i < range.Length; i++)
                     {
                         range[i] *= strategy[i];
@@ -436,18 +486,16 @@ namespace SolverStandIn
 
         private IEnumerable<string> AllFrequencies(string nodeId)
         {
-            var (skeleton, board) = Find(nodeId);
+            var (skeleton, _) = Find(nodeId);
             var node = _tree[skeleton];
             if (!node.Type.EndsWith("_DEC"))
             {
                 yield break;
             }
 
-            var range = Range(node.Actor, nodeId);
-            var strategy = Strategy(skeleton, board);
-            foreach (var child in Children(nodeId))
+            foreach (var (child, share) in Shares(nodeId))
             {
-                yield return $"{child} : {Format(Weighted(strategy, range))}";
+                yield return $"{child} : {Format(share)}";
                 foreach (var line in AllFrequencies(child))
                 {
                     yield return line;

@@ -66,6 +66,8 @@ public class ScriptAndHelpersTests
         Assert.Equal("CHECK", Helpers.GetLastActionLabelFromNodeId("r:0:c", 0, 0));
         Assert.Equal("RAISE 300", Helpers.GetLastActionLabelFromNodeId("r:0:b300", 100, 50));
         Assert.Equal("", Helpers.GetLastActionLabelFromNodeId("r:0", 0, 0));
+        Assert.Equal(["BET 20", "RAISE 60", "RAISE 140", "CALL"], Helpers.GetActionLabelsFromNodeId("r:0:b20:b60:b140:c", 0, 0));
+        Assert.Equal(["BET 20", "CALL", "BET 66"], Helpers.GetActionLabelsFromNodeId("r:0:b20:c:7c:b86", 0, 0));
         Assert.Equal(RelativePosition.IP, Helpers.LastPlayerToAct(id, false));
         Assert.Equal("OOP", Helpers.NextPlayerToAct(id, false));
         var streets = Helpers.ChipsOutOnStreets(id, 0, 0);

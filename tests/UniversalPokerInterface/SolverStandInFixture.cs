@@ -28,7 +28,7 @@ public static class SolverStandIn
             [new BettingConfiguration
             {
                 MinSpr = 0, MaxSpr = 100, AllinThresholdCurrentStack = 100, AllinThresholdStartingStack = 100,
-                AddAllinIfLessThanPercentOfPot = 1000, OopAddAllinFlop = true, IpAddAllinFlop = true,
+                AddAllinIfLessThanPercentOfPot = 1000, OopAddAllinFlop = true, IpAddAllinFlop = true, OopAddAllinRiver = true, IpAddAllinRiver = true,
                 OopFlopBetSizes = ["50"], IpFlopBetSizes = ["100"], OopFlopRaiseSizes = [], IpFlopRaiseSizes = [],
                 OopTurnBetSizes = ["50"], IpTurnBetSizes = ["50"], OopRiverBetSizes = ["50"], IpRiverBetSizes = ["50"],
             }],

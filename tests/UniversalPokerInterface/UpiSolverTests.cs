@@ -136,9 +136,59 @@ public class UpiSolverTests
         Assert.Equal(0.5f, frequencies["r:0:b50:b200:c"], 3);
     }
 
+    [Theory]
+    [InlineData("")]
+    [InlineData("--v1")]
+    public async Task RiverTree_ListsEveryLineFrequencyAndStrategy(string switches)
+    {
+        using var solver = new UpiSolver(SolverStandIn.Path(switches == "" ? null : switches));
+        await solver.SolveScriptAsync(SolverStandIn.FlopScript("AhKd2c7s3h"), new SynchronousProgress(_ => { }));
+
+        var lines = await solver.ShowAllLines();
+        var decisions = lines.Where(id => solver.ShowNode(id).Type is NodeType.OOP_DEC or NodeType.IP_DEC).ToList();
+        var frequencies = solver.ShowAllFreqs("all");
+
+        Assert.Contains("r:0:b50:c", lines);
+        Assert.Equal(decisions.Count, solver.PrintAllStrats().Count);
+        Assert.Equal(decisions.Sum(id => solver.ShowNode(id).ChildCount), frequencies.Count);
+        Assert.Equal(frequencies, await solver.ShowAllFreqsAsync("all"));
+    }
+
+    [Fact]
+    public async Task SetStrategy_IsShownAndNodesLock()
+    {
+        using var solver = new UpiSolver(SolverStandIn.Path());
+        await solver.SolveScriptAsync(SolverStandIn.FlopScript("AhKd2c7s3h"), new SynchronousProgress(_ => { }));
+        var allCheck = Enumerable.Range(0, 3).Select(child => (IList<float>)Enumerable.Repeat(child == 0 ? 1f : 0f, 1326).ToList()).ToList();
+
+        Assert.Equal("set_strategy ok!", await solver.SetStrategy("r:0", allCheck));
+        Assert.Equal("set_strategy ok!", await solver.SetStrategy("r:0", 1, Enumerable.Repeat(0.25f, 1326).ToList()));
+        var strategy = await solver.ShowStrategyAsync("r:0");
+
+        Assert.Equal([0f, 0.25f, 1f], strategy.Select(row => row[0]));
+        Assert.Equal(1f, solver.ShowAllFreqs("all")["r:0:c"], 3);
+        Assert.Equal("lock_node ok!", await solver.LockNode("r:0"));
+    }
+
+    [Fact]
+    public async Task TurnTree_LinesAreGivenByStreet()
+    {
+        using var solver = new UpiSolver(SolverStandIn.Path());
+        await solver.SolveScriptAsync(SolverStandIn.FlopScript("AhKd2c7s"), new SynchronousProgress(_ => { }));
+
+        var turn = await solver.ShowAllLines(Street.Turn);
+        var river = await solver.ShowAllLines(Street.River);
+
+        Assert.Contains("r:0:c:c", turn);
+        Assert.DoesNotContain("r:0:c:c", river);
+        Assert.Contains("r:0:c:c:3h:c", river);
+        Assert.Equal((await solver.ShowAllLines()).Count, turn.Count + river.Count);
+        Assert.Empty(await solver.ShowAllLines(Street.Flop));
+    }
+
     private static string SolvedTreeFile()
     {
-        var file = Path.Combine(Directory.CreateTempSubdirectory().FullName, "flop.cfr");
+        var file = Path.Combine(Directory.CreateTempSubdirectory().FullName, "flop tree.cfr");
         using var solver = new UpiSolver(SolverStandIn.Path());
         solver.SolveScriptAsync(SolverStandIn.FlopScript(), new SynchronousProgress(_ => { })).Wait();
         solver.DumpTree(file, UpiSolver.DumpTreeType.full).Wait();

@@ -47,6 +47,7 @@ public class UpiSolverFacadeTests
         Assert.Equal(["r:0:b200", "r:0:b50", "r:0:c"], children.Select(c => c.Id));
         Assert.Equal(ActionType.Check, children[2].PlayerAction!.Type);
         Assert.Null(await solver.TryGetNode("r:7", default));
+        Assert.Contains("r:0:b50:c:7s:c", await solver.GetAllNodeIds(null, default));
         Assert.Equal(200, (await solver.GetStartingStacks(default))[AbsolutePosition.SB]);
     }
 
