@@ -8,7 +8,7 @@ public static class Globals
     /// </summary>
     public static string SETTINGS_FILE_PATH
     {
-        get => field ??= WithFolder(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Belrirel", "settings.json"));
+        get => field ??= WithFolder(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.Create), "Belrirel", "settings.json"));
         set => field = WithFolder(value);
     }
 

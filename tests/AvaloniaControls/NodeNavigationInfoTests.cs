@@ -55,4 +55,19 @@ public class NodeNavigationInfoTests
         Assert.True(navigation.PreflopNodeDecisions[0].Children.Single(c => c.Id == "r:0:b5").IsSelected);
         Assert.Equal("HJ", navigation.PreflopNodeDecisions[1].Position);
     }
+
+    [Fact]
+    public void SizesSharingDigits_AreNotTakenForEachOther()
+    {
+        var navigation = new NodeNavigationInfo(["r:0:b50:f:f:f:f:c:Kh7h2c"], 1, 2, 0, 6, true, StraddleType.None, false);
+        navigation.UpdatePreflopNodes(["r:0:b5:f:f:f:f:f", "r:0:b50:f:f:f:f:c"]);
+        var opens = navigation.PreflopNodeDecisions[0].Children;
+
+        navigation.ActionClickedCommand.Execute(opens.Single(c => c.Id == "r:0:b50"));
+        navigation.ActionClickedCommand.Execute(navigation.PreflopNodeDecisions[1].Children.Single(c => c.Id == "r:0:b50:f"));
+
+        Assert.True(opens.Single(c => c.Id == "r:0:b50").IsSelected);
+        Assert.False(opens.Single(c => c.Id == "r:0:b5").IsSelected);
+        Assert.False(opens.Single(c => c.Id == "r:0:b5").HasPostflopNodes);
+    }
 }

@@ -1,3 +1,4 @@
+using System.Reflection;
 using Belrirel.Ui.Core;
 using Belrirel.Ui.Core.User;
 
@@ -18,6 +19,27 @@ public class UserConfigTests
         Assert.True(File.Exists(FilePath));
         Assert.Contains("\"BetSizeDisplayType\": 1", File.ReadAllText(FilePath));
         Assert.Equal(BetSizeDisplayType.PercentPot, UserConfig.Settings.BetSizeDisplayType);
+    }
+
+    [Fact]
+    public void SettingsPath_OnANewAccount_IsInTheApplicationDataFolder()
+    {
+        var path = typeof(Globals).GetField("<SETTINGS_FILE_PATH>k__BackingField", BindingFlags.NonPublic | BindingFlags.Static)!;
+        var configHome = Path.Combine(Path.GetTempPath(), $"belrirel-new-account-{Environment.ProcessId}");
+        var previousConfigHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", configHome);
+        path.SetValue(null, null);
+        try
+        {
+            Assert.Equal(Path.Combine(configHome, "Belrirel", "settings.json"), Globals.SETTINGS_FILE_PATH);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", previousConfigHome);
+            path.SetValue(null, FilePath);
+        }
+
+        Directory.Delete(configHome, true);
     }
 
     [Fact]

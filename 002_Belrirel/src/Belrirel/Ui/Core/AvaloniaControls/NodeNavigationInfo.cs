@@ -412,10 +412,11 @@ public partial class NodeNavigationInfo : ObservableObject
                 }
             }
 
-            // A preflop action counts as leading to a flop when some flop start id begins with its
-            // id. Without that, it is enabled only when non-postflop nodes are allowed.
+            // A preflop action counts as leading to a flop when some flop start id is its id or
+            // begins with its id and ":". Without that, it is enabled only when non-postflop nodes
+            // are allowed.
             var hasPostflopNodes = street < Street.Flop
-                ? _flopStartingNodes?.Any(id => id.StartsWith(nodeId)) ?? false
+                ? _flopStartingNodes?.Any(id => id == nodeId || id.StartsWith(nodeId + ":")) ?? false
                 : true;
 
             var isEnabled = street >= Street.Flop || _isAllowingNonPostflopNodes ||
@@ -687,7 +688,7 @@ public partial class NodeNavigationInfo : ObservableObject
                 }
                 else
                 {
-                    if (nodeId.StartsWith(childNodeId))
+                    if (nodeId.StartsWith(childNodeId + ":"))
                     {
                         item.IsSelected = true;
                     }
