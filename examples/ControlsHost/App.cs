@@ -19,6 +19,7 @@ public class App(string board, int tableSize) : Application
     public override void Initialize()
     {
         Styles.Add(new FluentTheme());
+        RequestedThemeVariant = ThemeVariant.Dark;
         Resources.MergedDictionaries.Add(new BelrirelResources());
 
         // The compiled styles resolve their resources through the application.

@@ -36,7 +36,8 @@ public class MainWindow : Window
             [
                 new GameStatePlayer { AbsolutePosition = bettor, Cards = ["As", "Kd"], ChipsOut = 12, ChipsInStack = 178 },
                 new GameStatePlayer { AbsolutePosition = caller, Cards = ["Qh", "Qc"], ChipsInStack = 190, IsActingPlayer = true },
-                new GameStatePlayer { AbsolutePosition = folder, ChipsInStack = 200 },
+                // Heads-up the first seat is the caller, so nobody has folded.
+                .. tableSize > 2 ? new[] { new GameStatePlayer { AbsolutePosition = folder, ChipsInStack = 200 } } : [],
             ],
         }, true);
 
@@ -51,7 +52,10 @@ public class MainWindow : Window
         };
 
         Navigation = new NodeNavigationInfo([], 1, 2, 0, tableSize, true, StraddleType.None, false);
-        Navigation.UpdatePreflopNodes(["r:0:f:f:b5:c:f:c", "r:0:f:f:b5:f:f:f", "r:0:f:f:f:f:c:c", "r:0:b5:f:f:f:f:f"]);
+        // Lines for this table size: the first seat's open that all fold to or the big blind calls,
+        // and the small blind's limp or raise once the others fold.
+        var folds = string.Concat(Enumerable.Repeat(":f", tableSize - 2));
+        Navigation.UpdatePreflopNodes(new[] { $"r:0:b5{folds}:f", $"r:0:b5{folds}:c", $"r:0{folds}:c:c", $"r:0{folds}:b5:c" }.Distinct().ToList());
         var rows = new ItemsControl
         {
             ItemsSource = Navigation.PreflopNodeDecisions,

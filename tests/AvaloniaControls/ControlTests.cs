@@ -6,6 +6,7 @@ using Avalonia.Headless.XUnit;
 using Avalonia.Media;
 using Avalonia.VisualTree;
 using Belrirel.Ui.Core.AvaloniaControls;
+using Belrirel.Ui.Core.AvaloniaControls.HandSelector;
 using Belrirel.Ui.Core.Models;
 using CommunityToolkit.Mvvm.Input;
 using Poker;
@@ -53,6 +54,8 @@ public class ControlTests
         Assert.Contains(table.GetVisualDescendants().OfType<Image>(), i => i.Source != null);
         Assert.Equal(1f, matrix.Cells.Single(c => c.ComboGroup == "AA").Weight);
         Assert.Equal(169, matrix.Cells.Count);
+        Assert.Contains(table.GetVisualDescendants().OfType<PokerCard>(), c => c.Card == "Kh" && c.IsEffectivelyVisible);
+        Assert.DoesNotContain(table.GetVisualDescendants().OfType<SpinningCard>(), s => s.IsEffectivelyVisible);
     }
 
     [AvaloniaFact]
@@ -105,12 +108,15 @@ public class ControlTests
 
         Assert.Equal(13, selector.SliderValue);
         Assert.Equal(13, selector.SelectedHands.Count);
-        Assert.Equal("AA", selector.SelectedHands[0]);
-        Assert.Equal("5.9%", selector.SelectedRangeText);
+        Assert.Equal(["AA", "KK", "QQ"], selector.SelectedHands.Take(3));
+        Assert.Contains("AKs", selector.SelectedHands);
+        Assert.DoesNotContain("22", selector.SelectedHands);
+        Assert.True(PreflopHandSelectorBase.StrengthOrder.IndexOf("JTs") < PreflopHandSelectorBase.StrengthOrder.IndexOf("K2o"));
+        Assert.Equal("6%", selector.SelectedRangeText);
 
         selector.SelectedHands.Remove("AA");
         Assert.Equal(1, slider.LowerSelectedValue);
-        Assert.Equal("5.4%", selector.SelectedRangeText);
+        Assert.Equal("5.6%", selector.SelectedRangeText);
     }
 
     [AvaloniaFact]

@@ -25,14 +25,34 @@ public class PreflopHandSelectorBase : Control
     private const string Ranks = "23456789TJQKA";
 
     /// <summary>
-    /// The 169 hands from strongest to weakest: pairs by rank, then by high card, kicker and
-    /// suitedness.
+    /// The 169 hands from strongest to weakest by the Chen formula; hands of equal score are
+    /// ordered pairs by rank first, then by high card, kicker and suitedness.
     /// </summary>
     public static readonly List<string> StrengthOrder = PokerHelper.ComboGroupOrder
-        .OrderByDescending(hand => hand.Length == 2
+        .OrderByDescending(ChenScore)
+        .ThenByDescending(hand => hand.Length == 2
             ? 1000 + Ranks.IndexOf(hand[0])
             : Ranks.IndexOf(hand[0]) * 20 + Ranks.IndexOf(hand[1]) + (hand[2] == 's' ? 10 : 0))
         .ToList();
+
+    /// <summary>
+    /// The high card scores A 10, K 8, Q 7, J 6 and half its rank below; a pair doubles it, to 5 at
+    /// least. Suited adds 2, a gap of 1, 2, 3 or more takes 1, 2, 4 or 5, and a gap of at most 1
+    /// below a queen adds 1. Half points round up.
+    /// </summary>
+    private static double ChenScore(string hand)
+    {
+        int high = Ranks.IndexOf(hand[0]) + 2, low = Ranks.IndexOf(hand[1]) + 2;
+        double score = high switch { 14 => 10, 13 => 8, 12 => 7, 11 => 6, _ => high / 2.0 };
+        if (high == low)
+        {
+            return Math.Max(5, score * 2);
+        }
+
+        int gap = high - low - 1;
+        score += (hand[2] == 's' ? 2 : 0) - gap switch { 0 => 0, 1 => 1, 2 => 2, 3 => 4, _ => 5 };
+        return Math.Ceiling(gap <= 1 && high < 12 ? score + 1 : score);
+    }
 
     static PreflopHandSelectorBase()
     {
