@@ -60,6 +60,11 @@ public class PlayerAction
 
 	public string ToString(bool showInPercent)
 	{
+		if (!showInPercent)
+		{
+			return ToString();
+		}
+
 		if (Type < ActionType.Bet)
 		{
 			return Type.ToString();

@@ -473,17 +473,16 @@ public static class PokerHelper
         rng ??= Rng.NextDouble();
 
         float total = strategy.Sum();
-        // Clamping to the total means that when the strategy sums below 1, no running sum is
-        // strictly greater than rng, and the result is strategy.Count.
+        // A roll at or above the total (a strategy summing below 1) falls to the last action with
+        // any weight.
         if (rng > total)
         {
             rng = total;
         }
 
         double accumulated = 0;
-        // This out-of-range value is what the caller gets when no action is chosen, for example
-        // with an all-zero strategy.
-        int chosen = strategy.Count;
+        // With an all-zero strategy no action has weight, and the last one is chosen.
+        int chosen = strategy.Count - 1;
         for (int i = 0; i < strategy.Count; i += 1)
         {
             accumulated += strategy[i];
@@ -491,6 +490,11 @@ public static class PokerHelper
             {
                 chosen = i;
                 break;
+            }
+
+            if (strategy[i] > 0)
+            {
+                chosen = i;
             }
         }
 

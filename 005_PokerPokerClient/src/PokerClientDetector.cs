@@ -28,38 +28,49 @@ public static class PokerClientDetector
     /// </summary>
     public static string? GetOpenPokerClients()
     {
-        // One snapshot is shared by every check below, so all see the same processes.
+        // One snapshot is shared by every check below, so all see the same processes; it is
+        // disposed when they are done.
         var processes = Process.GetProcesses();
 
-        // Check for basic poker app names (with and without spaces)
-        foreach (var process in processes)
+        try
         {
-            foreach (var pokerClientName in _pokerClientNames)
+            // Check for basic poker app names (with and without spaces)
+            foreach (var process in processes)
             {
-                // Also tries the joined form, so a process named WPTGlobal matches "WPT GLOBAL".
-                var pokerClientNameWithoutSpaces = pokerClientName.Replace(" ", string.Empty);
-                if (process.ProcessName.Contains(pokerClientName, StringComparison.OrdinalIgnoreCase) ||
-                    process.ProcessName.Contains(pokerClientNameWithoutSpaces, StringComparison.OrdinalIgnoreCase))
+                foreach (var pokerClientName in _pokerClientNames)
                 {
-                    // The first match in process order wins and is reported by its own process
-                    // name.
-                    return process.ProcessName;
+                    // Also tries the joined form, so a process named WPTGlobal matches "WPT GLOBAL".
+                    var pokerClientNameWithoutSpaces = pokerClientName.Replace(" ", string.Empty);
+                    if (process.ProcessName.Contains(pokerClientName, StringComparison.OrdinalIgnoreCase) ||
+                        process.ProcessName.Contains(pokerClientNameWithoutSpaces, StringComparison.OrdinalIgnoreCase))
+                    {
+                        // The first match in process order wins and is reported by its own process
+                        // name.
+                        return process.ProcessName;
+                    }
                 }
             }
-        }
 
-        // Check for PokerStars process
-        if (PokerStarsDetector.IsOpen(processes))
+            // Check for PokerStars process
+            if (PokerStarsDetector.IsOpen(processes))
+            {
+                return "PokerStars";
+            }
+
+            // Check for GG process                    
+            if (GgDetector.IsOpen(processes))
+            {
+                return "GGPoker";
+            }
+
+            return null; // No open poker clients
+        }
+        finally
         {
-            return "PokerStars";
+            foreach (var process in processes)
+            {
+                process.Dispose();
+            }
         }
-
-        // Check for GG process                    
-        if (GgDetector.IsOpen(processes))
-        {
-            return "GGPoker";
-        }
-
-        return null; // No open poker clients
     }
 }

@@ -27,7 +27,17 @@ public class PokerStarsDetector
         var isPokerStarsOpen = false;
         foreach (var p in processes)
         {
-            var mainModule = p.MainModule;
+            ProcessModule? mainModule;
+            try
+            {
+                mainModule = p.MainModule;
+            }
+            catch (Exception ex) when (ex is InvalidOperationException or System.ComponentModel.Win32Exception)
+            {
+                // The process exited or its modules can't be read: it is skipped.
+                continue;
+            }
+
             // Compared case-sensitively, unlike the case-insensitive process name filter above.
             if (mainModule is not null && mainModule.ModuleName.StartsWith("PokerStars"))
             {

@@ -36,7 +36,8 @@ public class DealerAndActionTests
     {
         Assert.Equal(1, PokerHelper.ChooseAction([0.3f, 0.7f], 0.5));
         Assert.Equal(0, PokerHelper.ChooseAction([0.3f, 0.7f], 0.1));
-        Assert.Equal(2, PokerHelper.ChooseAction([0f, 0f]));
+        Assert.Equal(1, PokerHelper.ChooseAction([0.25f, 0.5f, 0f], 0.9));
+        Assert.Equal(1, PokerHelper.ChooseAction([0f, 0f]));
         Assert.Equal(Street.Turn, PokerHelper.GetStreetFromCardCount(4));
         Assert.Equal(0.8, PokerHelper.CalcRngAccuracy([0.5f, 0.5f], 0, 70, true), 3);
     }
