@@ -1,4 +1,5 @@
 using Poker.Enums;
+using System.Globalization;
 using System.Text.RegularExpressions;
 
 namespace Poker.UniversalSolver
@@ -25,8 +26,8 @@ namespace Poker.UniversalSolver
                     continue;
                 }
                 var bbChips = isPreflop ? bbChipsPre : bbChipsPost;
-                var size = Math.Round(float.Parse(nodeAction[1..]) / bbChips, 2);
-                newNodeActions.Add($"b{size}");
+                var size = Math.Round(float.Parse(nodeAction[1..], CultureInfo.InvariantCulture) / bbChips, 2);
+                newNodeActions.Add($"b{size.ToString(CultureInfo.InvariantCulture)}");
             }
             return string.Join(':', newNodeActions);
         }
@@ -111,6 +112,8 @@ namespace Poker.UniversalSolver
                 {
                     actions.Add("FOLD");
                     positions.RemoveAt(positionIndex);
+                    if (positionIndex >= positions.Count)
+                        positionIndex = 0;
                     continue;
                 }
                 else if (id == "C")
@@ -151,6 +154,8 @@ namespace Poker.UniversalSolver
             {
                 if (id == "R" || id == "0")
                     continue;
+                if (positionIndex >= positions.Count)
+                    positionIndex = 0;
                 if (id == "F")
                 {
                     positions.RemoveAt(positionIndex);
@@ -182,11 +187,10 @@ namespace Poker.UniversalSolver
             if (streets.Count > 1)
             {
                 var postflopNodeId = streets[1];
-                // Only preflop folds are replayed here, and without the straddle type, so the
-                // postflop seat order is built from the default preflop seat list.
-                var positions = RemovePrefopFoldedPlayers(preflopNodeId, tableSize);
+                // Only preflop folds are replayed here, in the straddle's preflop seat order.
+                var positions = RemovePrefopFoldedPlayers(preflopNodeId, tableSize, straddleType);
 
-                return GetActionLabelsFromPostflopNodeId(postflopNodeId, positions, StraddleType.None, tableSize);
+                return GetActionLabelsFromPostflopNodeId(postflopNodeId, positions, straddleType, tableSize);
             }
             return GetActionLabelsFromPreflopNodeId(preflopNodeId, tableSize, sbPreChips, bbPreChips, ante, straddleType);
 
@@ -345,7 +349,7 @@ namespace Poker.UniversalSolver
                     else if (id[0] == 'b')
                     {
                         var size = id[1..];
-                        lastAction = float.Parse(size) * bbChipsPostRelativeToPre;
+                        lastAction = float.Parse(size, CultureInfo.InvariantCulture) * bbChipsPostRelativeToPre;
 
                         if (!streetCompleted)
                         {
@@ -467,7 +471,7 @@ namespace Poker.UniversalSolver
                 }
                 else if (id[0] == 'B')
                 {
-                    raiseSize = float.Parse(id[1..]);
+                    raiseSize = float.Parse(id[1..], CultureInfo.InvariantCulture);
                     dictionary[position][0] = raiseSize + ante;
                     dictionary[position][1] = raiseSize + ante;
                 }
@@ -501,6 +505,8 @@ namespace Poker.UniversalSolver
                 {
                     chips[nodeSoFar] = dictionary.ToDictionary(x => x.Key, x => x.Value.ToList());
                     positions.RemoveAt(i);
+                    if (i >= positions.Count)
+                        i = 0;
                     continue;
                 }
                 if (id == "C")
@@ -516,7 +522,7 @@ namespace Poker.UniversalSolver
                 }
                 else if (id[0] == 'B')
                 {
-                    raiseSize = float.Parse(id[1..]);
+                    raiseSize = float.Parse(id[1..], CultureInfo.InvariantCulture);
                     dictionary[position][0] = raiseSize - dictionary[position][1];
                     dictionary[position][1] = raiseSize;
                 }
@@ -557,7 +563,7 @@ namespace Poker.UniversalSolver
             // be right at the board deal, so every remaining seat is reported with zero chips.
             if (streets.Count == 1 && PokerHelper.CARD_REGEX.IsMatch(nodeId))
             {
-                var positions = RemovePrefopFoldedPlayers(preflopNodeId, tableSize);
+                var positions = RemovePrefopFoldedPlayers(preflopNodeId, tableSize, straddleType);
 
                 return new Dictionary<string, Dictionary<AbsolutePosition, List<float>>>
                 {
@@ -568,7 +574,7 @@ namespace Poker.UniversalSolver
             if (streets.Count > 1)
             {
                 var postflopNodeId = streets[1];
-                var positions = RemovePrefopFoldedPlayers(preflopNodeId, tableSize);
+                var positions = RemovePrefopFoldedPlayers(preflopNodeId, tableSize, straddleType);
 
                 var results = GetPlayersChipsOutPostflop(postflopNodeId, positions, straddleType, tableSize);
                 // Greedy match up to the last three-card run, so each postflop key gets back the
@@ -676,8 +682,8 @@ namespace Poker.UniversalSolver
 
         public static NodeType GetNodeType(string nodeId, IList<float> startingStacks, float bbChipsPre, float bbChipsPost, StraddleType straddleType)
         {
-            // Bet sizes are converted to big blinds first, so the stacks, bbChipsPre and every
-            // lastAction comparison must be in big-blind units.
+            // Bet sizes are converted to big blinds first, so the stacks and every lastAction
+            // comparison must be in big-blind units.
             nodeId = ConvertNodeIdToBbs(nodeId, bbChipsPre, bbChipsPost);
 
             var positions = PokerHelper.GetAbsolutePositions(startingStacks.Count, straddleType);
@@ -718,6 +724,9 @@ namespace Poker.UniversalSolver
                     i2 = 0;
                     lastAction = 0;
                     isPreflop = false;
+                    // Each street's amounts are street totals, so they come off what was left
+                    // when the street began.
+                    chipsRemaining = finalChipsRemaining.ToDictionary(x => x.Key, x => x.Value);
                     positions = GetPostflopOrder(positions, startingStacks.Count);
                     foreach (var position in positions)
                     {
@@ -738,7 +747,7 @@ namespace Poker.UniversalSolver
                 }
                 if (id[0] == 'b')
                 {
-                    lastAction = float.Parse(id[1..]);
+                    lastAction = float.Parse(id[1..], CultureInfo.InvariantCulture);
                     var unbetChips = chipsRemaining[positions[i2]];
                     finalChipsRemaining[positions[i2]] = unbetChips - lastAction;
                     // A bet or raise reopens the action, so every other remaining seat must act
@@ -753,8 +762,9 @@ namespace Poker.UniversalSolver
                     remainingActions--;
                     foldedPositions[position] = true;
                     // When the big blind calls an unraised pot, the preflop round is closed.
-                    if (isPreflop && position == AbsolutePosition.BigBlind && lastAction == bbChipsPre)
+                    if (isPreflop && position == AbsolutePosition.BigBlind && lastAction == 1)
                     {
+                        finalChipsRemaining[position] = chipsRemaining[position] - lastAction;
                         remainingActions = 0;
                         continue;
                     }
@@ -867,8 +877,8 @@ namespace Poker.UniversalSolver
                 StraddleType.Straddle2 => bbPreflopChips * 6,
                 StraddleType.BlitzStraddle => bbPreflopChips * 2,
             };
-            // The ante is counted once here even though it is added per seat elsewhere.
-            var totalPot = sbPreflopChips + bbPreflopChips + ante + straddleSize;
+            // Every seat posts the ante.
+            var totalPot = sbPreflopChips + bbPreflopChips + ante * tableSize + straddleSize;
             if (GetStreet(nodeId) == Street.Preflop)
             {
                 return totalPot;

@@ -131,6 +131,10 @@ namespace Poker.UniversalSolver
             // hard-codes small blind and big blind heads-up.
             if (rootNode.IsPreflop)
             {
+                // As in LoadSim, the root's blinds and antes become the preflop label baseline.
+                _preIpChips = rootNode.IPChipsInvested;
+                _preOopChips = rootNode.OOPChipsInvested;
+
                 var oopRelativePosition = PokerHelper.GetRelativePositionPreflop(positions[0], positions[1]);
                 var ipRelativePosition = PokerHelper.GetRelativePositionPreflop(positions[1], positions[0]);
                 _absolutePositionLookup.Add(oopRelativePosition, positions[0]);

@@ -22,6 +22,7 @@ public class NodeIdAndTreeTests
         Assert.Equal(2, chips["r:0"][AbsolutePosition.BB].Total);
         Assert.Equal(40, NodeId.GetMainPot(HandToRiver, 2, 1, 2, 0, StraddleType.None));
         Assert.Equal(3, NodeId.GetMainPot("r:0:b6", 2, 1, 2, 0, StraddleType.None));
+        Assert.Equal(6, NodeId.GetMainPot("r:0", 6, 1, 2, 0.5f, StraddleType.None));
     }
 
     [Fact]
@@ -34,6 +35,19 @@ public class NodeIdAndTreeTests
         Assert.Equal(3, NodeId.GetPlayersChipsOut(headsUpFlopBet, 2, 1, 2, 0, StraddleType.None)[headsUpFlopBet.ToUpperInvariant()][AbsolutePosition.BB][0]);
         Assert.Equal([20f, 20f], NodeId.GetPlayersChipsOut(turnBet, 3, 1, 2, 0, StraddleType.None)[turnBet.ToUpperInvariant()][AbsolutePosition.SB]);
         Assert.Equal("BET 20", NodeId.GetActionLabelsFromNodeId(turnBet, 3, 1, 2, 0, StraddleType.None).Last());
+    }
+
+    [Fact]
+    public void Folds_PassTheActionOnInTheStraddlesSeatOrder()
+    {
+        const string lastSeatFoldsOnTheFlop = "r:0:c:c:c:7c6h5d:c:b4:f:c";
+
+        Assert.Equal("CALL", NodeId.GetActionLabelsFromNodeId(lastSeatFoldsOnTheFlop, 3, 1, 2, 0, StraddleType.None).Last());
+        Assert.Equal([4f, 4f], NodeId.GetPlayersChipsOut(lastSeatFoldsOnTheFlop, 3, 1, 2, 0, StraddleType.None).Last().Value[AbsolutePosition.SB]);
+        Assert.Equal([AbsolutePosition.CO, AbsolutePosition.BTN],
+            NodeId.GetPlayersChipsOut("r:0:b5:c:b15:f:f:f:c:7c6h5d:b4", 5, 1, 2, 0, StraddleType.None).Last().Value.Keys);
+        Assert.Equal([AbsolutePosition.BB, AbsolutePosition.LJ],
+            NodeId.GetPlayersChipsOut("r:0:f:f:f:f:b8:c:7c6h5d:b5", 6, 1, 2, 0, StraddleType.Single).Last().Value.Keys);
     }
 
     [Fact]
@@ -72,6 +86,7 @@ public class NodeIdAndTreeTests
         Assert.Equal(NodeType.End, NodeId.GetNodeType("r:0:b200:c", stacks, 2, 2, StraddleType.None));
         Assert.Equal(NodeType.Split, NodeId.GetNodeType("r:0:b6:c:7c6h5d:c:c:Kd:c:c", stacks, 2, 2, StraddleType.None));
         Assert.Equal(NodeType.End, NodeId.GetNodeType("r:0:b6:c:7c6h5d:c:c:Kd:c:c:2s:b4:c", stacks, 2, 2, StraddleType.None));
+        Assert.Equal(NodeType.End, NodeId.GetNodeType("r:0:b3:c:Js7h2d:b7:c", [10, 10], 1, 1, StraddleType.None));
     }
 
     private static PreflopTreeSolver SixMaxTree() => new(
@@ -146,6 +161,27 @@ public class NodeIdAndTreeTests
 
         Assert.Contains(lines, l => l.StartsWith("add_line 55 "));
         Assert.DoesNotContain(lines, l => l.StartsWith("add_line 50 "));
+    }
+
+    [Fact]
+    public void Script_KeepsChecksCallDownsAndRaisesOverEarlierStreets()
+    {
+        var configuration = new ScriptConfiguration
+        {
+            BettingConfigurations = [new()
+            {
+                MaxSpr = 100, AllinThresholdCurrentStack = 100, AllinThresholdStartingStack = 100,
+                OopFlopBetSizes = ["10"], OopTurnBetSizes = ["50"], IpTurnRaiseSizes = ["3m"],
+            }],
+            OopRange = [1f], IpRange = [1f], Boards = [["Qs", "Jh", "4d"]], StartingPot = 100, StartingEffStack = 1000, MinBetInChips = 2,
+            SaveType = SaveType.Flop, SaveDirectory = "my sims",
+        };
+
+        var lines = ScriptGenerator.GenerateScript(configuration).Split(Environment.NewLine);
+
+        Assert.Contains("add_line 0 0 0 0 0 0", lines);
+        Assert.Contains("add_line 10 10 70 190 190 190 190", lines);
+        Assert.Contains($"skip_if_done \"{Path.Combine("my sims", "QsJh4d.cfr")}\" next", lines);
     }
 
     [Fact]

@@ -6,8 +6,8 @@ namespace Poker.UniversalSolver.Scripting
     public class ScriptConfiguration
     {
         /// <summary>
-        /// The maximum percent of overall iterations away from the best possible score the solver will accept.
-        /// If this value is 0.005, the solver will stop when it reaches 0.5% of (iterations/100)
+        /// The accuracy the solver stops at, as a percent of the starting pot: the default 0.5 stops
+        /// at 0.5% of the pot.
         /// </summary>
         public float Accuracy { get; set; } = 0.5f;
 

@@ -54,10 +54,11 @@ namespace Poker.UniversalSolver.Scripting
             // Walks every betting sequence from an OOP first action on the starting street with no
             // chips out; the collected lines are space-separated chip totals.
             AddScriptLines(sizes, bettingConfigurations, startingStreet, startingPot, 0, 0, startingEffStack, minBetInChips, "", RelativePosition.Oop, isFirstBetADonk, false, 0, 0, 0, 0, minimumPercentSizeDiff);
-            // Only lines whose last amount equals the effective stack are kept, matched by text,
-            // so the stack must format the same way here as in the generated lines. Each kept line
-            // still carries every earlier size, so the whole tree is rebuilt from these.
-            var allIn = sizes.Where(l => l.EndsWith(startingEffStack.ToString())).ToList();
+            // Lines whose last amount equals the effective stack, matched by text, or that end in a
+            // call or check-down are kept, so the stack must format the same way here as in the
+            // generated lines. Each kept line still carries every earlier size, so the whole tree is
+            // rebuilt from these; a fold line repeats the sizes of its call line.
+            var allIn = sizes.Where(l => l.EndsWith(startingEffStack.ToString()) || l.Split(' ').TakeLast(2).Distinct().Count() == 1).ToList();
 
             var script = new List<string>();
             script.Add($"set_threads {threads}");
@@ -86,7 +87,7 @@ namespace Poker.UniversalSolver.Scripting
                     var filePathWithoutExt = Path.Combine(saveDirectory, $"{board}.cfr");
                     // Lets a rerun jump to the "next" label for boards whose file already exists,
                     // so an interrupted script resumes.
-                    script.Add($"skip_if_done {filePathWithoutExt} next");
+                    script.Add($"skip_if_done \"{filePathWithoutExt}\" next");
                 }
 
                 // The first board was already set before the lines were added; later boards only
@@ -163,7 +164,11 @@ namespace Poker.UniversalSolver.Scripting
                 if (sizesInChips.Contains(lastSizeInCurrentLine))
                     sizeInChipsMadeByUser = lastSizeInCurrentLine;
             }
+            var ownChipsOut = actingPosition == RelativePosition.Ip ? ipChipsOut : oopChipsOut;
             sizesInChips = MergeSimilarSizes(sizesInChips, minPercentBetSizeDiff, GetPotSize(startingPot, oopChipsOut, ipChipsOut), sizeInChipsMadeByUser);
+            // The check or fold is never merged into a small bet.
+            if (!sizesInChips.Contains(ownChipsOut))
+                sizesInChips.Insert(0, ownChipsOut);
 
             foreach (var size in sizesInChips)
             {
@@ -411,7 +416,9 @@ namespace Poker.UniversalSolver.Scripting
                 if (!float.TryParse(sizeInSyntax.Replace("m", ""), out var multiplyOfLastBetSize))
                     throw new ApplicationException("invalid bet size syntax " + sizeInSyntax);
                 
-                size = lastBetOnCurrenStreet * multiplyOfLastBetSize - uncalled - chipsIn2;
+                // chipsIn1 less the last bet on the street is what each player had in before
+                // this street.
+                size = lastBetOnCurrenStreet * multiplyOfLastBetSize - uncalled - (chipsIn2 - (chipsIn1 - lastBetOnCurrenStreet));
             } else if (sizeInSyntax.EndsWith("x"))
             {
                 if (!float.TryParse(sizeInSyntax.Replace("x", ""), out var multiplyOfPot))
