@@ -566,9 +566,9 @@ public static class Helpers
             string bAmt = node.Id.Split(':').Last();
             if (bAmt.StartsWith('b'))
             {
-                decimal nodeBAmount = Math.Round(decimal.Parse(bAmt[1..]) / simBb, 1);
-                // Two bet sizes that round to the same bb value make Add throw.
-                bbNodes.Add(nodeBAmount, node);
+                decimal nodeBAmount = Math.Round(decimal.Parse(bAmt[1..], CultureInfo.InvariantCulture) / simBb, 1);
+                // Of two bet sizes that round to the same bb value, the first is kept.
+                bbNodes.TryAdd(nodeBAmount, node);
             }
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Diagnostics;
 using System.Linq;
 using Poker;
@@ -212,10 +213,9 @@ namespace Poker.UniversalPokerInterface
             // that PokerHelper accepts.
             Poker.Enums.Street street = PokerHelper.GetStreetFromCardCount(Config.Board.Count);
 
-            // Both stay empty on the flop, so the converter receives empty turn and river bet
-            // sizes there.
-            string turn_betSizes = string.Empty;
-            string river_betSizes = string.Empty;
+            // On the flop the converter receives the regular turn and river bet sizes.
+            string turn_betSizes = Config.TurnConfig_BetSize;
+            string river_betSizes = Config.RiverConfig_BetSize;
             if (street == Poker.Enums.Street.Turn)
             {
                 // A donk first bet on the turn swaps in the turn donk sizes for the regular turn
@@ -285,7 +285,9 @@ namespace Poker.UniversalPokerInterface
                 $"#Rake.Cap#{Config.Rake_Cap}",
                 $"#Rake.Fraction#{Config.Rake_Fraction}",
                 $"#Rake.Enabled#{Config.Rake_Enabled}",
-                $"#ICM.Enabled#{Config.ICM_Enabled}"
+                $"#ICM.Enabled#{Config.ICM_Enabled}",
+                $"#ICM.Stacks#{Config.ICM_Stacks}",
+                $"#ICM.Payouts#{Config.ICM_Payouts}"
             };
 
             // Creating process to call converter application
@@ -307,8 +309,10 @@ namespace Poker.UniversalPokerInterface
             // Disposing releases the process handle on every path, including the throws below.
             using (p)
             {
-                // Nothing is read from the converter until all input has been written.
+                // Nothing is read from the converter's output until all input has been written;
+                // its errors are read alongside, so a full error pipe never blocks it.
                 p.Start();
+                var stderrTask = p.StandardError.ReadToEndAsync();
 
                 // once process has begun, write input to it
                 foreach (string c in converterInput)
@@ -335,12 +339,12 @@ namespace Poker.UniversalPokerInterface
                     {
                         // Range0 must be non-null whenever the converter emits an OOP range line.
                         // The values are written space-separated in list order.
-                        output.Add("set_range OOP " + String.Join(" ", Config.Range0));
+                        output.Add("set_range OOP " + String.Join(" ", Config.Range0.Select(f => f.ToString(CultureInfo.InvariantCulture))));
                     }
                     else if (line.Contains("set_range IP"))
                     {
                         // Range1 is handled the same way for the IP line.
-                        output.Add("set_range IP " + String.Join(" ", Config.Range1));
+                        output.Add("set_range IP " + String.Join(" ", Config.Range1.Select(f => f.ToString(CultureInfo.InvariantCulture))));
                     }
                     else
                     {
@@ -348,11 +352,11 @@ namespace Poker.UniversalPokerInterface
                     }
                 }
 
-                // No output at all counts as failure. Stderr is read only here to log the reason
+                // No output at all counts as failure. Stderr is logged only here, as the reason,
                 // before throwing.
                 if (output.Count == 0)
                 {
-                    string stderr_output = p.StandardError.ReadToEnd();
+                    string stderr_output = stderrTask.Result;
                     Log.Error("ScriptGenerator failed with {StdError}", stderr_output);
                     throw new ApplicationException("Failed to create script from configuration file");
                 }
@@ -364,7 +368,7 @@ namespace Poker.UniversalPokerInterface
                 // Scale accuracy by pot-size, in case game has been started with non-default pot
                 float actual_accuracy = Config.Pot * (Config.Accuracy / 100f);
 
-                output.Add($"set_accuracy {actual_accuracy}");
+                output.Add(FormattableString.Invariant($"set_accuracy {actual_accuracy}"));
                 // -1 or less means no time limit. Zero still produces "go 0 seconds".
                 if (Config.GoSeconds > -1)
                 {

@@ -121,9 +121,8 @@ public class Player
     public List<float> GetStrategyForHand(string hand)
     {
         var strategyForHand = new List<float>();
-        // Unknown hands give -1, and the indexer then throws; unlike HandOrderIndexOf, reversed
-        // cards are not tried.
-        var idx = Helpers.HAND_ORDER.IndexOf(hand);
+        // Unknown hands give -1, and the indexer then throws; reversed cards are tried too.
+        var idx = Helpers.HandOrderIndexOf([hand[..2], hand[2..]]);
         foreach (var actionStrategy in Strategy)
         {
             strategyForHand.Add(actionStrategy[idx]);

@@ -84,6 +84,8 @@ namespace Poker.UniversalPokerInterface
 			if (firstOutput == null || !firstOutput.Contains("PIOSOLVER", StringComparison.InvariantCultureIgnoreCase))
 			{
 				_logger.Fatal("Output from solver process was invalid {Output}", firstOutput);
+				process.Kill();
+				process.Dispose();
 				throw new ArgumentException("Not a valid solver file path", nameof(fullPathToSolverExe));
 			}
 
@@ -397,7 +399,7 @@ namespace Poker.UniversalPokerInterface
 						// The text has already been upper-cased, so the prefix is matched in upper
 						// case. For example, "EXPLOITABLE FOR: 1.25" reports 1.25.
 						var floatValue = lastLine.Replace("EXPLOITABLE FOR:", "");
-						if (!float.TryParse(floatValue, out var exploitability))
+						if (!float.TryParse(floatValue, NumberStyles.Float, CultureInfo.InvariantCulture, out var exploitability))
 						{
 							_logger.Error("{Response} was not a number", floatValue);
 							throw new ApplicationException("Exploitablity reported was not a number");
@@ -429,15 +431,15 @@ namespace Poker.UniversalPokerInterface
 			}
 			finally
 			{
-				_solverSemaphore.Release();
 				//return to default mode
 				if (IsVersion2)
 				{
 					// Restores the end marker that was removed before the solve, and consumes its
-					// acknowledgement line.
+					// acknowledgement line, before another command may use the solver.
 					await _solverProcess.StandardInput.WriteLineAsync("set_end_string " + _endString);
 					await _solverProcess.StandardOutput.ReadLineAsync(cancelToken);
 				}
+				_solverSemaphore.Release();
 			}
 		}
 
@@ -798,7 +800,7 @@ namespace Poker.UniversalPokerInterface
 			{
 				// Values that fail to parse, such as "nan", leave that combo at zero rather than
 				// throwing.
-				if (float.TryParse(ev[i], out var evValue))
+				if (float.TryParse(ev[i], NumberStyles.Float, CultureInfo.InvariantCulture, out var evValue))
 				{
 					evArray[i] = evValue + chipsOut;
 				}
@@ -860,28 +862,28 @@ namespace Poker.UniversalPokerInterface
 			var simResult = new SimResult();
 			// Each field is set only if its label is present and parses. Missing fields keep
 			// SimResult's default.
-			if (float.TryParse(Regex.Match(results, @"running time: (.+)", RegexOptions.IgnoreCase).Groups[1].Value.Trim(), out var floatValue))
+			if (float.TryParse(Regex.Match(results, @"running time: (.+)", RegexOptions.IgnoreCase).Groups[1].Value.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out var floatValue))
 			{
 				simResult.RunningTime = floatValue;
 			}
 
-			if (float.TryParse(Regex.Match(results, @"EV OOP: (.+)", RegexOptions.IgnoreCase).Groups[1].Value.Trim(), out floatValue))
+			if (float.TryParse(Regex.Match(results, @"EV OOP: (.+)", RegexOptions.IgnoreCase).Groups[1].Value.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out floatValue))
 			{
 				simResult.EvOop = floatValue;
 			}
-			if (float.TryParse(Regex.Match(results, @"EV IP: (.+)", RegexOptions.IgnoreCase).Groups[1].Value.Trim(), out floatValue))
+			if (float.TryParse(Regex.Match(results, @"EV IP: (.+)", RegexOptions.IgnoreCase).Groups[1].Value.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out floatValue))
 			{
 				simResult.EvIp = floatValue;
 			}
-			if (float.TryParse(Regex.Match(results, @"OOP's MES: (.+)", RegexOptions.IgnoreCase).Groups[1].Value.Trim(), out floatValue))
+			if (float.TryParse(Regex.Match(results, @"OOP's MES: (.+)", RegexOptions.IgnoreCase).Groups[1].Value.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out floatValue))
 			{
 				simResult.OopMes = floatValue;
 			}
-			if (float.TryParse(Regex.Match(results, @"IP's MES: (.+)", RegexOptions.IgnoreCase).Groups[1].Value.Trim(), out floatValue))
+			if (float.TryParse(Regex.Match(results, @"IP's MES: (.+)", RegexOptions.IgnoreCase).Groups[1].Value.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out floatValue))
 			{
 				simResult.IpMes = floatValue;
 			}
-			if (float.TryParse(Regex.Match(results, @"Exploitable for: (.+)", RegexOptions.IgnoreCase).Groups[1].Value.Trim(), out floatValue))
+			if (float.TryParse(Regex.Match(results, @"Exploitable for: (.+)", RegexOptions.IgnoreCase).Groups[1].Value.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out floatValue))
 			{
 				simResult.ExploitableFor = floatValue;
 			}
@@ -892,28 +894,28 @@ namespace Poker.UniversalPokerInterface
 		{
 			var results = await SendCommandAsync("calc_results", true, token).ConfigureAwait(false);
 			var simResult = new SimResult();
-			if (float.TryParse(Regex.Match(results, @"running time: (.+)", RegexOptions.IgnoreCase).Groups[1].Value.Trim(), out var floatValue))
+			if (float.TryParse(Regex.Match(results, @"running time: (.+)", RegexOptions.IgnoreCase).Groups[1].Value.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out var floatValue))
 			{
 				simResult.RunningTime = floatValue;
 			}
 
-			if (float.TryParse(Regex.Match(results, @"EV OOP: (.+)", RegexOptions.IgnoreCase).Groups[1].Value.Trim(), out floatValue))
+			if (float.TryParse(Regex.Match(results, @"EV OOP: (.+)", RegexOptions.IgnoreCase).Groups[1].Value.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out floatValue))
 			{
 				simResult.EvOop = floatValue;
 			}
-			if (float.TryParse(Regex.Match(results, @"EV IP: (.+)", RegexOptions.IgnoreCase).Groups[1].Value.Trim(), out floatValue))
+			if (float.TryParse(Regex.Match(results, @"EV IP: (.+)", RegexOptions.IgnoreCase).Groups[1].Value.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out floatValue))
 			{
 				simResult.EvIp = floatValue;
 			}
-			if (float.TryParse(Regex.Match(results, @"OOP's MES: (.+)", RegexOptions.IgnoreCase).Groups[1].Value.Trim(), out floatValue))
+			if (float.TryParse(Regex.Match(results, @"OOP's MES: (.+)", RegexOptions.IgnoreCase).Groups[1].Value.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out floatValue))
 			{
 				simResult.OopMes = floatValue;
 			}
-			if (float.TryParse(Regex.Match(results, @"IP's MES: (.+)", RegexOptions.IgnoreCase).Groups[1].Value.Trim(), out floatValue))
+			if (float.TryParse(Regex.Match(results, @"IP's MES: (.+)", RegexOptions.IgnoreCase).Groups[1].Value.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out floatValue))
 			{
 				simResult.IpMes = floatValue;
 			}
-			if (float.TryParse(Regex.Match(results, @"Exploitable for: (.+)", RegexOptions.IgnoreCase).Groups[1].Value.Trim(), out floatValue))
+			if (float.TryParse(Regex.Match(results, @"Exploitable for: (.+)", RegexOptions.IgnoreCase).Groups[1].Value.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out floatValue))
 			{
 				simResult.ExploitableFor = floatValue;
 			}
@@ -923,8 +925,8 @@ namespace Poker.UniversalPokerInterface
 
 		public Task<string> SetStrategy(string nodeId, int childNumber, IList<float> freqs, CancellationToken token = default(CancellationToken))
 		{
-			// Frequencies are joined using the current culture's float formatting.
-			var cmd = $"set_strategy {nodeId} {childNumber} {String.Join(" ", freqs)}";
+			// Frequencies are written with a period as the decimal separator, whatever the culture.
+			var cmd = $"set_strategy {nodeId} {childNumber} {String.Join(" ", freqs.Select(f => f.ToString(CultureInfo.InvariantCulture)))}";
 			return SendCommandAsync(cmd, token: token);
 		}
 
@@ -933,7 +935,7 @@ namespace Poker.UniversalPokerInterface
 			var freqs = new List<string>();
 			foreach (var strat in strategy)
 			{
-				var joined = String.Join(" ", strat);
+				var joined = String.Join(" ", strat.Select(f => f.ToString(CultureInfo.InvariantCulture)));
 				freqs.Add(joined);
 			}
 			// All per-action frequency lists are flattened into one space-separated sequence after
@@ -975,7 +977,7 @@ namespace Poker.UniversalPokerInterface
 				// key keeps the last value.
 				if (val.Contains(_nan)) continue;
 				var keyT = key.Trim();
-				if (!float.TryParse(val, out var floatVal))
+				if (!float.TryParse(val, NumberStyles.Float, CultureInfo.InvariantCulture, out var floatVal))
 				{
 					// A non-numeric value other than nan throws, rather than the entry being
 					// dropped.
@@ -999,7 +1001,7 @@ namespace Poker.UniversalPokerInterface
 				var val = x[2];
 				if (val.Contains(_nan)) continue;
 				var keyT = key.Trim();
-				if (!float.TryParse(val, out var floatVal))
+				if (!float.TryParse(val, NumberStyles.Float, CultureInfo.InvariantCulture, out var floatVal))
 				{
 					throw new ApplicationException();
 				}

@@ -101,7 +101,7 @@ namespace Poker.UniversalPokerInterface
                 HandCategoryGroups = node.IsPreflop ? null :
                                                       await solver.ShowCategoriesAsync(node.Board).ConfigureAwait(false),
                 ExploitableFor = results.ExploitableFor,
-                ExploitableForPot = (results.ExploitableFor / (node.IsPreflop ? oopPreflopChips + ipPreflopChips : node.StartingPot)),
+                ExploitableForPot = (results.ExploitableFor / (node.IsPreflop ? (oopPreflopChips + ipPreflopChips + node.StartingPot) : node.StartingPot)),
                 PlayerOOP = new Player {
                     ChipsInvested = node.OOPChipsInvested,
                     ChipsOut = chipsOutByPlayerPos["OOP"],

@@ -1,7 +1,8 @@
 // Stand-in for the bet-size converter (Resources/converter.exe) that
 // Poker.UniversalPokerInterface.ScriptGenerator.Convert runs. It reads the "#Tag#value" lines on
 // standard input and prints a solver script: ranges, board, pot, stack and one add_line for each
-// flop bet size given (pot percents), each line ending all-in, then build_tree.
+// flop bet size given and each OOP turn bet size after a checked flop (pot percents), each line
+// ending all-in, then build_tree.
 using System.Globalization;
 
 var tags = new Dictionary<string, string>();
@@ -39,6 +40,11 @@ foreach (var size in Sizes("FlopConfig.BetSize"))
 foreach (var size in Sizes("FlopConfigIP.BetSize"))
 {
     Console.WriteLine($"add_line 0 {Math.Min(stack, (int)Math.Round(pot * size / 100))} {stack}");
+}
+
+foreach (var size in Sizes("TurnConfig.BetSize"))
+{
+    Console.WriteLine($"add_line 0 0 {Math.Min(stack, (int)Math.Round(pot * size / 100))} {stack}");
 }
 
 Console.WriteLine("build_tree");

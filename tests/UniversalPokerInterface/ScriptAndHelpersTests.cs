@@ -14,7 +14,7 @@ public class ScriptAndHelpersTests
             Config = new ScriptConfiguration
             {
                 Board = ["Ah", "Kd", "2c"], Pot = 100, EffectiveStacks = 500, Threads = 2, Accuracy = 0.5f, GoSeconds = 10,
-                Range0 = [1f, 0.5f], Range1 = [0.25f], FlopConfig_BetSize = "33 75",
+                Range0 = [1f, 0.5f], Range1 = [0.25f], FlopConfig_BetSize = "33 75", TurnConfig_BetSize = "50",
             },
         };
 
@@ -24,6 +24,7 @@ public class ScriptAndHelpersTests
         Assert.Contains("set_range IP 0.25", lines);
         Assert.Contains("set_board AhKd2c", lines);
         Assert.Contains("add_line 33 500", lines);
+        Assert.Contains("add_line 0 0 50 500", lines);
         Assert.Equal(["set_threads 2", "set_accuracy 0.5", "go 10 seconds"], lines[^3..]);
     }
 
@@ -38,6 +39,7 @@ public class ScriptAndHelpersTests
         Assert.Contains("add_line 0 100 200", script);
         Assert.All(script.Where(l => l.StartsWith("add_line")), l => Assert.EndsWith(" 200", l));
         Assert.Equal("wait_for_solver", script[script.ToList().IndexOf("go") + 1]);
+        Assert.DoesNotContain(SolverStandIn.FlopScript(saveDirectory: "sims").Split(Environment.NewLine), l => l.StartsWith("dump_tree") || l.StartsWith("skip_if_done"));
     }
 
     [Fact]
@@ -46,6 +48,9 @@ public class ScriptAndHelpersTests
         // Pot 100, facing nothing: 50% is 50; facing a 30 bet, 3x raises to 90.
         Assert.Equal(50, Generator.ConvertSyntaxSizeToChips(100, 0, 0, "50", 1000, 0, 100, 100, 0, 0));
         Assert.Equal(90, Generator.ConvertSyntaxSizeToChips(100, 30, 0, "3x", 1000, 0, 100, 100, 0, 30));
+        // On the turn, with 50 each in from the flop, a 100 bet raised 3m goes to 300 on the street.
+        Assert.Equal(350, Generator.ConvertSyntaxSizeToChips(100, 150, 50, "3m", 1000, 0, 100, 100, 100, 100));
+        Assert.Equal(50, Generator.ConvertSyntaxSizeToChips(100, 0, 0, "50g", 150, 0, 100, 100, 0, 0));
         Assert.Equal(25, Generator.ConvertSyntaxSizeToChips(100, 0, 0, "25c", 1000, 0, 100, 100, 0, 0));
         Assert.Equal(1000, Generator.ConvertSyntaxSizeToChips(100, 0, 0, "900", 1000, 0, 100, 60, 0, 0));
         Assert.Equal(10, Generator.ConvertSyntaxSizeToChips(100, 0, 0, "5", 1000, 10, 100, 100, 0, 0));

@@ -23,7 +23,7 @@ public static class SolverStandIn
     public static float[] FullRange() => Enumerable.Repeat(1f, 1326).ToArray();
 
     /// <summary>A flop script: OOP may bet 50% of the pot, IP may bet 100%, and either may raise all-in.</summary>
-    public static string FlopScript(string board = "AhKd2c", float goSeconds = -1, float accuracy = 0.5f) =>
+    public static string FlopScript(string board = "AhKd2c", float goSeconds = -1, float accuracy = 0.5f, string saveDirectory = "") =>
         global::Poker.UniversalPokerInterface.Scripting.ScriptGenerator.GenerateScript(
             [new BettingConfiguration
             {
@@ -33,5 +33,5 @@ public static class SolverStandIn
                 OopTurnBetSizes = ["50"], IpTurnBetSizes = ["50"], OopRiverBetSizes = ["50"], IpRiverBetSizes = ["50"],
             }],
             FullRange(), FullRange(), [global::Poker.PokerHelper.GetCardsFromString(board)], 100, 200, 10, 0, 0, global::Poker.UniversalPokerInterface.SaveType.NONE,
-            accuracy: accuracy, goSeconds: goSeconds);
+            accuracy: accuracy, goSeconds: goSeconds, saveDirectory: saveDirectory);
 }

@@ -1,3 +1,4 @@
+using System.Globalization;
 using Poker.Enums;
 using Poker.UniversalPokerInterface;
 
@@ -184,6 +185,29 @@ public class UpiSolverTests
         Assert.Contains("r:0:c:c:3h:c", river);
         Assert.Equal((await solver.ShowAllLines()).Count, turn.Count + river.Count);
         Assert.Empty(await solver.ShowAllLines(Street.Flop));
+    }
+
+    [Fact]
+    public async Task Numbers_AreReadAndWrittenWithAPeriodUnderACommaCulture()
+    {
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            using var solver = new UpiSolver(SolverStandIn.Path());
+            var reports = new List<float>();
+            await solver.SolveScriptAsync(SolverStandIn.FlopScript("AhKd2c7s3h"), new SynchronousProgress(reports.Add));
+
+            Assert.True(reports.Last() <= 0.5f);
+            Assert.Equal(100, (await solver.CalcResultsAsync()).EvOop + (await solver.CalcResultsAsync()).EvIp, 1);
+            Assert.InRange((await solver.CalcEvAsync(RelativePosition.OOP, "r:0")).Where(ev => !float.IsNaN(ev)).Max(), 1, 100);
+            Assert.Equal("set_strategy ok!", await solver.SetStrategy("r:0", 1, Enumerable.Repeat(0.25f, 1326).ToList()));
+            Assert.Equal(0.25f, (await solver.ShowStrategyAsync("r:0"))[1][0]);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     private static string SolvedTreeFile()

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Poker.Enums;
 
@@ -101,9 +102,9 @@ namespace Poker.UniversalPokerInterface.Scripting
             List<string> allCommands = new List<string>
             {
                 $"set_threads {threads}",
-                $"set_accuracy {startingPot * (accuracy / 100)}",
-                "set_range OOP " + string.Join(" ", oopRange),
-                "set_range IP " + string.Join(" ", ipRange),
+                FormattableString.Invariant($"set_accuracy {startingPot * (accuracy / 100)}"),
+                "set_range OOP " + string.Join(" ", oopRange.Select(f => f.ToString(CultureInfo.InvariantCulture))),
+                "set_range IP " + string.Join(" ", ipRange.Select(f => f.ToString(CultureInfo.InvariantCulture))),
                 "set_board " + string.Join("", boards[0]),
                 $"set_eff_stack {startingEffStack}",
                 "set_isomorphism 1 0",
@@ -120,11 +121,11 @@ namespace Poker.UniversalPokerInterface.Scripting
                 var runout = string.Join("", boards[i]);
                 // The save path is the runout cards joined with a .cfr extension. skip_if_done
                 // jumps to the per-board label so that boards already saved are not solved again.
-                if (saveType != SaveType.NONE || !string.IsNullOrWhiteSpace(saveDirectory))
+                if (saveType != SaveType.NONE)
                 {
 
                     var saveLocation = System.IO.Path.Combine(saveDirectory, runout + ".cfr");
-                    allCommands.Add("skip_if_done " + saveLocation + " next");
+                    allCommands.Add("skip_if_done \"" + saveLocation + "\" next");
                 }
                 // The first board was already set in the header, so only later runouts need their
                 // own set_board.
@@ -132,10 +133,10 @@ namespace Poker.UniversalPokerInterface.Scripting
                     allCommands.Add("set_board " + string.Join("", new string[] { runout }));
                 allCommands.Add("build_tree");
                 // The rake percent is passed to the solver as a fraction, so 5 becomes 0.05.
-                if (rakePercentOfPot > 0f) { allCommands.Add($"set_rake {rakePercentOfPot / 100} {rakeCapInChips}"); }
+                if (rakePercentOfPot > 0f) { allCommands.Add(FormattableString.Invariant($"set_rake {rakePercentOfPot / 100} {rakeCapInChips}")); }
                 allCommands.Add(goSeconds > -1 ? $"go {goSeconds} seconds" : "go");
                 allCommands.Add("wait_for_solver");
-                if (saveType != SaveType.NONE || !string.IsNullOrWhiteSpace(saveDirectory))
+                if (saveType != SaveType.NONE)
                 {
                     var saveLocation = System.IO.Path.Combine(saveDirectory, runout + ".cfr");
                     // TURNS saves without rivers, FLOPS saves without turns, and every other
@@ -151,7 +152,7 @@ namespace Poker.UniversalPokerInterface.Scripting
             }
 
             allCommands.Add("echo \"This script has completed. You can close this window.\"");
-            if (!string.IsNullOrWhiteSpace(saveDirectory))
+            if (saveType != SaveType.NONE && !string.IsNullOrWhiteSpace(saveDirectory))
                 allCommands.Add("echo \"Saved files are in the " + saveDirectory + " directory\"");
             return string.Join(Environment.NewLine, allCommands);
         }
@@ -595,7 +596,9 @@ namespace Poker.UniversalPokerInterface.Scripting
                 if (!float.TryParse(sizeInSyntax.Replace("m", ""), out float multiplier))
                     throw new ApplicationException("invalid bet size syntax " + sizeInSyntax);
                 //some solvers don't allow raises below overbet last bet, so we need a dif way of calculating this. we use last bet action militplier
-                actionInChips = (lastBetOnCurrenStreet * multiplier) - lastBet - lowerChipsOut;
+                // higherChipsOut less the last bet on the street is what each player had in
+                // before this street.
+                actionInChips = (lastBetOnCurrenStreet * multiplier) - lastBet - (lowerChipsOut - (higherChipsOut - lastBetOnCurrenStreet));
             }
             else if (sizeInSyntax.EndsWith("x"))
             {
@@ -623,8 +626,7 @@ namespace Poker.UniversalPokerInterface.Scripting
             {
                 if (!float.TryParse(sizeInSyntax[..^1], out float multiplier))
                     throw new ApplicationException("invalid bet size syntax " + sizeInSyntax);
-                // The value is divided by 100 twice, so "g" values are in hundredths of a percent.
-                multiplier /= 100;
+                // Like a bare number, a "g" value is a pot percent.
                 float desiredBetSize = potBeforeLastActionHappened * (multiplier / 100);
                 double numGeoBets = Math.Round(GetGeoSizeNumBets(potBeforeLastActionHappened, startingStack, desiredBetSize));
 

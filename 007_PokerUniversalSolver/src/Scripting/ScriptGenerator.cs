@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Poker.Enums;
@@ -64,9 +65,9 @@ namespace Poker.UniversalSolver.Scripting
             script.Add($"set_threads {threads}");
             // Accuracy is a percent of the starting pot, e.g. 0.5 with a pot of 100 gives 0.5
             // chips.
-            script.Add($"set_accuracy {startingPot * (accuracy / 100.0f)}");
-            script.Add("set_range OOP " + string.Join(" ", oopRange));
-            script.Add("set_range IP " + string.Join(" ", ipRange));
+            script.Add(FormattableString.Invariant($"set_accuracy {startingPot * (accuracy / 100.0f)}"));
+            script.Add("set_range OOP " + string.Join(" ", oopRange.Select(f => f.ToString(CultureInfo.InvariantCulture))));
+            script.Add("set_range IP " + string.Join(" ", ipRange.Select(f => f.ToString(CultureInfo.InvariantCulture))));
             script.Add("set_board " + string.Join("", boards[0]));
             script.Add($"set_eff_stack {startingEffStack}");
             script.Add("set_isomorphism 1 0");
@@ -80,7 +81,7 @@ namespace Poker.UniversalSolver.Scripting
             for (var i =0; i < boards.Count; i++)
             {
                 var board = string.Join("", boards[i]);
-                if (saveType != SaveType.None || !string.IsNullOrWhiteSpace(saveDirectory))
+                if (saveType != SaveType.None)
                 {
                     // The name keeps no extension beyond ".cfr", and an empty directory gives a
                     // bare file name such as "AsKd7c.cfr".
@@ -98,18 +99,18 @@ namespace Poker.UniversalSolver.Scripting
                 script.Add("build_tree");
 
                 if (rakePercentOfPot > 0)
-                    script.Add($"set_rake {rakePercentOfPot / 100} {rakeCapInChips}");
+                    script.Add(FormattableString.Invariant($"set_rake {rakePercentOfPot / 100} {rakeCapInChips}"));
 
                 // -1 or below means no time limit, so the solver runs until the accuracy is
                 // reached.
                 script.Add(goSeconds > -1.0f ? $"go {goSeconds} seconds" : "go");
                 script.Add("wait_for_solver");
 
-                if (saveType != SaveType.None || !string.IsNullOrWhiteSpace(saveDirectory))
+                if (saveType != SaveType.None)
                 {
                     var filePathWithoutExt = Path.Combine(saveDirectory, $"{board}.cfr");
-                    // Turn saves drop rivers, Flop saves drop turns, and every other type,
-                    // including None with a directory, saves the full tree.
+                    // Turn saves drop rivers, Flop saves drop turns, and every other type saves
+                    // the full tree.
                     var nodeLockType = saveType == SaveType.Turn ? "no_rivers" : (saveType == SaveType.Flop ? "no_turns" : "full");
                     script.Add($"dump_tree \"{filePathWithoutExt}\" {nodeLockType}");
                 }
@@ -122,7 +123,7 @@ namespace Poker.UniversalSolver.Scripting
             }
 
             script.Add($"echo \"This script has completed. You can close this window.\"");
-            if (!string.IsNullOrWhiteSpace(saveDirectory))
+            if (saveType != SaveType.None && !string.IsNullOrWhiteSpace(saveDirectory))
             {
                 script.Add($"echo \"Saved files are in the {saveDirectory} directory\"");
             }
