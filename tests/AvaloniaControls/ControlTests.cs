@@ -70,6 +70,9 @@ public class ControlTests
 
         Assert.True(hero.HasFolded);
         Assert.Equal("", hero.Card1);
+
+        hero.Cards = null!;
+        Assert.Null(hero.Card1);
     }
 
     [AvaloniaFact]
@@ -84,21 +87,26 @@ public class ControlTests
         selector.CardSelectedCommand.Execute("7c");
         selector.CardSelectedCommand.Execute("2s");
         selector.ChooseRandomCommand.Execute(null);
+        selector.CardSelectedCommand.Execute("Ah");
+        selector.ChooseRandomCommand.Execute(null);
+        Assert.DoesNotContain(selector.Cards, c => c.IsSelected);
         selector.Mode = BoardSelectorMode.TurnOrRiver;
         selector.UsedCards = new ObservableCollection<string>(["Qs"]);
         selector.ChooseRandomCommand.Execute(null);
 
         Assert.Equal(["Kd", "7c", "2s"], flops[0]);
         Assert.Equal(3, flops[1].Distinct().Count());
-        Assert.Single(flops[2]);
-        Assert.NotEqual("Qs", flops[2][0]);
+        Assert.Equal("Ah", flops[2][0]);
+        Assert.Equal(3, flops[2].Distinct().Count());
+        Assert.Single(flops[3]);
+        Assert.NotEqual("Qs", flops[3][0]);
         Assert.Equal(52, selector.GetVisualDescendants().OfType<PokerCard>().Count());
     }
 
     [AvaloniaFact]
     public void HandSelector_SliderSelectsABandOfHandsAndTheTextFollows()
     {
-        // Its own collection: the property's default instance is shared by every selector.
+        // Its own collection, as a view model would bind one.
         var selector = Show(new PreflopHandSelector { SelectedHands = [] });
         var slider = selector.GetVisualDescendants().OfType<RangeSlider.Avalonia.Controls.RangeSlider>().Single();
         Assert.Equal("100%", selector.SelectedRangeText);
@@ -117,6 +125,22 @@ public class ControlTests
         selector.SelectedHands.Remove("AA");
         Assert.Equal(1, slider.LowerSelectedValue);
         Assert.Equal("5.6%", selector.SelectedRangeText);
+    }
+
+    [AvaloniaFact]
+    public void HandSelectors_KeepTheirOwnHandsAndFollowTheSliderAfterReattaching()
+    {
+        var other = Show(new PreflopHandSelector());
+        var selector = Show(new PreflopHandSelector());
+        var window = (Window)TopLevel.GetTopLevel(selector)!;
+        window.Content = null;
+        window.Content = selector;
+        window.UpdateLayout();
+
+        selector.GetVisualDescendants().OfType<RangeSlider.Avalonia.Controls.RangeSlider>().Single().UpperSelectedValue = 13;
+
+        Assert.Equal(13, selector.SelectedHands.Count);
+        Assert.Equal(169, other.SelectedHands.Count);
     }
 
     [AvaloniaFact]

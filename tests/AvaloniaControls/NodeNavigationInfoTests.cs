@@ -57,6 +57,24 @@ public class NodeNavigationInfoTests
     }
 
     [Fact]
+    public void NewBranchesAndDealtCards_ClearAndActivateTheRightRows()
+    {
+        var navigation = new NodeNavigationInfo(["r:0:f:f:f:f:c:Kh7h2c"], 1, 2, 0, 6, true, StraddleType.None, false);
+        navigation.UpdatePreflopNodes(["r:0:f:f:f:f:c", "r:0:f:f:f:f:f"]);
+        var smallBlind = navigation.PreflopNodeDecisions.Last().Children;
+        navigation.ActionClickedCommand.Execute(smallBlind.Single(c => c.Id == "r:0:f:f:f:f:c"));
+        navigation.UpdateFlopNodes([new Node { Id = "r:0:f:f:f:f:c:Kh7h2c:c" }, new Node { Id = "r:0:f:f:f:f:c:Kh7h2c:b3" }]);
+        navigation.UpdateTurnNodes([new Node { Id = "r:0:f:f:f:f:c:Kh7h2c:c:c:Qs:c" }, new Node { Id = "r:0:f:f:f:f:c:Kh7h2c:c:c:Qs:b3" }]);
+
+        navigation.PlayerLabelClicked(navigation.TurnNodeDecisions[0]);
+        Assert.True(navigation.TurnNodeDecisions[0].IsCurrentlyActive);
+
+        navigation.ActionClickedCommand.Execute(smallBlind.Single(c => c.Id == "r:0:f:f:f:f:f"));
+        Assert.Empty(navigation.FlopNodeDecisions);
+        Assert.Empty(navigation.TurnNodeDecisions);
+    }
+
+    [Fact]
     public void SizesSharingDigits_AreNotTakenForEachOther()
     {
         var navigation = new NodeNavigationInfo(["r:0:b50:f:f:f:f:c:Kh7h2c"], 1, 2, 0, 6, true, StraddleType.None, false);

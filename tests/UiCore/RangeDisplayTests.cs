@@ -108,6 +108,9 @@ public class RangeDisplayTests
         display.IsMatrixZoomed = true;
         Assert.Equal(1f, display.DisplayComboRange["KsKd"]);
         Assert.Equal(0f, display.DisplayComboRange["QsQd"]);
+
+        display.UpdateRangeOnly(Combos(_ => 0f));
+        Assert.Equal(0f, display.DisplayComboRange!["AsAd"]);
     }
 
     [Fact]

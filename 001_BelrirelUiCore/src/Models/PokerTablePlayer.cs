@@ -69,8 +69,8 @@ public class PokerTablePlayer : INotifyPropertyChanged
         get => _actionLabel;
         set
         {
-            // Setting the same text again changes nothing.
-            if (string.Equals(_actionLabel, value, StringComparison.Ordinal)) 
+            // Clearing a label that is already empty changes nothing.
+            if (_actionLabel == null && string.IsNullOrWhiteSpace(value))
             {
                 return;
             }

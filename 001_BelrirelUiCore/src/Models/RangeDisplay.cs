@@ -396,12 +396,12 @@ public partial class RangeDisplay : INotifyPropertyChanged
     {
         // The largest weight is scaled to 1. For a max of 0.25 the factor is 4, so 0.1 becomes
         // 0.4. This runs after zoom, so with zoom on and any weight positive the values stay as
-        // they are.
+        // they are. All-zero weights stay zero.
         var comboRangeMax = comboRange.Max(c => c.Value);
         var comboGroupMax = comboGroupRange.Max(c => c.Value);
 
-        var comboRangeNormalizeFactor = 1f / comboRangeMax;
-        var comboGroupNormalizeFactor = 1f / comboGroupMax;
+        var comboRangeNormalizeFactor = comboRangeMax > 0 ? 1f / comboRangeMax : 1f;
+        var comboGroupNormalizeFactor = comboGroupMax > 0 ? 1f / comboGroupMax : 1f;
 
         foreach (var (combo, frequency) in comboRange)
         {

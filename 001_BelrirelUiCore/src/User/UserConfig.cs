@@ -51,7 +51,7 @@ public static class UserConfig
 
 	public static void Read()
 	{
-		UserSettingsObject settings;
+		UserSettingsObject? settings = null;
 
 		try
 		{
@@ -64,13 +64,14 @@ public static class UserConfig
 			}
 			settings.SettingsVersion = 1;
 			Settings = settings;
-			// Saving stamps version 1 on disk. If the save throws, the catch replaces everything
-			// with defaults.
+			// Saving stamps version 1 on disk. If the save throws, the settings read are kept;
+			// a file that can't be read gives the defaults.
 			Save();
 		}
-		catch
+		catch (Exception ex)
 		{
-			settings = new UserSettingsObject();
+			Serilog.Log.Error(ex, "Error reading user settings");
+			settings ??= new UserSettingsObject();
 		}
 		Settings = settings;
 	}

@@ -30,6 +30,12 @@ public partial class BoardSelector : UserControl
     private readonly List<string> _newSelectedCards = [];
     private ICommand? _selectionFinishedCommand;
 
+    static BoardSelector()
+    {
+        // Registered once for the type; the handler updates the selector whose UsedCards changed.
+        UsedCardsProperty.Changed.AddClassHandler<BoardSelector>(UpdateUsedCards);
+    }
+
     public BoardSelector()
     {
         InitializeComponent();
@@ -43,8 +49,6 @@ public partial class BoardSelector : UserControl
         Cards = new List<CardObject>(cards);
 
         _newSelectedCards.Clear();
-
-        UsedCardsProperty.Changed.AddClassHandler<BoardSelector>(UpdateUsedCards);
     }
 
     public IEnumerable<CardObject> Cards
@@ -100,7 +104,8 @@ public partial class BoardSelector : UserControl
 
         if (Mode == BoardSelectorMode.Flop)
         {
-            foreach (var card in cards.Take(3))
+            // Only the cards still missing from the flop are drawn, after any picked by hand.
+            foreach (var card in cards.Take(3 - _newSelectedCards.Count))
             {
                 // Picks go through CardSelectedCommand, so the mode's card limit and completion
                 // handling still apply.

@@ -588,10 +588,12 @@ public partial class NodeNavigationInfo : ObservableObject
                 n.Id.Split(':').Length == segmentCount + 1 && n.Id.StartsWith(nodeId));
         }
 
+        // An id ending with a dealt card loses that card, so the first actions after it, on the
+        // street it starts, still match.
         var parts = nodeId.Split(':');
         if (PokerHelper.CARD_REGEX.IsMatch(parts.Last()))
         {
-            nodeId = PokerHelper.CARD_REGEX.Replace(nodeId, "").Replace("::", ":");
+            nodeId = nodeId[..(nodeId.LastIndexOf(':') + 1)];
         }
 
         foreach (var fnd in FlopNodeDecisions)
@@ -709,7 +711,7 @@ public partial class NodeNavigationInfo : ObservableObject
 
         if (!nodeTree.TryGetValue(selectedChild, out var selectableChildNodes))
         {
-            return (stageActions, false);
+            return (stageActions, true);
         }
 
         var selectableItems = ChildNodesToSelectableItems(selectableChildNodes);

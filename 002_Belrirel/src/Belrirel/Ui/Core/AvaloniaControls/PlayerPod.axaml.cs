@@ -100,12 +100,14 @@ public partial class PlayerPod : UserControl
         {
             if (playerPod._observedCards != null) playerPod._observedCards.CollectionChanged -= playerPod.OnCardsChanged;
             playerPod._observedCards = collection;
-            collection.CollectionChanged += playerPod.OnCardsChanged;
+            if (collection is not null) collection.CollectionChanged += playerPod.OnCardsChanged;
         }
         // Clearing both cards first makes Card1 and Card2 change even when the new collection
         // holds the same strings, so the bound cards always see an update.
         playerPod.Card1 = null;
         playerPod.Card2 = null;
+        // No collection yet means the cards are not known, so both stay blank.
+        if (collection is null) return collection;
         // An empty collection means no hole cards. The seat shows as folded with blank cards.
         if (collection.Count == 0)
         {

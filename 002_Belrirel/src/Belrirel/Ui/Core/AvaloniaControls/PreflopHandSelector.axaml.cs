@@ -80,6 +80,26 @@ namespace Belrirel.Ui.Core.AvaloniaControls
 			private set => SetValue(SelectedRangeTextProperty, value);
 		}
 
+		static PreflopHandSelector()
+		{
+			// Registered once for the type; each handler acts on the selector whose property
+			// changed, in or out of the logical tree.
+			SliderValueProperty.Changed.AddClassHandler<PreflopHandSelector>((selector, e) => selector.HandleSliderValueChanged(selector, e));
+			RemoveSliderValueProperty.Changed.AddClassHandler<PreflopHandSelector>((selector, e) => selector.HandleRemoveSliderChanged(selector, e));
+			// Moves the collection handler from the old collection to the new one, so only the
+			// current collection drives the sliders.
+			SelectedHandsProperty.Changed.AddClassHandler<PreflopHandSelector>((selector, e) => {
+				if (e.NewValue is ObservableCollection<String> newCollection)
+				{
+					newCollection.CollectionChanged += selector.HandleSelectedHandsChanged;
+				}
+				if (e.OldValue is ObservableCollection<String> oldCollection)
+				{
+					oldCollection.CollectionChanged -= selector.HandleSelectedHandsChanged;
+				}
+			});
+		}
+
 		public PreflopHandSelector()
 		{
 			InitializeComponent();
@@ -87,24 +107,9 @@ namespace Belrirel.Ui.Core.AvaloniaControls
 			// Defer actual binding until the control is fully loaded
 			this.AttachedToLogicalTree += HandleInitialBinding;
 
-			// Setup for property changes after initial binding
-			_subscriptions.Add(SliderValueProperty.Changed.AddClassHandler<PreflopHandSelector>(HandleSliderValueChanged));
-			_subscriptions.Add(RemoveSliderValueProperty.Changed.AddClassHandler<PreflopHandSelector>(HandleRemoveSliderChanged));
-			// Moves the collection handler from the old collection to the new one, so only the
-			// current collection drives the sliders.
-			SelectedHandsProperty.Changed.AddClassHandler<PreflopHandSelector>((_, e) => {
-				if (e.NewValue is ObservableCollection<String> newCollection)
-				{
-					newCollection.CollectionChanged += HandleSelectedHandsChanged;
-				}
-				if (e.OldValue is ObservableCollection<String> oldCollection)
-				{
-					oldCollection.CollectionChanged -= HandleSelectedHandsChanged;
-				}
-			});
-
-			// Subscribe to initial collection
-			SelectedHands.CollectionChanged += HandleSelectedHandsChanged;
+			// Subscribe to initial collection: each selector gets its own, not the property's
+			// shared default, and the class handler subscribes to it.
+			SetCurrentValue(SelectedHandsProperty, new ObservableCollection<String>());
 		}
 
 		private void HandleInitialBinding(Object? o, LogicalTreeAttachmentEventArgs args)
