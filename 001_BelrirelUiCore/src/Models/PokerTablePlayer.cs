@@ -64,6 +64,7 @@ public class PokerTablePlayer : INotifyPropertyChanged
     /// <summary>
     /// Label to display below the player's seat with their last action.
     /// </summary>
+    [DoNotCheckEquality]
     public string? ActionLabel
     {
         get => _actionLabel;
