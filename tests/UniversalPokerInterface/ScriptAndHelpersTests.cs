@@ -37,7 +37,8 @@ public class ScriptAndHelpersTests
         Assert.Contains("set_pot 0 0 100", script);
         Assert.Contains("add_line 50 200", script);
         Assert.Contains("add_line 0 100 200", script);
-        Assert.All(script.Where(l => l.StartsWith("add_line")), l => Assert.EndsWith(" 200", l));
+        Assert.Contains("add_line 0 0 0 0 0 0", script);
+        Assert.All(script.Where(l => l.StartsWith("add_line")), l => Assert.True(l.EndsWith(" 200") || l.Split(' ')[^1] == l.Split(' ')[^2]));
         Assert.Equal("wait_for_solver", script[script.ToList().IndexOf("go") + 1]);
         Assert.DoesNotContain(SolverStandIn.FlopScript(saveDirectory: "sims").Split(Environment.NewLine), l => l.StartsWith("dump_tree") || l.StartsWith("skip_if_done"));
     }

@@ -94,8 +94,8 @@ namespace Poker.UniversalPokerInterface.Scripting
                 mergeThreshold3betPlus);
 
 
-            // only keep commands that end with the startingEffStack... we only care about the allin commands and not the last number, whether it's OOP calling or IP calling the last allin
-            var oopNonIpCommands = oopAllCommands.Where(l => l.EndsWith($"{startingEffStack}")).ToList();
+            // only keep commands that end with the startingEffStack, or with a call or check-down, so a bet that no all-in follows keeps its line; a fold line repeats the sizes of its call line
+            var oopNonIpCommands = oopAllCommands.Where(l => l.EndsWith($"{startingEffStack}") || l.Split(' ').TakeLast(2).Distinct().Count() == 1).ToList();
 
             // Accuracy is a percent of the starting pot. For example, a pot of 100 with accuracy
             // 0.5 gives set_accuracy 0.5.
@@ -112,8 +112,8 @@ namespace Poker.UniversalPokerInterface.Scripting
                 "clear_lines"
             };
 
-            // Only all-in-terminated lines are passed in, so the solver gets the longest lines and
-            // can infer the shorter ones as their prefixes.
+            // Only lines ending all-in or in a call are passed in, so the solver gets the longest
+            // lines and can infer the shorter ones as their prefixes.
             foreach (string action in oopNonIpCommands) allCommands.Add("add_line " + action);
 
             for (int i = 0; i < boards.Count; i++)
