@@ -13,7 +13,7 @@ namespace Belrirel.Ui.Core.Models;
  to that node. If there are 5 actions, there are 5 selections for a
  node of x street.
  */
-public class NodeDecisionItem() : INotifyPropertyChanged
+public class NodeDecisionItem : INotifyPropertyChanged
 {
     public Poker.Enums.Street Street { get; set { if (field == value) return; field = value; OnPropertyChanged(); } }
     /// <summary>

@@ -31,7 +31,6 @@ public class PokerTableModel : INotifyPropertyChanged
     /// </summary>
     public PokerTableModel()
     {
-        Players = new ObservableCollection<PokerTablePlayer>();
         for (var i = 0; i < 10; i++)
         {
             Players.Add(new PokerTablePlayer(i));

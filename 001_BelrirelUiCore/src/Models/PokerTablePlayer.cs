@@ -129,15 +129,9 @@ public class PokerTablePlayer : INotifyPropertyChanged
     public void SetCards(IList<string> cards)
     {
         // Copies the cards, so later changes to the caller's list do not reach this player.
-        var observableCollection = new List<string>();
-        foreach (var card in cards)
-        {
-            observableCollection.Add(card);
-        }
-
         // Replaces the Cards instance instead of refilling it. Bindings must follow the Cards
         // property, because a reference to the old collection keeps the old cards.
-        Cards = new ObservableCollection<string>(observableCollection);
+        Cards = new ObservableCollection<string>(cards);
     }
 
     /// <summary>
@@ -145,8 +139,7 @@ public class PokerTablePlayer : INotifyPropertyChanged
     /// </summary>
     public void SetCards(string cards)
     {
-        var cardList = PokerHelper.GetCardsFromString(cards);
-        SetCards(cardList);
+        SetCards(PokerHelper.GetCardsFromString(cards));
     }
 
     #endregion

@@ -182,13 +182,11 @@ public partial class RangeDisplay : INotifyPropertyChanged
                 // asks for them. Otherwise labels use BbInChips, which is why it is set first.
                 if (NodeId.GetStreet(gameState.NodeId) >= Street.Flop && User.UserConfig.Settings.BetSizeDisplayType == User.BetSizeDisplayType.PercentPot)
                 {
-                    var label = s.PlayerAction.ToString(true);
-                    ActionLabels.Add(label);
+                    ActionLabels.Add(s.PlayerAction.ToString(true));
                 }
                 else
                 {
-                    var label = s.PlayerAction.ToString(BbInChips);
-                    ActionLabels.Add(label);
+                    ActionLabels.Add(s.PlayerAction.ToString(BbInChips));
                 }
             });
 

@@ -119,10 +119,6 @@ public class SelectableItem<T> : ISelectableItem, INotifyPropertyChanged
 
     protected void OnPropertyChanged(PropertyChangedEventArgs eventArgs)
     {
-        // Copying the handler to a local keeps it from becoming null if the last subscriber leaves
-        // between the check and the call.
-        PropertyChangedEventHandler propertyChanged = this.PropertyChanged;
-        if (propertyChanged != null)
-            propertyChanged(this, eventArgs);
+        PropertyChanged?.Invoke(this, eventArgs);
     }
 }
