@@ -77,14 +77,14 @@ namespace CompiledAvaloniaXaml
         private sealed class WhiteButtonTemplate : ButtonPresenterTemplate;
 
         /// <summary>AnimatedCircle: a ring in the foreground colour.</summary>
-        private static class XamlClosure_1
+        private static class AnimatedCircleTemplateBuilder
         {
             public static object Build(IServiceProvider sp) =>
                 Bound(new Ellipse { Width = 24, Height = 24, StrokeThickness = 3 }, Shape.StrokeProperty, TemplatedControl.ForegroundProperty);
         }
 
         /// <summary>The "MaterialCard" theme: a Card's content in its inner border.</summary>
-        private static class XamlClosure_11
+        private static class MaterialCardThemeBuilder
         {
             public static object Build(IServiceProvider sp) => Theme(typeof(Card), CardContent);
 
@@ -99,13 +99,13 @@ namespace CompiledAvaloniaXaml
         }
 
         /// <summary>The implicit Card theme, the same as "MaterialCard".</summary>
-        private static class XamlClosure_14
+        private static class CardThemeBuilder
         {
-            public static object Build(IServiceProvider sp) => Theme(typeof(Card), XamlClosure_11.CardContent);
+            public static object Build(IServiceProvider sp) => Theme(typeof(Card), MaterialCardThemeBuilder.CardContent);
         }
 
         /// <summary>ComboGroupMatrix: 13 by 13 cells, each shaded by its hand class's weight.</summary>
-        private static class XamlClosure_16
+        private static class ComboGroupMatrixTemplateBuilder
         {
             public static object Build(IServiceProvider sp)
             {
@@ -135,21 +135,21 @@ namespace CompiledAvaloniaXaml
         }
 
         /// <summary>ComboMatrix: its items, each drawn by the cell template.</summary>
-        private partial class XamlClosure_17
+        private partial class ComboMatrixTemplateBuilder
         {
             public static object Build(IServiceProvider sp)
             {
                 var items = new ItemsControl
                 {
                     ItemsPanel = new FuncTemplate<Panel?>(() => new WrapPanel()),
-                    ItemTemplate = new FuncDataTemplate<object>((_, scope) => (Control)XamlClosure_20.Build(new TemplateScope(scope, sp))),
+                    ItemTemplate = new FuncDataTemplate<object>((_, scope) => (Control)CellTemplateBuilder.Build(new TemplateScope(scope, sp))),
                 };
                 return Bound(items, ItemsControl.ItemsSourceProperty, ComboMatrix.ItemsSourceProperty);
             }
         }
 
         /// <summary>DialogBox: its content in a rounded frame.</summary>
-        private static class XamlClosure_22
+        private static class DialogBoxTemplateBuilder
         {
             public static object Build(IServiceProvider sp) => new Border
             {
@@ -161,7 +161,7 @@ namespace CompiledAvaloniaXaml
         }
 
         /// <summary>LibraryButton: title, author and description above its content.</summary>
-        private static class XamlClosure_27
+        private static class LibraryButtonTemplateBuilder
         {
             public static object Build(IServiceProvider sp) => new Border
             {
@@ -180,7 +180,7 @@ namespace CompiledAvaloniaXaml
         }
 
         /// <summary>LoadingAnimation: an active circle above its caption.</summary>
-        private static class XamlClosure_29
+        private static class LoadingAnimationTemplateBuilder
         {
             public static object Build(IServiceProvider sp) => new StackPanel
             {
@@ -194,7 +194,7 @@ namespace CompiledAvaloniaXaml
         }
 
         /// <summary>PokerChipsWithText: a chip and its text, shown only when there is a value.</summary>
-        private static class XamlClosure_45
+        private static class PokerChipsWithTextTemplateBuilder
         {
             public static object Build(IServiceProvider sp) => Bound(new StackPanel
             {
@@ -209,7 +209,7 @@ namespace CompiledAvaloniaXaml
         }
 
         /// <summary>The implicit ListBoxItem theme: its content with the "ListBoxItemPadding" padding.</summary>
-        private static class XamlClosure_59
+        private static class ListBoxItemThemeBuilder
         {
             public static object Build(IServiceProvider sp)
             {
@@ -220,13 +220,13 @@ namespace CompiledAvaloniaXaml
         }
 
         /// <summary>SelectableButtonsControl: its items.</summary>
-        private static class XamlClosure_64
+        private static class SelectableButtonsControlTemplateBuilder
         {
             public static object Build(IServiceProvider sp) => new Border { Child = ItemsPart(sp) };
         }
 
         /// <summary>The "SpinnerSvg" image.</summary>
-        private static class XamlClosure_65
+        private static class SpinnerSvgBuilder
         {
             public static object Build(IServiceProvider sp) => new SvgImage
             {
@@ -235,7 +235,7 @@ namespace CompiledAvaloniaXaml
         }
 
         /// <summary>The implicit Spinner theme: the "SpinnerSvg" image.</summary>
-        private static class XamlClosure_66
+        private static class SpinnerThemeBuilder
         {
             public static object Build(IServiceProvider sp) => Theme(typeof(Belrirel.Ui.Core.AvaloniaControls.Spinner), _ => new Image
             {

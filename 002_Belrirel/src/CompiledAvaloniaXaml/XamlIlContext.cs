@@ -84,25 +84,25 @@ public static class XamlIlContext
 public static class XamlIlHelpers
 {
     /// <summary>The target of the hover setter in the card styles: a border's brush.</summary>
-    public static object kw() => Avalonia.Controls.Border.BorderBrushProperty;
+    public static object BorderBrushProperty() => Avalonia.Controls.Border.BorderBrushProperty;
 }
 
 namespace CompiledAvaloniaXaml
 {
     // One static provider per compiled file; each context is given its file's instance.
-    internal sealed class bi { public static readonly bi Singleton = new(); }
-    internal sealed class bl { public static readonly bl Singleton = new(); }
-    internal sealed class bn { public static readonly bn Singleton = new(); }
-    internal sealed class SingletonHolder { public static readonly SingletonHolder Singleton = new(); }
-    internal sealed class bp { public static readonly bp Singleton = new(); }
-    internal sealed class bs { public static readonly bs Singleton = new(); }
-    internal sealed class bt { public static readonly bt Singleton = new(); }
-    internal sealed class bx { public static readonly bx Singleton = new(); }
-    internal sealed class bz { public static readonly bz Singleton = new(); }
-    internal sealed class cc { public static readonly cc Singleton = new(); }
-    internal sealed class cd { public static readonly cd Singleton = new(); }
-    internal sealed class ce { public static readonly ce Singleton = new(); }
-    internal sealed class SharedInstances2 { public static readonly SharedInstances2 Singleton = new(); }
-    internal sealed class SpinningCardTemplateClosure { public static readonly SpinningCardTemplateClosure Singleton = new(); }
-    internal sealed class StrategyLegendTemplateClosure { public static readonly StrategyLegendTemplateClosure Singleton = new(); }
+    internal sealed class AnimatedCircleProvider { public static readonly AnimatedCircleProvider Singleton = new(); }
+    internal sealed class CardProvider { public static readonly CardProvider Singleton = new(); }
+    internal sealed class ComboGroupMatrixProvider { public static readonly ComboGroupMatrixProvider Singleton = new(); }
+    internal sealed class ComboMatrixProvider { public static readonly ComboMatrixProvider Singleton = new(); }
+    internal sealed class DialogBoxProvider { public static readonly DialogBoxProvider Singleton = new(); }
+    internal sealed class LibraryButtonProvider { public static readonly LibraryButtonProvider Singleton = new(); }
+    internal sealed class LoadingAnimationProvider { public static readonly LoadingAnimationProvider Singleton = new(); }
+    internal sealed class PokerCardProvider { public static readonly PokerCardProvider Singleton = new(); }
+    internal sealed class PokerChipsWithTextProvider { public static readonly PokerChipsWithTextProvider Singleton = new(); }
+    internal sealed class ListBoxItemProvider { public static readonly ListBoxItemProvider Singleton = new(); }
+    internal sealed class SelectableButtonsControlProvider { public static readonly SelectableButtonsControlProvider Singleton = new(); }
+    internal sealed class SpinnerProvider { public static readonly SpinnerProvider Singleton = new(); }
+    internal sealed class CardStylesProvider { public static readonly CardStylesProvider Singleton = new(); }
+    internal sealed class SpinningCardProvider { public static readonly SpinningCardProvider Singleton = new(); }
+    internal sealed class StrategyLegendProvider { public static readonly StrategyLegendProvider Singleton = new(); }
 }

@@ -15,9 +15,9 @@ namespace CompiledAvaloniaXaml
 #pragma warning disable 1591
     public partial class ButtonStyles
     {
-        private partial class XamlClosure_17
+        private partial class ComboMatrixTemplateBuilder
         {
-            private partial class XamlClosure_20
+            private partial class CellTemplateBuilder
             {
                 private const string SourceUri = "avares://Belrirel.Ui.Core.AvaloniaControls/ComboMatrix.axaml";
                 private const string SuitColorConverterKey = "CardSuitToColorConverter";
@@ -56,7 +56,7 @@ namespace CompiledAvaloniaXaml
                     SetTemplateValue(border, Layoutable.HorizontalAlignmentProperty, HorizontalAlignment.Left);
                     // 0x55 alpha gives a white wash at about one third opacity behind the card
                     // text.
-                    SetTemplateValue(border, Border.BackgroundProperty, (IBrush)new ImmutableSolidColorBrush(0x55FFFFFFu));
+                    SetTemplateValue(border, Border.BackgroundProperty, new ImmutableSolidColorBrush(0x55FFFFFFu));
                     SetTemplateValue(border, Border.CornerRadiusProperty, new CornerRadius(8, 8, 8, 8));
 
                     var textBlock = new TextBlock();
@@ -147,7 +147,7 @@ namespace CompiledAvaloniaXaml
                     var sizingLabel = CreateValueLabel("Actions");
                     // Alpha 0x00 makes this copy fully transparent: it still takes part in measure
                     // and arrange but draws nothing.
-                    SetTemplateValue(sizingLabel, TemplatedControl.ForegroundProperty, (IBrush)new ImmutableSolidColorBrush(0x00FFFFFFu));
+                    SetTemplateValue(sizingLabel, TemplatedControl.ForegroundProperty, new ImmutableSolidColorBrush(0x00FFFFFFu));
                     valuesGrid.Children.Add(sizingLabel);
 
                     var displayValuesLabel = CreateValueLabel("DisplayValues");
@@ -186,12 +186,12 @@ namespace CompiledAvaloniaXaml
                     SetTemplateValue(overlay, Grid.ColumnSpanProperty, 20);
                     // A transparent brush, unlike no brush, makes the panel hit-testable, so the
                     // pointer over any part of the cell raises the tooltip.
-                    SetTemplateValue(overlay, Panel.BackgroundProperty, (IBrush)new ImmutableSolidColorBrush(0x00FFFFFFu));
+                    SetTemplateValue(overlay, Panel.BackgroundProperty, new ImmutableSolidColorBrush(0x00FFFFFFu));
 
                     var tip = new Grid();
                     // The tooltip is set on the overlay and not on the root because the overlay is
                     // added last and sits on top, taking pointer input for the full cell.
-                    SetTemplateValue(overlay, ToolTip.TipProperty, (object)tip);
+                    SetTemplateValue(overlay, ToolTip.TipProperty, tip);
                     tip.ColumnDefinitions = new ColumnDefinitions
                     {
                         new ColumnDefinition(new GridLength(0, GridUnitType.Auto)),
@@ -207,19 +207,19 @@ namespace CompiledAvaloniaXaml
                     };
 
                     var actionHeader = new Label();
-                    SetTemplateValue(actionHeader, ContentControl.ContentProperty, (object)"Action");
+                    SetTemplateValue(actionHeader, ContentControl.ContentProperty, "Action");
                     tip.Children.Add(actionHeader);
 
                     var frequencyHeader = new Label();
                     SetTemplateValue(frequencyHeader, Grid.ColumnProperty, 1);
                     SetTemplateValue(frequencyHeader, Layoutable.MarginProperty, new Thickness(5, 0, 0, 0));
-                    SetTemplateValue(frequencyHeader, ContentControl.ContentProperty, (object)"Frequency");
+                    SetTemplateValue(frequencyHeader, ContentControl.ContentProperty, "Frequency");
                     tip.Children.Add(frequencyHeader);
 
                     var evHeader = new Label();
                     SetTemplateValue(evHeader, Grid.ColumnProperty, 2);
                     SetTemplateValue(evHeader, Layoutable.MarginProperty, new Thickness(5, 0, 0, 0));
-                    SetTemplateValue(evHeader, ContentControl.ContentProperty, (object)"EV");
+                    SetTemplateValue(evHeader, ContentControl.ContentProperty, "EV");
                     tip.Children.Add(evHeader);
 
                     var actionsValue = new Label();

@@ -27,7 +27,7 @@ namespace CompiledAvaloniaXaml {
             static ITransform Transform(string text) => TransformOperations.Parse(text);
             static Transitions RenderTransformTransitions() => new Transitions
             {
-                new TransformOperationsTransition { Property = Visual.RenderTransformProperty, Duration = TimeSpan.FromTicks(750000L) }
+                new TransformOperationsTransition { Property = Visual.RenderTransformProperty, Duration = TimeSpan.FromMilliseconds(75) }
             };
             static Style PresenterState(string pseudoClass, object? background, object? borderBrush, object? foreground)
             {

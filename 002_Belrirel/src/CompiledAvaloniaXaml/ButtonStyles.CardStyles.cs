@@ -24,7 +24,7 @@ namespace CompiledAvaloniaXaml
         /// </summary>
         public static void PopulateStyles(IServiceProvider serviceProvider, Styles styles)
         {
-            var context = new XamlIlContext.Context<Styles>(serviceProvider, new object[] { SharedInstances2.Singleton }, "avares://Belrirel.Ui.Core.AvaloniaControls/Styles/CardStyles.axaml");
+            var context = new XamlIlContext.Context<Styles>(serviceProvider, new object[] { CardStylesProvider.Singleton }, "avares://Belrirel.Ui.Core.AvaloniaControls/Styles/CardStyles.axaml");
             context.RootObject = styles;
             context.IntermediateRoot = styles;
             context.PushParent(styles);
@@ -33,7 +33,7 @@ namespace CompiledAvaloniaXaml
             belrirelBorder.Add(new Setter
             {
                 Property = Border.BorderBrushProperty,
-                Value = new SolidColorBrush { Opacity = 0.03, Color = Color.FromUInt32(uint.MaxValue) }
+                Value = new SolidColorBrush { Opacity = 0.03, Color = Colors.White }
             });
             belrirelBorder.Add(new Setter { Property = Border.BorderThicknessProperty, Value = new Avalonia.Thickness(2, 2, 2, 2) });
             // Animates the border brush over one second when it changes, such as on hover.
@@ -61,7 +61,7 @@ namespace CompiledAvaloniaXaml
             context.PushParent(hoverBrushSetter);
             hoverBrushSetter.Property = Border.BorderBrushProperty;
             var linearResource = new StaticResourceExtension("BelrirelLinear");
-            context.ProvideTargetProperty = XamlIlHelpers.kw();
+            context.ProvideTargetProperty = XamlIlHelpers.BorderBrushProperty();
             // The resource is resolved through the context's parent stack, so the hover style and
             // setter are pushed before this call and popped only after it.
             hoverBrushSetter.Value = linearResource.ProvideValue(context);
@@ -79,14 +79,14 @@ namespace CompiledAvaloniaXaml
             cardBorder.Add(new Setter
             {
                 Property = Border.BackgroundProperty,
-                Value = new SolidColorBrush { Opacity = 0.02, Color = Color.FromUInt32(uint.MaxValue) }
+                Value = new SolidColorBrush { Opacity = 0.02, Color = Colors.White }
             });
             styles.Add(cardBorder);
 
             var cardInnerBorder = new Style(x => x.OfType<Card>().Template().OfType<Border>().Name("PART_InnerBorder"));
             var cardInnerBrush = new SolidColorBrush();
             // Template priority lets a value set directly on the brush override these.
-            cardInnerBrush.SetValue(SolidColorBrush.ColorProperty, Color.FromUInt32(uint.MaxValue), BindingPriority.Template);
+            cardInnerBrush.SetValue(SolidColorBrush.ColorProperty, Colors.White, BindingPriority.Template);
             cardInnerBrush.SetValue(Brush.OpacityProperty, 0.02, BindingPriority.Template);
             cardInnerBorder.Add(new Setter { Property = Border.BackgroundProperty, Value = cardInnerBrush });
             styles.Add(cardInnerBorder);
@@ -95,7 +95,7 @@ namespace CompiledAvaloniaXaml
             // the one added later wins, so raised cards get 0.08 opacity instead of 0.02.
             var raisedCardInnerBorder = new Style(x => x.OfType<Card>().Class("dp3").Template().OfType<Border>().Name("PART_InnerBorder"));
             var raisedCardInnerBrush = new SolidColorBrush();
-            raisedCardInnerBrush.SetValue(SolidColorBrush.ColorProperty, Color.FromUInt32(uint.MaxValue), BindingPriority.Template);
+            raisedCardInnerBrush.SetValue(SolidColorBrush.ColorProperty, Colors.White, BindingPriority.Template);
             raisedCardInnerBrush.SetValue(Brush.OpacityProperty, 0.08, BindingPriority.Template);
             raisedCardInnerBorder.Add(new Setter { Property = Border.BackgroundProperty, Value = raisedCardInnerBrush });
             // Offset 0 by 2, blur 5, no spread, black.
@@ -106,7 +106,7 @@ namespace CompiledAvaloniaXaml
             elevatedBorder.Add(new Setter
             {
                 Property = Border.BackgroundProperty,
-                Value = new SolidColorBrush { Opacity = 0.03, Color = Color.FromUInt32(uint.MaxValue) }
+                Value = new SolidColorBrush { Opacity = 0.03, Color = Colors.White }
             });
             elevatedBorder.Add(new Setter
             {
@@ -129,7 +129,7 @@ namespace CompiledAvaloniaXaml
             elevatedBorderHover.Add(new Setter
             {
                 Property = Border.BackgroundProperty,
-                Value = new SolidColorBrush { Opacity = 0.16, Color = Color.FromUInt32(uint.MaxValue) }
+                Value = new SolidColorBrush { Opacity = 0.16, Color = Colors.White }
             });
             styles.Add(elevatedBorderHover);
 

@@ -45,8 +45,8 @@ namespace CompiledAvaloniaXaml
                 var border = new Border();
                 border.SetValue(Layoutable.WidthProperty, 50d, BindingPriority.Template);
                 border.SetValue(Layoutable.HeightProperty, 65d, BindingPriority.Template);
-                border.SetValue(Border.BackgroundProperty, new ImmutableSolidColorBrush(4286611584u), BindingPriority.Template);
-                border.SetValue(Border.BorderBrushProperty, new ImmutableSolidColorBrush(uint.MaxValue), BindingPriority.Template);
+                border.SetValue(Border.BackgroundProperty, new ImmutableSolidColorBrush(Colors.Gray), BindingPriority.Template);
+                border.SetValue(Border.BorderBrushProperty, new ImmutableSolidColorBrush(Colors.White), BindingPriority.Template);
                 border.SetValue(Border.BorderThicknessProperty, new Thickness(2d, 2d, 2d, 2d), BindingPriority.Template);
                 border.SetValue(Border.CornerRadiusProperty, new CornerRadius(8d, 8d, 8d, 8d), BindingPriority.Template);
 
@@ -144,14 +144,12 @@ namespace CompiledAvaloniaXaml
 
             private static void BindToTemplate(AvaloniaObject target, AvaloniaProperty property, AvaloniaProperty templateProperty)
             {
-                IBinding binding = new TemplateBinding(templateProperty);
-                AvaloniaObjectExtensions.Bind(target, property, binding, null);
+                AvaloniaObjectExtensions.Bind(target, property, new TemplateBinding(templateProperty), null);
             }
 
             private static void BindClassToTemplate(StyledElement target, string className, AvaloniaProperty templateProperty)
             {
-                IBinding binding = new TemplateBinding(templateProperty);
-                StyledElementExtensions.BindClass(target, className, binding, null);
+                StyledElementExtensions.BindClass(target, className, new TemplateBinding(templateProperty), null);
             }
 
             private static object FindResource(IResourceProvider rootResources, string key)
