@@ -12,8 +12,5 @@ namespace Belrirel.Ui.Core.AvaloniaControls
     /// </summary>
     public class AnimatedCircle : TemplatedControl
     {
-        public AnimatedCircle()
-        {
-        }
     }
 }

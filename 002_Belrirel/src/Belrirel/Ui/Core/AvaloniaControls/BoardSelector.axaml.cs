@@ -40,15 +40,9 @@ public partial class BoardSelector : UserControl
     {
         InitializeComponent();
 
-        List<CardObject> cards = [];
         // Sorts by each card string's second character; OrderBy is stable, so deck order is kept
         // within each group.
-        PokerHelper.GetNewDeck().OrderBy(c => c[1]).ToList()
-            .ForEach(c => { cards.Add(new CardObject(c, true, false)); });
-
-        Cards = new List<CardObject>(cards);
-
-        _newSelectedCards.Clear();
+        Cards = PokerHelper.GetNewDeck().OrderBy(c => c[1]).Select(c => new CardObject(c, true, false)).ToList();
     }
 
     public IEnumerable<CardObject> Cards
@@ -75,7 +69,7 @@ public partial class BoardSelector : UserControl
         set => SetAndRaise(SelectionFinishedCommandProperty, ref _selectionFinishedCommand, value);
     }
 
-    private static void UpdateUsedCards(BoardSelector o, AvaloniaPropertyChangedEventArgs e)
+    private static void UpdateUsedCards(BoardSelector selector, AvaloniaPropertyChangedEventArgs e)
     {
         // Runs only when the UsedCards instance is replaced, not on in-place collection changes. A
         // null value leaves the current state untouched.
@@ -84,14 +78,14 @@ public partial class BoardSelector : UserControl
             return;
         }
 
-        o._newSelectedCards.Clear();
+        selector._newSelectedCards.Clear();
 
-        var enumerable = usedCards as string[] ?? usedCards.ToArray();
+        var usedCardArray = usedCards as string[] ?? usedCards.ToArray();
 
-        foreach (var card in o.Cards)
+        foreach (var card in selector.Cards)
         {
             // A disabled card is hidden, because the template sets its opacity to 0.
-            card.IsEnabled = !enumerable.Contains(card.Card);
+            card.IsEnabled = !usedCardArray.Contains(card.Card);
             card.IsSelected = false;
         }
     }

@@ -9,9 +9,9 @@ namespace Belrirel.Ui.Core.AvaloniaControls
 	public class HandCategoryDisplayModel
 	{
 		public LinearGradientBrush LinearGradientBrush { get; set; }
-		public Int32 HandValueType { get; set; }
-		public String CategoryName { get; set; }
-		public Single Combos { get; set; }
-		public Single PercentOfRange { get; set; }
+		public int HandValueType { get; set; }
+		public string CategoryName { get; set; }
+		public float Combos { get; set; }
+		public float PercentOfRange { get; set; }
 	}
 }

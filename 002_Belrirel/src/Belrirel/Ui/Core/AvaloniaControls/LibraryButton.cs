@@ -16,37 +16,37 @@ namespace Belrirel.Ui.Core.AvaloniaControls
 	/// </summary>
 	public class LibraryButton : Button
 	{
-		public static readonly StyledProperty<String?> TitleProperty =
-		 AvaloniaProperty.Register<LibraryButton, String?>(nameof(Title));
+		public static readonly StyledProperty<string?> TitleProperty =
+		 AvaloniaProperty.Register<LibraryButton, string?>(nameof(Title));
 
-		public String? Title
+		public string? Title
 		{
 			get { return GetValue(TitleProperty); }
 			set { SetValue(TitleProperty, value); }
 		}
 
-		public static readonly StyledProperty<String?> AuthorProperty =
-		AvaloniaProperty.Register<LibraryButton, String?>(nameof(Author));
+		public static readonly StyledProperty<string?> AuthorProperty =
+		AvaloniaProperty.Register<LibraryButton, string?>(nameof(Author));
 
-		public String? Author
+		public string? Author
 		{
 			get { return GetValue(AuthorProperty); }
 			set { SetValue(AuthorProperty, value); }
 		}
 
-		public static readonly StyledProperty<String?> DescriptionProperty =
-			AvaloniaProperty.Register<LibraryButton, String?>(nameof(Description));
+		public static readonly StyledProperty<string?> DescriptionProperty =
+			AvaloniaProperty.Register<LibraryButton, string?>(nameof(Description));
 
-		public String? Description
+		public string? Description
 		{
 			get { return GetValue(DescriptionProperty); }
 			set { SetValue(DescriptionProperty, value); }
 		}
 
-		public static readonly StyledProperty<Boolean> IsFavoriteProperty =
-			AvaloniaProperty.Register<LibraryButton, Boolean>(nameof(IsFavorite));
+		public static readonly StyledProperty<bool> IsFavoriteProperty =
+			AvaloniaProperty.Register<LibraryButton, bool>(nameof(IsFavorite));
 
-		public Boolean IsFavorite
+		public bool IsFavorite
 		{
 			get { return GetValue(IsFavoriteProperty); }
 			set { SetValue(IsFavoriteProperty, value); }
@@ -87,7 +87,7 @@ namespace Belrirel.Ui.Core.AvaloniaControls
 		/// Passed with FavClickedCommand. It is kept separate from the button's own
 		/// CommandParameter.
 		/// </summary>
-		public static readonly StyledProperty<Object?> FavClickedCommandParameterProperty =
+		public static readonly StyledProperty<object?> FavClickedCommandParameterProperty =
 		AvaloniaProperty.Register<LibraryButton, object?>(nameof(FavClickedCommandParameter));
 
 		public object? FavClickedCommandParameter

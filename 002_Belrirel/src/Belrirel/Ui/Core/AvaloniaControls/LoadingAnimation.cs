@@ -12,10 +12,10 @@ namespace Belrirel.Ui.Core.AvaloniaControls
 	/// </summary>
 	public class LoadingAnimation : TemplatedControl
 	{
-		public static readonly StyledProperty<String?> TextProperty =
-							AvaloniaProperty.Register<LoadingAnimation, String?>(nameof(Text));
+		public static readonly StyledProperty<string?> TextProperty =
+							AvaloniaProperty.Register<LoadingAnimation, string?>(nameof(Text));
 
-		public String? Text
+		public string? Text
 		{
 			get { return GetValue(TextProperty); }
 			set { SetValue(TextProperty, value); }

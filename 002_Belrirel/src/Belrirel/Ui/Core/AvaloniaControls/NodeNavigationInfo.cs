@@ -89,16 +89,16 @@ public partial class NodeNavigationInfo : ObservableObject
                 if (!hasFlop) continue;
 
                 var parentId = string.Join(":", segments.Take(i + 1));
-                var nId = string.Join(":", segments.Take(i + 2));
+                var childId = string.Join(":", segments.Take(i + 2));
 
                 if (!nodeTree.ContainsKey(parentId))
                 {
                     nodeTree.Add(parentId, new List<string>());
                 }
 
-                if (!nodeTree[parentId].Contains(nId))
+                if (!nodeTree[parentId].Contains(childId))
                 {
-                    nodeTree[parentId].Add(nId);
+                    nodeTree[parentId].Add(childId);
                 }
             }
         }
@@ -159,19 +159,19 @@ public partial class NodeNavigationInfo : ObservableObject
             // no children is reached.
             while (true)
             {
-                var isSelected = nodeDecisions.Last().Children.First().Id;
+                var selectedId = nodeDecisions.Last().Children.First().Id;
 
-                if (!tree.TryGetValue(isSelected, out var selectedChildNodes))
+                if (!tree.TryGetValue(selectedId, out var selectedChildNodes))
                 {
                     break;
                 }
 
                 var selectableDecisionItems = ChildNodesToSelectableItems(selectedChildNodes);
-                var actingPlayerPosition = NodeId.GetActingPlayerPosition(isSelected, _tableSize, _straddleType)
+                var actingPlayerPosition = NodeId.GetActingPlayerPosition(selectedId, _tableSize, _straddleType)
                     .ToString();
                 nodeDecisions.Add(new NodeDecisionItem
                 {
-                    ParentNodeId = isSelected,
+                    ParentNodeId = selectedId,
                     Street = street,
                     Position = actingPlayerPosition,
                     Children = new ObservableCollection<NodeChildItem>(selectableDecisionItems)
@@ -222,14 +222,12 @@ public partial class NodeNavigationInfo : ObservableObject
         BuildNodeIdTree(nodesIds, _preflopNodeTree);
         ClearForStreet(Street.Preflop);
 
-        var tableSize = _tableSize;
-
-        var positions = PokerHelper.GetAbsolutePositions(tableSize, _straddleType);
+        var positions = PokerHelper.GetAbsolutePositions(_tableSize, _straddleType);
 
         // This throws when "r:0" is missing, so a preflop id list must contain at least one id
         // starting with it.
-        var rootKvp = _preflopNodeTree["r:0"];
-        var childItems = ChildNodesToSelectableItems(rootKvp);
+        var rootChildIds = _preflopNodeTree["r:0"];
+        var childItems = ChildNodesToSelectableItems(rootChildIds);
 
         PreflopNodeDecisions = new ObservableCollection<NodeDecisionItem>
         {
@@ -244,17 +242,17 @@ public partial class NodeNavigationInfo : ObservableObject
 
         while (true)
         {
-            var isSelected = PreflopNodeDecisions.Last().Children.First().Id;
-            if (!_preflopNodeTree.TryGetValue(isSelected, out var selectableChildNodes))
+            var selectedId = PreflopNodeDecisions.Last().Children.First().Id;
+            if (!_preflopNodeTree.TryGetValue(selectedId, out var selectableChildNodes))
             {
                 break;
             }
 
             var selectableItems = ChildNodesToSelectableItems(selectableChildNodes);
-            var actingPlayerPosition = NodeId.GetActingPlayerPosition(isSelected, tableSize, _straddleType).ToString();
+            var actingPlayerPosition = NodeId.GetActingPlayerPosition(selectedId, _tableSize, _straddleType).ToString();
             PreflopNodeDecisions.Add(new NodeDecisionItem
             {
-                ParentNodeId = isSelected,
+                ParentNodeId = selectedId,
                 Street = Street.Preflop,
                 Position = actingPlayerPosition,
                 Children = new ObservableCollection<NodeChildItem>(selectableItems)
@@ -347,8 +345,8 @@ public partial class NodeNavigationInfo : ObservableObject
     {
         // The tree's first entry is used as the street's root, and its acting player is
         // positions[0].
-        var preflopChildNodeIds = nodeIdTree.First().Value;
-        var childItems = ChildNodesToSelectableItems(preflopChildNodeIds);
+        var rootChildIds = nodeIdTree.First().Value;
+        var childItems = ChildNodesToSelectableItems(rootChildIds);
 
         nodeSelectionItems.Add(new()
         {
@@ -360,17 +358,17 @@ public partial class NodeNavigationInfo : ObservableObject
 
         while (true)
         {
-            var isSelected = nodeSelectionItems.Last().Children.First().Id;
-            if (!nodeIdTree.TryGetValue(isSelected, out var selectableChildNodes))
+            var selectedId = nodeSelectionItems.Last().Children.First().Id;
+            if (!nodeIdTree.TryGetValue(selectedId, out var selectableChildNodes))
             {
                 break;
             }
 
             var selectableItems = ChildNodesToSelectableItems(selectableChildNodes);
-            var actingPlayerPosition = NodeId.GetActingPlayerPosition(isSelected, _tableSize, _straddleType).ToString();
+            var actingPlayerPosition = NodeId.GetActingPlayerPosition(selectedId, _tableSize, _straddleType).ToString();
             nodeSelectionItems.Add(new NodeDecisionItem
             {
-                ParentNodeId = isSelected,
+                ParentNodeId = selectedId,
                 Street = street,
                 Position = actingPlayerPosition,
                 Children = new ObservableCollection<NodeChildItem>(selectableItems)
@@ -386,7 +384,7 @@ public partial class NodeNavigationInfo : ObservableObject
         // must belong to the same street. Preflop ids have no stored solutions to relabel.
         var street = PokerHelper.GetStreetFromCardCount(PokerHelper.CARD_REGEX.Matches(nodeIds.First()).Count);
 
-        var fieldNodes = street switch
+        var streetNodes = street switch
         {
             Street.Flop => _flopNodes,
             Street.Turn => _turnNodes,
@@ -400,7 +398,7 @@ public partial class NodeNavigationInfo : ObservableObject
         {
             var actionString = ConvertIdToActionString(nodeId, street == Street.Preflop, _tableSize);
 
-            var solution = fieldNodes.FirstOrDefault(n => n.Id == nodeId);
+            var solution = streetNodes.FirstOrDefault(n => n.Id == nodeId);
 
             if (street >= Street.Flop && _isShowingPercentPostflop)
             {
@@ -455,7 +453,7 @@ public partial class NodeNavigationInfo : ObservableObject
     {
         var actions = nodeId.Split(':');
 
-        var totalChipsInPot = isPreflop ? _bbInChipsPre : BbInChipsPost;
+        var bbInChips = isPreflop ? _bbInChipsPre : BbInChipsPost;
 
         // Preflop sizes are in chips and shown in big blinds, e.g. "b250" with _bbInChipsPre 100
         // gives "Raise 2.5". Postflop sizes use BbInChipsPost, so that must be set before any
@@ -463,7 +461,7 @@ public partial class NodeNavigationInfo : ObservableObject
         if (isPreflop && actions.Last().StartsWith("b"))
         {
             var raiseAmount = double.Parse(actions.Last().Substring(1));
-            raiseAmount = Math.Round(raiseAmount / totalChipsInPot, 2);
+            raiseAmount = Math.Round(raiseAmount / bbInChips, 2);
 
             return $"Raise {raiseAmount:0.##}";
         }
@@ -474,8 +472,8 @@ public partial class NodeNavigationInfo : ObservableObject
             return "Fold";
         }
 
-        var allIn = true;
-        var raiseSize = false;
+        var isBetOpen = true;
+        var isRaised = false;
         var betCallText = string.Empty;
         var positions = PokerHelper.GetAbsolutePositions(tableSize, _straddleType);
         var positionIndex = 0;
@@ -501,11 +499,10 @@ public partial class NodeNavigationInfo : ObservableObject
                 positions = tableSize > 2
                     ? positions.OrderBy(p => (int)p).ToList()
                     : new List<AbsolutePosition> { AbsolutePosition.BB, AbsolutePosition.SB };
-                // The allIn flag actually means a bet is already open on this street. It starts
-                // true so the preflop blinds count as one, and each card resets it. A first
-                // postflop bet reads "Bet" and any later one reads "Raise".
-                allIn = false;
-                raiseSize = false;
+                // isBetOpen starts true so the preflop blinds count as an open bet, and each card
+                // resets it. A first postflop bet reads "Bet" and any later one reads "Raise".
+                isBetOpen = false;
+                isRaised = false;
                 positionIndex = 0;
                 continue;
             }
@@ -518,12 +515,12 @@ public partial class NodeNavigationInfo : ObservableObject
                 // index then points at the next player. The text of the last bet or call wins; an
                 // id with neither yields an empty string.
                 var size = double.Parse(action[1..^0]);
-                size = Math.Round(size / totalChipsInPot, 2);
+                size = Math.Round(size / bbInChips, 2);
 
                 // If we've done a bet on this street it's a raise
-                betCallText = (allIn ? "Raise " : "Bet ") + $"{size:0.##}";
-                raiseSize = allIn;
-                allIn = true;
+                betCallText = (isBetOpen ? "Raise " : "Bet ") + $"{size:0.##}";
+                isRaised = isBetOpen;
+                isBetOpen = true;
             }
             else if (action.StartsWith('c'))
             {
@@ -531,12 +528,12 @@ public partial class NodeNavigationInfo : ObservableObject
 
                 // A preflop BB call with no raise before it is the option to check, so it reads
                 // "Check" rather than "Call".
-                if (isPreflop && position == AbsolutePosition.BB && !raiseSize)
+                if (isPreflop && position == AbsolutePosition.BB && !isRaised)
                 {
                     // Just the BB
                     betCallText = "Check";
                 }
-                else if (allIn)
+                else if (isBetOpen)
                 {
                     betCallText = "Call";
                 }
@@ -726,19 +723,19 @@ public partial class NodeNavigationInfo : ObservableObject
 
         while (true)
         {
-            var isSelected = stageActions.Last().Children.First().Id;
+            var selectedId = stageActions.Last().Children.First().Id;
 
-            if (!nodeTree.TryGetValue(isSelected, out var selectedChildNodes))
+            if (!nodeTree.TryGetValue(selectedId, out var selectedChildNodes))
             {
                 break;
             }
 
             selectableChildNodes = selectedChildNodes;
             selectableItems = ChildNodesToSelectableItems(selectableChildNodes);
-            actingPlayerPosition = NodeId.GetActingPlayerPosition(isSelected, _tableSize, _straddleType).ToString();
+            actingPlayerPosition = NodeId.GetActingPlayerPosition(selectedId, _tableSize, _straddleType).ToString();
             stageActions.Add(new NodeDecisionItem
             {
-                ParentNodeId = isSelected,
+                ParentNodeId = selectedId,
                 Street = street,
                 Position = actingPlayerPosition,
                 Children = new ObservableCollection<NodeChildItem>(selectableItems)
@@ -827,9 +824,7 @@ public partial class NodeNavigationInfo : ObservableObject
 
     private void PreflopActionButton_Click(NodeChildItem item)
     {
-        var newId = item.Id;
-
-        SelectedNodeId = newId;
+        SelectedNodeId = item.Id;
         if (!FlopNodeDecisions.Any())
         {
             MoveScrollViewer();
@@ -838,9 +833,7 @@ public partial class NodeNavigationInfo : ObservableObject
 
     private void FlopActionButton_Click(NodeChildItem item)
     {
-        var newId = item.Id;
-
-        SelectedNodeId = newId;
+        SelectedNodeId = item.Id;
         if (!TurnNodeDecisions.Any())
         {
             MoveScrollViewer();
@@ -849,9 +842,7 @@ public partial class NodeNavigationInfo : ObservableObject
 
     private void TurnActionButton_Click(NodeChildItem item)
     {
-        var newId = item.Id;
-
-        SelectedNodeId = newId;
+        SelectedNodeId = item.Id;
 
         if (!RiverNodeDecisions.Any())
         {
@@ -861,9 +852,7 @@ public partial class NodeNavigationInfo : ObservableObject
 
     private void RiverActionButton_Click(NodeChildItem item)
     {
-        var newId = item.Id;
-
-        SelectedNodeId = newId;
+        SelectedNodeId = item.Id;
         MoveScrollViewer();
     }
 
@@ -878,16 +867,15 @@ public partial class NodeNavigationInfo : ObservableObject
         if (value == null)
             return;
 
-        var id = value;
-        AddMissingNodes(id);
-        SetActiveItem(id);
+        AddMissingNodes(value);
+        SetActiveItem(value);
 
         // The same id is searched preflop first, and the first match becomes the most recent
         // selection.
-        NodeChildItem? found = PreflopNodeDecisions.SelectMany(i => i.Children).FirstOrDefault(c => c.Id == id) ??
-                               FlopNodeDecisions.SelectMany(i => i.Children).FirstOrDefault(c => c.Id == id) ??
-                               TurnNodeDecisions.SelectMany(i => i.Children).FirstOrDefault(c => c.Id == id) ??
-                               RiverNodeDecisions.SelectMany(i => i.Children).FirstOrDefault(c => c.Id == id);
+        NodeChildItem? found = PreflopNodeDecisions.SelectMany(i => i.Children).FirstOrDefault(c => c.Id == value) ??
+                               FlopNodeDecisions.SelectMany(i => i.Children).FirstOrDefault(c => c.Id == value) ??
+                               TurnNodeDecisions.SelectMany(i => i.Children).FirstOrDefault(c => c.Id == value) ??
+                               RiverNodeDecisions.SelectMany(i => i.Children).FirstOrDefault(c => c.Id == value);
 
 
         if (found != null)

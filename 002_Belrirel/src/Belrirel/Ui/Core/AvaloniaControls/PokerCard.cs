@@ -32,14 +32,14 @@ namespace Belrirel.Ui.Core.AvaloniaControls
         /// Keeps IsNotShowingCards the exact inverse of IsShowingCards, so both states are
         /// available as properties.
         /// </summary>
-        private static bool OnIsShowingCardsChanged(AvaloniaObject @object, bool arg2)
+        private static bool OnIsShowingCardsChanged(AvaloniaObject @object, bool isShowingCards)
         {
             if (@object is PokerCard card)
             {
-                card.IsNotShowingCards = !arg2;
+                card.IsNotShowingCards = !isShowingCards;
             }
 
-            return arg2;
+            return isShowingCards;
         }
 
         private bool IsNotShowingCards

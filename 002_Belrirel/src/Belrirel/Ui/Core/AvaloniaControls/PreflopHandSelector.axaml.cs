@@ -20,16 +20,16 @@ namespace Belrirel.Ui.Core.AvaloniaControls
 		/// Re-entrancy guard: slider and collection updates each trigger the other, so while one
 		/// side is pushing values, the other side's handlers return early.
 		/// </summary>
-		private Boolean _updatingFromSlider;
+		private bool _updatingFromSlider;
 		/// <summary>
 		/// The control can attach to the logical tree more than once, and the defaults must be
 		/// applied only the first time.
 		/// </summary>
-		private Boolean _initialBindingComplete = false;
+		private bool _initialBindingComplete = false;
 
 		// Use a non-nullable collection but initialize it
-		public static readonly StyledProperty<ObservableCollection<String>> SelectedHandsProperty =
-			AvaloniaProperty.Register<PreflopHandSelector, ObservableCollection<String>>(
+		public static readonly StyledProperty<ObservableCollection<string>> SelectedHandsProperty =
+			AvaloniaProperty.Register<PreflopHandSelector, ObservableCollection<string>>(
 				nameof(SelectedHands),
 				defaultValue: [],
 				defaultBindingMode: Avalonia.Data.BindingMode.TwoWay);
@@ -37,44 +37,44 @@ namespace Belrirel.Ui.Core.AvaloniaControls
 		/// <summary>
 		/// Upper slider handle. The XAML slider runs from 0 to 169.
 		/// </summary>
-		public static readonly StyledProperty<Int32> SliderValueProperty =
-			AvaloniaProperty.Register<PreflopHandSelector, Int32>(
+		public static readonly StyledProperty<int> SliderValueProperty =
+			AvaloniaProperty.Register<PreflopHandSelector, int>(
 				nameof(SliderValue), 0, defaultBindingMode: Avalonia.Data.BindingMode.TwoWay);
 
 		/// <summary>
 		/// Lower slider handle. The selected band runs from this value up to SliderValue.
 		/// </summary>
-		public static readonly StyledProperty<Int32> RemoveSliderValueProperty =
-			AvaloniaProperty.Register<PreflopHandSelector, Int32>(
+		public static readonly StyledProperty<int> RemoveSliderValueProperty =
+			AvaloniaProperty.Register<PreflopHandSelector, int>(
 				nameof(RemoveSliderValue), 0, defaultBindingMode: Avalonia.Data.BindingMode.TwoWay);
 
 		/// <summary>
 		/// "100%" matches the default full band of 0 to 169.
 		/// </summary>
-		public static readonly StyledProperty<String?> SelectedRangeTextProperty =
-			AvaloniaProperty.Register<PreflopHandSelector, String?>(
+		public static readonly StyledProperty<string?> SelectedRangeTextProperty =
+			AvaloniaProperty.Register<PreflopHandSelector, string?>(
 				nameof(SelectedRangeText), "100%", defaultBindingMode: Avalonia.Data.BindingMode.OneWay);
 
 		// Property accessors
-		public ObservableCollection<String> SelectedHands
+		public ObservableCollection<string> SelectedHands
 		{
 			get => GetValue(SelectedHandsProperty);
 			set => SetValue(SelectedHandsProperty, value);
 		}
 
-		public Int32 SliderValue
+		public int SliderValue
 		{
 			get => GetValue(SliderValueProperty);
 			set => SetValue(SliderValueProperty, value);
 		}
 
-		public Int32 RemoveSliderValue
+		public int RemoveSliderValue
 		{
 			get => GetValue(RemoveSliderValueProperty);
 			set => SetValue(RemoveSliderValueProperty, value);
 		}
 
-		public String? SelectedRangeText
+		public string? SelectedRangeText
 		{
 			get => GetValue(SelectedRangeTextProperty);
 			private set => SetValue(SelectedRangeTextProperty, value);
@@ -89,11 +89,11 @@ namespace Belrirel.Ui.Core.AvaloniaControls
 			// Moves the collection handler from the old collection to the new one, so only the
 			// current collection drives the sliders.
 			SelectedHandsProperty.Changed.AddClassHandler<PreflopHandSelector>((selector, e) => {
-				if (e.NewValue is ObservableCollection<String> newCollection)
+				if (e.NewValue is ObservableCollection<string> newCollection)
 				{
 					newCollection.CollectionChanged += selector.HandleSelectedHandsChanged;
 				}
-				if (e.OldValue is ObservableCollection<String> oldCollection)
+				if (e.OldValue is ObservableCollection<string> oldCollection)
 				{
 					oldCollection.CollectionChanged -= selector.HandleSelectedHandsChanged;
 				}
@@ -109,10 +109,10 @@ namespace Belrirel.Ui.Core.AvaloniaControls
 
 			// Subscribe to initial collection: each selector gets its own, not the property's
 			// shared default, and the class handler subscribes to it.
-			SetCurrentValue(SelectedHandsProperty, new ObservableCollection<String>());
+			SetCurrentValue(SelectedHandsProperty, new ObservableCollection<string>());
 		}
 
-		private void HandleInitialBinding(Object? o, LogicalTreeAttachmentEventArgs args)
+		private void HandleInitialBinding(object? sender, LogicalTreeAttachmentEventArgs args)
 		{
 			// Only execute once
 			if (_initialBindingComplete) return;
@@ -131,7 +131,7 @@ namespace Belrirel.Ui.Core.AvaloniaControls
 			}
 		}
 
-		private void HandleSelectedHandsChanged(Object? a, NotifyCollectionChangedEventArgs e)
+		private void HandleSelectedHandsChanged(object? sender, NotifyCollectionChangedEventArgs e)
 		{
 			if (_updatingFromSlider) return;
 
@@ -154,17 +154,17 @@ namespace Belrirel.Ui.Core.AvaloniaControls
 			}
 		}
 
-		private void HandleRemoveSliderChanged(PreflopHandSelector a, AvaloniaPropertyChangedEventArgs e)
+		private void HandleRemoveSliderChanged(PreflopHandSelector sender, AvaloniaPropertyChangedEventArgs e)
 		{
-			if (e.NewValue is Int32 && !_updatingFromSlider)
+			if (e.NewValue is int && !_updatingFromSlider)
 			{
 				UpdateFromSliders();
 			}
 		}
 
-		private void HandleSliderValueChanged(PreflopHandSelector a, AvaloniaPropertyChangedEventArgs e)
+		private void HandleSliderValueChanged(PreflopHandSelector sender, AvaloniaPropertyChangedEventArgs e)
 		{
-			if (e.NewValue is Int32 && !_updatingFromSlider)
+			if (e.NewValue is int && !_updatingFromSlider)
 			{
 				UpdateFromSliders();
 			}
