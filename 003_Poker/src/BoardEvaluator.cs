@@ -167,9 +167,8 @@ public static class BoardEvaluator
             }
         }
 
-        // 1326 is the number of two-card combinations in a 52-card deck; each index writes its own
-        // key, so the concurrent dictionaries take parallel writes.
-        Parallel.For(0, 1326, i =>
+        // Each index writes its own key, so the concurrent dictionaries take parallel writes.
+        Parallel.For(0, PokerHelper.TWO_CARD_HANDS_COUNT, i =>
         {
             string hand = PokerHelper.HandOrder[i];
 
@@ -215,11 +214,10 @@ public static class BoardEvaluator
             .Select(hand => new KeyValuePair<string, DrawHandValue>(hand, drawHandValues[hand]))
             .ToList();
 
-        var result = new HandValues(
+        return new HandValues(
             orderedMadeHandValues.ToDictionary(kvp => kvp.Key, kvp => kvp.Value),
             orderedDrawHandValues.ToDictionary(kvp => kvp.Key, kvp => kvp.Value)
         );
-        return result;
     }
 
     /// <summary>
@@ -591,8 +589,7 @@ public static class BoardEvaluator
         var cards = PokerHelper.GetCardsFromString(board);
         for (int i = 0; i < cards.Count; i++)
         {
-            string item = cards[i];
-            deck.Remove(item);
+            deck.Remove(cards[i]);
         }
 
         int worstRunout = 0;
@@ -603,8 +600,7 @@ public static class BoardEvaluator
             var sb = new StringBuilder(board, board.Length + 2);
             for (int i = 0; i < deck.Count; i++)
             {
-                string item = deck[i];
-                sb.Append(item);
+                sb.Append(deck[i]);
                 int boardRank = Eval.Eval5String(sb.ToString());
                 sb.Length -= 2;
                 if (boardRank > worstRunout)
@@ -624,9 +620,7 @@ public static class BoardEvaluator
             // +1 that the index isn't the same
             for (int j = i + 1; j < deck.Count; j++)
             {
-                string item = deck[i];
-                string item2 = deck[j];
-                sb.Append(item).Append(item2);
+                sb.Append(deck[i]).Append(deck[j]);
                 int boardRank = Eval.Eval5String(sb.ToString());
                 sb.Length -= 4;
                 if (boardRank > worstRunout)

@@ -26,8 +26,8 @@ public static class FlopFilter
 		{
 			// Ranks are compared by position after sorting, so the range checks assume index 0 is
 			// the top card and index 2 the low card.
-			var cardIndexes = PokerHelper.SortCards(f);
-			var cardRanks = cardIndexes
+			var sortedCards = PokerHelper.SortCards(f);
+			var cardRanks = sortedCards
 				.Select(c => c[0].ToString())
 				.ToList();
 
@@ -67,7 +67,7 @@ public static class FlopFilter
 			}
 
 			// Conditions for suitedness
-			var flopSuitedness = PokerHelper.GetFlopSuitedness(cardIndexes);
+			var flopSuitedness = PokerHelper.GetFlopSuitedness(sortedCards);
 
 			var isRainbow = flopSuitedness == FlopSuitedness.XYZ;
 			var isMonotone = flopSuitedness == FlopSuitedness.SSS;
@@ -132,8 +132,8 @@ public static class FlopFilter
 
 		if (cardRange.Length == 2)
 		{
-			var comparison1 = PokerHelper.RANKS.IndexOf(cardRange[0].ToString());
-			if (PokerHelper.RANKS.IndexOf(card) >= comparison1)
+			var minimumIndex = PokerHelper.RANKS.IndexOf(cardRange[0].ToString());
+			if (PokerHelper.RANKS.IndexOf(card) >= minimumIndex)
 			{
 				return true;
 			}
@@ -141,19 +141,19 @@ public static class FlopFilter
 
 		if (cardRange.Length == 3)
 		{
-			var highCanBe1 = cardRange[0].ToString();
-			var lowCanBe1 = cardRange[2].ToString();
-			var lowRank = PokerHelper.RANKS.IndexOf(highCanBe1) > PokerHelper.RANKS.IndexOf(lowCanBe1)
-				? lowCanBe1
-				: highCanBe1;
+			var firstRank = cardRange[0].ToString();
+			var lastRank = cardRange[2].ToString();
+			var lowRank = PokerHelper.RANKS.IndexOf(firstRank) > PokerHelper.RANKS.IndexOf(lastRank)
+				? lastRank
+				: firstRank;
 			// Orders the two ends by RANKS position, so "5-9" and "9-5" give the same span.
-			var highRank = lowRank == highCanBe1 ? lowCanBe1 : highCanBe1;
+			var highRank = lowRank == firstRank ? lastRank : firstRank;
 
-			var comparison = PokerHelper.RANKS.IndexOf(card);
+			var cardIndex = PokerHelper.RANKS.IndexOf(card);
 			var low = PokerHelper.RANKS.IndexOf(lowRank);
 			var high = PokerHelper.RANKS.IndexOf(highRank);
 
-			if (comparison >= low && comparison <= high)
+			if (cardIndex >= low && cardIndex <= high)
 			{
 				return true;
 			}
@@ -207,20 +207,20 @@ public static class FlopFilter
 				.ToList();
 
 			// With no rank characters typed, counts stays empty and no flop matches.
-			var allPresents = false;
+			var allPresent = false;
 
 			foreach (var (rank, count) in counts)
 			{
 				if (ranksPresent.Count(r => r == rank) != count)
 				{
-					allPresents = false;
+					allPresent = false;
 					break;
 				}
 
-				allPresents = true;
+				allPresent = true;
 			}
 
-			if (allPresents)
+			if (allPresent)
 			{
 				ret.Add(flop);
 			}

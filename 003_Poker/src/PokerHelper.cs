@@ -653,12 +653,10 @@ public static class PokerHelper
             return newBoard;
         }
 
-        // Despite its name, isPaired means all three flop ranks are equal. isOnePair is a pair on
-        // top and isTwoPair a pair at the bottom.
-        bool isPaired = (flopRanks[0] == flopRanks[1] && flopRanks[1] == flopRanks[2]);
-        bool isOnePair = !isPaired && flopRanks[0] == flopRanks[1];
-        bool isTwoPair = !isPaired && flopRanks[1] == flopRanks[2];
-        bool isPair = isOnePair || isTwoPair;
+        bool isTrips = (flopRanks[0] == flopRanks[1] && flopRanks[1] == flopRanks[2]);
+        bool isPairOnTop = !isTrips && flopRanks[0] == flopRanks[1];
+        bool isPairAtBottom = !isTrips && flopRanks[1] == flopRanks[2];
+        bool isPair = isPairOnTop || isPairAtBottom;
 
         var newFlopSuits = GetCardsFromString(newBoard).Select(c => c[1]).ToList();
 
@@ -963,7 +961,7 @@ public static class PokerHelper
     {
         if (playersCount is < 2 or > 10)
         {
-            throw new ArgumentException($"{playersCount} must be between {2} and {10}");
+            throw new ArgumentException($"{playersCount} must be between 2 and 10");
         }
 
         var positions = new List<AbsolutePosition>();
@@ -984,19 +982,19 @@ public static class PokerHelper
 
         if (straddleType == StraddleType.Single)
         {
-            var temp = positions.First();
-            positions.Remove(temp);
-            positions.Add(temp);
+            var first = positions.First();
+            positions.Remove(first);
+            positions.Add(first);
         }
 
         if (straddleType == StraddleType.Double)
         {
-            var temp1 = positions.First();
-            positions.Remove(temp1);
-            var temp2 = positions.First();
-            positions.Remove(temp2);
-            positions.Add(temp1);
-            positions.Add(temp2);
+            var first = positions.First();
+            positions.Remove(first);
+            var second = positions.First();
+            positions.Remove(second);
+            positions.Add(first);
+            positions.Add(second);
         }
 
         return positions;
@@ -1061,19 +1059,19 @@ public static class PokerHelper
             }
 
             var availableSize = float.Parse(availableSegment.AsSpan(1));
-            var requestedSize = Math.Abs(float.Parse(requestedSegment.AsSpan(1)) - availableSize);
+            var sizeDiff = Math.Abs(float.Parse(requestedSegment.AsSpan(1)) - availableSize);
 
             // A first difference of exactly 0 leaves raiseDiff at 0, so the next raise is also
             // checked against the first-raise threshold.
             if (raiseDiff == 0)
             {
-                raiseDiff = requestedSize;
-                if (requestedSize > firstRaiseDiffThreshold)
+                raiseDiff = sizeDiff;
+                if (sizeDiff > firstRaiseDiffThreshold)
                 {
                     return (false, -1);
                 }
             }
-            else if (requestedSize > nonFirstRaiseDiffThreshold)
+            else if (sizeDiff > nonFirstRaiseDiffThreshold)
             {
                 return (false, -1);
             }
@@ -1170,8 +1168,7 @@ public static class PokerHelper
                     // Sort by ranks descending, e.g., ["2s", "Td", "As"] -> ["As", "Td", "2s"]
                     var sortedCardStr = SortCards(cardStr);
 
-                    var flopRanks = string.Join("", sortedCardStr);
-                    boardRet.Add(flopRanks);
+                    boardRet.Add(string.Join("", sortedCardStr));
                 }
             }
         }
