@@ -330,9 +330,8 @@ public partial class RangeDisplay : INotifyPropertyChanged
     {
         // Every base combo starts at 0 so the grid keeps all its keys, and combos outside the
         // chosen categories show as empty. A combo found in both a made and a draw category gets
-        // the same weight twice, so the result is unchanged. 1326 is the count of two-card combos
-        // from 52 cards.
-        var filteredComboRange = new Dictionary<string, float>(1326);
+        // the same weight twice, so the result is unchanged.
+        var filteredComboRange = new Dictionary<string, float>(PokerHelper.TWO_CARD_HANDS_COUNT);
         foreach (var combo in BaseComboRange.Keys)
         {
             filteredComboRange.Add(combo, 0);
