@@ -121,9 +121,9 @@ namespace Belrirel.Ui.Core.AvaloniaControls
 			// Set default values if none were provided through binding
 			if (SelectedHands.Count == 0 && SliderValue == 0)
 			{
-				// Nothing was bound, so the whole grid is selected: 169 is the slider maximum, one
-				// step per starting hand.
-				SliderValue = 169;
+				// Nothing was bound, so the whole grid is selected: the slider maximum, one step per
+				// starting hand.
+				SliderValue = Poker.PokerHelper.TWO_CARD_COMBO_GROUP_COUNT;
 				RemoveSliderValue = 0;
 
 				// Now that the visual tree is loaded, set the initial range

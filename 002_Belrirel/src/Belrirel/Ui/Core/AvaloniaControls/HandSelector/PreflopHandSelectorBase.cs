@@ -110,7 +110,7 @@ public class PreflopHandSelectorBase : Control
     public string GetRangeText()
     {
         float combos = SelectedHands.Distinct().Sum(hand => hand.Length == 2 ? 6 : hand[2] == 's' ? 4 : 12);
-        return string.Format(CultureInfo.InvariantCulture, "{0:0.#}%", combos / 1326f * 100);
+        return string.Format(CultureInfo.InvariantCulture, "{0:0.#}%", combos / PokerHelper.TWO_CARD_HANDS_COUNT * 100);
     }
 
     protected override Size MeasureOverride(Size availableSize)
