@@ -106,8 +106,8 @@ public class HrcSolver
         stream.Seek(startTerminalNodes, SeekOrigin.Begin);
         stream.Read(compressedTerminalData, 0, compressedTerminalData.Length);
 
-        using var terminalNodeStrems = new MemoryStream(compressedTerminalData);
-        using var terminalReader = new BinaryReader(terminalNodeStrems);
+        using var terminalNodeStream = new MemoryStream(compressedTerminalData);
+        using var terminalReader = new BinaryReader(terminalNodeStream);
 
         var terminalNodeCount = terminalReader.ReadInt32();
         var terminalNodeIds = new List<string>();
@@ -184,11 +184,11 @@ public class HrcSolver
         using var reader = new BinaryReader(gZipData);
 
         var playerIndex = reader.ReadInt32();
-        // 169 is the number of preflop hand classes; every range, EV and strategy row in the file
-        // uses this fixed length and order.
-        var range = new float[169];
+        // Every range, EV and strategy row in the file holds one value per preflop hand class, in
+        // this fixed order.
+        var range = new float[PokerHelper.TWO_CARD_COMBO_GROUP_COUNT];
 
-        for (int i = 0; i < 169; i++)
+        for (int i = 0; i < PokerHelper.TWO_CARD_COMBO_GROUP_COUNT; i++)
         {
             range[i] = reader.ReadSingle();
         }
@@ -210,29 +210,29 @@ public class HrcSolver
         {
             evs.Add(new List<float>());
 
-            for (int i = 0; i < 169; i++)
+            for (int i = 0; i < PokerHelper.TWO_CARD_COMBO_GROUP_COUNT; i++)
             {
                 evs[j].Add(reader.ReadSingle());
             }
         }
 
         int strategyCount = reader.ReadInt32();
-        List<List<float>> strategys = new List<List<float>>(strategyCount);
+        List<List<float>> strategies = new List<List<float>>(strategyCount);
 
         for (int j = 0; j < strategyCount; j++)
         {
-            strategys.Add(new List<float>());
+            strategies.Add(new List<float>());
 
-            for (int i = 0; i < 169; i++)
+            for (int i = 0; i < PokerHelper.TWO_CARD_COMBO_GROUP_COUNT; i++)
             {
-                strategys[j].Add(reader.ReadSingle());
+                strategies[j].Add(reader.ReadSingle());
             }
         }
 
-        if (strategys.Count < evs.Count)
+        if (strategies.Count < evs.Count)
         {
-            List<float> lastSection = new List<float>(169);
-            for (int i = 0; i < 169; i++)
+            List<float> lastSection = new List<float>(PokerHelper.TWO_CARD_COMBO_GROUP_COUNT);
+            for (int i = 0; i < PokerHelper.TWO_CARD_COMBO_GROUP_COUNT; i++)
             {
                 if (range[i] == 0)
                 {
@@ -243,12 +243,12 @@ public class HrcSolver
                     // For a hand in range, the final unlisted action gets whatever probability the
                     // stored actions leave, e.g. stored frequencies 0.25 and 0.5 give 0.25; hands
                     // outside the range get 0 so they are not reported as taking that action.
-                    var sum = strategys.Sum(s => s[i]);
+                    var sum = strategies.Sum(s => s[i]);
                     lastSection.Add(1 - sum);
                 }
             }
 
-            strategys.Add(lastSection);
+            strategies.Add(lastSection);
         }
 
         reader.Close();
@@ -274,9 +274,9 @@ public class HrcSolver
 
         List<PlayerActionOption> options = new List<PlayerActionOption>();
 
-        for (int i = 0; i < strategys.Count; i++)
+        for (int i = 0; i < strategies.Count; i++)
         {
-            var strategy = strategys[i];
+            var strategy = strategies[i];
             var ev = evs[i];
 
             var type = actions[i].ToUpperInvariant();
@@ -284,8 +284,7 @@ public class HrcSolver
 
             if (type.StartsWith('B') || type.StartsWith('R'))
             {
-                var amountString = type;
-                amount = int.Parse(amountString.Substring(1, amountString.Length - 1));
+                amount = int.Parse(type.Substring(1, type.Length - 1));
             }
 
             ActionType actionType = type.ToLowerInvariant()[0] switch
@@ -333,8 +332,7 @@ public class HrcSolver
     /// <returns>A list of all node IDs.</returns>
     public List<string> GetAllNodeIds()
     {
-        var retVal = _allNodeIds.ToList();
-        return retVal;
+        return _allNodeIds.ToList();
     }
 
     /// <summary>
@@ -347,11 +345,11 @@ public class HrcSolver
         // Only direct children are kept: ids that extend this one by exactly one ":"-separated
         // action. They are ordered by action kind and then bet size, and an action starting with
         // any other letter throws.
-        var terminalNodeIds = _allNodeIds
+        var childIds = _allNodeIds
             .Where(n => n.StartsWith(id + ":")
                 && n.Split(':').Length == id.Split(':').Length + 1)
             .ToList()
-            .OrderBy(aa => aa.Split(':').Last()[0] switch
+            .OrderBy(childId => childId.Split(':').Last()[0] switch
             {
                 'r' => 0,
                 '0' => 1,
@@ -360,21 +358,21 @@ public class HrcSolver
                 'c' => 4,
                 'b' => 5,
             })
-            .ThenBy(ac =>
+            .ThenBy(childId =>
             {
                 // Only bet ids carry a size to sort on; everything else ties at 0 and keeps the
                 // kind order.
-                if (ac.Split(':').Last()[0] != 'b') return 0;
-                var betSizeStr = ac.Split(':').Last();
+                if (childId.Split(':').Last()[0] != 'b') return 0;
+                var betSizeStr = childId.Split(':').Last();
                 return float.Parse(betSizeStr.Substring(1, betSizeStr.Length - 1));
             })
             .ToList();
 
         var retVal = new List<Node>();
 
-        foreach (var terminalNodeId in terminalNodeIds)
+        foreach (var childId in childIds)
         {
-            retVal.Add(GetNode(terminalNodeId)!);
+            retVal.Add(GetNode(childId)!);
         }
 
         return retVal;
@@ -427,14 +425,14 @@ public class HrcSolver
 
                 // lastNodeId is the child on the path just below parentId, so the matching option
                 // is the action this line took.
-                var strats = GetStrategy(parentId)
+                var takenOption = GetStrategy(parentId)
                     .First(s => s.NodeId == lastNodeId);
 
                 var childRange = new List<float>();
 
-                for (int i = 0; i < strats.Frequencies.Count; i++)
+                for (int i = 0; i < takenOption.Frequencies.Count; i++)
                 {
-                    var freq = strats.Frequencies[i];
+                    var freq = takenOption.Frequencies[i];
                     childRange.Add(parentRange[i] * freq);
                 }
 
@@ -445,10 +443,10 @@ public class HrcSolver
             splitNodeIdParts.RemoveAt(splitNodeIdParts.Count - 1);
         }
 
-        // Full range is 1.0 for each of the 169 hand classes.
-        var retVal = new List<float>(169);
+        // Full range is 1.0 for each hand class.
+        var retVal = new List<float>(PokerHelper.TWO_CARD_COMBO_GROUP_COUNT);
 
-        for (int j = 0; j < 169; j++)
+        for (int j = 0; j < PokerHelper.TWO_CARD_COMBO_GROUP_COUNT; j++)
         {
             retVal.Add(1);
         }
@@ -503,8 +501,8 @@ public class HrcSolver
     private (List<AbsolutePosition> Positions,
              AbsolutePosition? Player) GetPositionInfoFromNodeId(string nodeId)
     {
-        var stacks = Sim!.Stacks!.Length;
-        var liveActions = PokerHelper.GetAbsolutePositions(stacks, Sim.StraddleType);
+        var playerCount = Sim!.Stacks!.Length;
+        var livePositions = PokerHelper.GetAbsolutePositions(playerCount, Sim.StraddleType);
         nodeId = nodeId.ToUpperInvariant();
 
         var actions = nodeId.Split(':');
@@ -520,13 +518,13 @@ public class HrcSolver
             // heads-up to big blind first, otherwise position order.
             if (cardCount > 1)
             {
-                liveActions = stacks == 2
+                livePositions = playerCount == 2
                     ? new List<AbsolutePosition>(2)
                     {
                         AbsolutePosition.BigBlind,
                         AbsolutePosition.SmallBlind
                     }
-                    : liveActions
+                    : livePositions
                         .OrderBy(x => (int)x)
                         .ToList();
             }
@@ -536,13 +534,13 @@ public class HrcSolver
             else
             {
                 // Wraps to the first live seat once the last has acted.
-                if (playerIndex >= liveActions.Count) playerIndex = 0;
+                if (playerIndex >= livePositions.Count) playerIndex = 0;
 
                 if (action == "F")
                 {
                     // A fold removes the seat without advancing, so the next seat slides into the
                     // same index.
-                    liveActions.RemoveAt(playerIndex);
+                    livePositions.RemoveAt(playerIndex);
                 }
                 else
                 {
@@ -551,14 +549,14 @@ public class HrcSolver
             }
         }
 
-        if (playerIndex >= liveActions.Count) playerIndex = 0;
+        if (playerIndex >= livePositions.Count) playerIndex = 0;
 
         // With one seat left nobody acts, so the acting position is null.
-        AbsolutePosition? actingPosition = liveActions.Count > 1
-            ? liveActions[playerIndex]
+        AbsolutePosition? actingPosition = livePositions.Count > 1
+            ? livePositions[playerIndex]
             : null;
 
-        return (liveActions, actingPosition);
+        return (livePositions, actingPosition);
     }
 }
 
