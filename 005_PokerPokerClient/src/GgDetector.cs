@@ -7,6 +7,6 @@ public static class GgDetector
     public static bool IsOpen(IEnumerable<Process> processes)
     {
         // Prefix match ignoring case; an empty process list returns false.
-        return processes.Where(p => p.ProcessName.StartsWith("GGnet", StringComparison.OrdinalIgnoreCase)).Any();  
+        return processes.Any(p => p.ProcessName.StartsWith("GGnet", StringComparison.OrdinalIgnoreCase));
     }
 }

@@ -18,8 +18,7 @@ public class PokerStarsDetector
 
     private static bool IsOpenWindows()
     {
-        var pokerStarsLobbyWindow = MsWindowFinder.FindWindow("PokerStars Lobby");
-        return !(pokerStarsLobbyWindow == nint.Zero);
+        return MsWindowFinder.FindWindow("PokerStars Lobby") != nint.Zero;
     }
 
     private static bool IsOpenMacLinux(IEnumerable<Process> processes)
