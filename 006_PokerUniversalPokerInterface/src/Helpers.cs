@@ -26,18 +26,18 @@ public static class Helpers
 
         // The running id starts at the root so LastPlayerToAct counts actions on the current
         // street from the same base as the full id.
-        string tempNodeId = "r:0";
+        string runningNodeId = "r:0";
         // Each board card (":Ks:" and the like) ends a street, so every piece is one street's
         // actions.
-        foreach (var tmpStreetNodeId in Regex.Split(nodeId, ":[AKQJT98765432][sdhc]:?", RegexOptions.IgnoreCase))
+        foreach (var streetNodeId in Regex.Split(nodeId, ":[AKQJT98765432][sdhc]:?", RegexOptions.IgnoreCase))
         {
 
             var betSeen = false;
-            foreach (var action in tmpStreetNodeId.ToUpperInvariant().Split(':'))
+            foreach (var action in streetNodeId.ToUpperInvariant().Split(':'))
             {
                 // Computed before the action is appended, so it names who made this action, which
                 // is also the key for its chip total.
-                var nextRelPosToAct = LastPlayerToAct(tempNodeId + ":" + action, isPreflop && opUsedToActFirst);
+                var actingRelPos = LastPlayerToAct(runningNodeId + ":" + action, isPreflop && opUsedToActFirst);
 
                 // "R" and "0" are root markers, not player actions.
                 if (action != "R" && action != "0")
@@ -54,7 +54,7 @@ public static class Helpers
                                 ipPreflopChips < oopPreflopChips ? RelativePosition.IP : RelativePosition.OOP;
                             // Preflop, a first call by the player who acts first only completes
                             // the blind, so it is a CALL; a later first call is a CHECK.
-                            actionLabels.Add(betSeen ? "CALL" : (isPreflop && nextRelPosToAct == firstActionSpot ? "CALL" : "CHECK"));
+                            actionLabels.Add(betSeen ? "CALL" : (isPreflop && actingRelPos == firstActionSpot ? "CALL" : "CHECK"));
                         }
                         else
                         {
@@ -67,18 +67,18 @@ public static class Helpers
                         var keyword = betSeen | isPreflop ? "RAISE" : "BET";
                         // The label shows that player's total for the street after this action, read
                         // from the id up to it, so "b30" then "b90" gives "RAISE 90", not the 60 added.
-                        var newAmount = ChipsOutOnCurrentStreet(tempNodeId + ":" + action, oopPreflopChips, ipPreflopChips)[$"{nextRelPosToAct}"];
+                        var newAmount = ChipsOutOnCurrentStreet(runningNodeId + ":" + action, oopPreflopChips, ipPreflopChips)[$"{actingRelPos}"];
                         actionLabels.Add($"{keyword} {newAmount}");
 
                         betSeen = true;
                     }
 
-                    tempNodeId += ":" + action;
+                    runningNodeId += ":" + action;
                 }
             }
             // After each street a dummy card is added so the next street's actions are counted
             // after a board split, as in the real id.
-            tempNodeId += ":As"; // (Add some rank betting suit to the end of the flop node)
+            runningNodeId += ":As"; // (Add some rank betting suit to the end of the flop node)
         }
         return actionLabels;
     }
@@ -153,7 +153,7 @@ public static class Helpers
             return chipsOutOnStreets;
         }
 
-        foreach (var tmpStreetNodeId in Regex.Split(nodeId, ":[AKQJT98765432][sdhc]:?", RegexOptions.IgnoreCase))
+        foreach (var streetNodeId in Regex.Split(nodeId, ":[AKQJT98765432][sdhc]:?", RegexOptions.IgnoreCase))
         {
             // Each street starts from the preflop blinds, which are zero in postflop sims.
             var chipsOutOnThisStreet = new Dictionary<string, int> { { "OOP", oopPreflopChips }, { "IP", ipPreflopChips } };
@@ -162,9 +162,9 @@ public static class Helpers
             // checking.
             var betSeen = isPreflop;
 
-            int betThisStreet = 0;
+            int actionsThisStreet = 0;
             string prevAction = "";
-            foreach (var action in tmpStreetNodeId.ToUpperInvariant().Split(':'))
+            foreach (var action in streetNodeId.ToUpperInvariant().Split(':'))
             {
 
                 if (action == "R" || action == "0" || string.IsNullOrWhiteSpace(action))
@@ -175,8 +175,8 @@ public static class Helpers
                 // Acting order switches with each action; when OOP posted more preflop, IP acts
                 // first.
                 string nextActingSpot = isPreflop && oopPreflopChips > ipPreflopChips ?
-                    (betThisStreet % 2 == 0 ? "IP" : "OOP")
-                    : (betThisStreet % 2 == 0 ? "OOP" : "IP");
+                    (actionsThisStreet % 2 == 0 ? "IP" : "OOP")
+                    : (actionsThisStreet % 2 == 0 ? "OOP" : "IP");
 
                 if (action.Contains('B'))
                 {
@@ -191,11 +191,11 @@ public static class Helpers
                 else if (action.Contains('C') && betSeen && prevAction != "C")
                 {
                     // A call matches the opponent's chip total on this street.
-                    var otherPlayerNextAction = chipsOutOnThisStreet[nextActingSpot == "IP" ? "OOP" : "IP"];
-                    chipsOutOnThisStreet[nextActingSpot] = otherPlayerNextAction;
+                    var otherPlayerChips = chipsOutOnThisStreet[nextActingSpot == "IP" ? "OOP" : "IP"];
+                    chipsOutOnThisStreet[nextActingSpot] = otherPlayerChips;
                 }
                 prevAction = action;
-                betThisStreet++;
+                actionsThisStreet++;
             }
 
             // Running totals let later streets turn cumulative bet amounts into per-street
@@ -344,10 +344,10 @@ public static class Helpers
             throw new ArgumentNullException(nameof(strategy));
         }
 
-        var cateoryGroupStratsById = new Dictionary<int, List<float>>();
+        var categoryGroupStratsById = new Dictionary<int, List<float>>();
 
-        // Assumes 1326 two-card combos; each list passed in must have at least that many entries.
-        for (var handIndex = 0; handIndex < 1326; handIndex++)
+        // Each list passed in must have an entry for every two-card combo.
+        for (var handIndex = 0; handIndex < PokerHelper.TWO_CARD_HANDS_COUNT; handIndex++)
         {
             var catIndex = catByHandIndex[handIndex];
 
@@ -359,26 +359,26 @@ public static class Helpers
                 return s[handIndex] * weightOfThisHand;
             }).ToList();
 
-            if (!cateoryGroupStratsById.ContainsKey(catIndex))
+            if (!categoryGroupStratsById.ContainsKey(catIndex))
             {
-                cateoryGroupStratsById[catIndex] = [];
+                categoryGroupStratsById[catIndex] = [];
             }
 
-            if (cateoryGroupStratsById[catIndex].Count == 0)
+            if (categoryGroupStratsById[catIndex].Count == 0)
             {
-                cateoryGroupStratsById[catIndex].AddRange(weightedStratForThisHand);
+                categoryGroupStratsById[catIndex].AddRange(weightedStratForThisHand);
             }
             else
             {
                 for (var i = 0; i < strategy.Count; i++)
                 {
-                    cateoryGroupStratsById[catIndex][i] += weightedStratForThisHand[i];
+                    categoryGroupStratsById[catIndex][i] += weightedStratForThisHand[i];
                 }
             }
         }
 
         // For each strategy divide by the sum of weights for that category group
-        foreach (var kvp in cateoryGroupStratsById)
+        foreach (var kvp in categoryGroupStratsById)
         {
             var handGroupId = kvp.Key;
             var strats = kvp.Value;
@@ -389,11 +389,11 @@ public static class Helpers
             var totalWeight = strats.Sum();
             for (var i = 0; i < strats.Count; i++)
             {
-                cateoryGroupStratsById[handGroupId][i] /= totalWeight;
+                categoryGroupStratsById[handGroupId][i] /= totalWeight;
             }
         }
 
-        return cateoryGroupStratsById;
+        return categoryGroupStratsById;
     }
 
     public static Dictionary<int, float> WeightForCategoryGroup(IList<int> categoryGroup, IList<float> range)
@@ -408,16 +408,16 @@ public static class Helpers
             throw new ArgumentNullException(nameof(range));
         }
 
-        var cateoryGroupWeightsById = new Dictionary<int, float>();
+        var categoryGroupWeightsById = new Dictionary<int, float>();
         for (var i = 0; i < categoryGroup.Count; i++)
         {
             var catId = categoryGroup[i];
             // Zero-weight hands still add their category, with weight 0.
-            cateoryGroupWeightsById.TryAdd(catId, 0f);
-            cateoryGroupWeightsById[catId] += range[i];
+            categoryGroupWeightsById.TryAdd(catId, 0f);
+            categoryGroupWeightsById[catId] += range[i];
         }
 
-        return cateoryGroupWeightsById;
+        return categoryGroupWeightsById;
     }
 
     public static bool WouldNextBetBeADonk(string nodeId, bool isPreflopAndHu)
@@ -453,9 +453,8 @@ public static class Helpers
             {
                 if (prevAction.Substring(0, 1) == "B")
                 {
-                    var cost = prevAction;
                     // A call of an all-in bet goes to showdown with no more streets.
-                    if (int.Parse(cost.Substring(1, cost.Length - 1)) == effStack)
+                    if (int.Parse(prevAction.Substring(1, prevAction.Length - 1)) == effStack)
                     {
                         return NodeType.END_NODE;
                     }

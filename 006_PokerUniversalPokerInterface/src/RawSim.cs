@@ -18,8 +18,8 @@ public class RawSim
     /// <summary>
     /// One weight for each of the 1326 combos, in HAND_ORDER order.
     /// </summary>
-    public float[] StartingRangeOop { get; set; } = new float[1326];
-    public float[] StartingRangeIp { get; set; } = new float[1326];
+    public float[] StartingRangeOop { get; set; } = new float[PokerHelper.TWO_CARD_HANDS_COUNT];
+    public float[] StartingRangeIp { get; set; } = new float[PokerHelper.TWO_CARD_HANDS_COUNT];
     public Dictionary<string, float[]> EvsOop { get; set; } = new();
     public Dictionary<string, float[]> EvsIp { get; set; } = new();
 

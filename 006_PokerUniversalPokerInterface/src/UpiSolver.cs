@@ -484,10 +484,10 @@ namespace Poker.UniversalPokerInterface
 			var strats = response.Split(_splitChars, StringSplitOptions.RemoveEmptyEntries);
 			// One row per output line, each holding the whitespace-separated frequencies of that
 			// line.
-			var tmp = new float[strats.Length][];
+			var strategies = new float[strats.Length][];
 			for (var i = 0; i < strats.Length; i++)
 			{
-				tmp[i] = strats[i].Split(" ", StringSplitOptions.RemoveEmptyEntries)
+				strategies[i] = strats[i].Split(" ", StringSplitOptions.RemoveEmptyEntries)
 						.Select(f => float.Parse(f, CultureInfo.InvariantCulture)).ToArray();
 			}
 
@@ -495,10 +495,10 @@ namespace Poker.UniversalPokerInterface
 			// applies the same reversal, so rows and children stay paired by index.
 			if (ReverseActionOrder)
 			{
-				Array.Reverse(tmp);
+				Array.Reverse(strategies);
 			}
 
-			return tmp;
+			return strategies;
 		}
 
 		/// <summary>
@@ -509,13 +509,13 @@ namespace Poker.UniversalPokerInterface
 			var response = await SendCommandAsync($"show_strategy {nodeId}", true, token).ConfigureAwait(false);
 			response = response.Replace(_nan, _nanReplace).Replace(_inf, _infReplace);
 			var strats = response.Split(["\r\n", "\r", "\n"], StringSplitOptions.RemoveEmptyEntries).ToList();
-			var tmp = new float[strats.Count][];
+			var strategies = new float[strats.Count][];
 			for (var i = 0; i < strats.Count; i++)
 			{
-				tmp[i] = strats[i].Split(" ".ToCharArray(), StringSplitOptions.RemoveEmptyEntries)
+				strategies[i] = strats[i].Split(" ".ToCharArray(), StringSplitOptions.RemoveEmptyEntries)
 						.Select(f => float.Parse(f, CultureInfo.InvariantCulture)).ToArray();
 			}
-			return ReverseActionOrder ? tmp.Reverse().ToArray() : tmp;
+			return ReverseActionOrder ? strategies.Reverse().ToArray() : strategies;
 		}
 
 		public Node ShowNode(string nodeId)
@@ -694,13 +694,12 @@ namespace Poker.UniversalPokerInterface
 			var range = SendCommand(cmd);
 			range = range.Replace(_nan, _nanReplace).Replace(_inf, _infReplace);
 			var spl = range.Split(_whitespace, StringSplitOptions.RemoveEmptyEntries);
-			var tmp = new float[spl.Length];
+			var values = new float[spl.Length];
 			for (var i = 0; i < spl.Length; i++)
 			{
-				var f = spl[i];
-				tmp[i] = float.Parse(f, CultureInfo.InvariantCulture);
+				values[i] = float.Parse(spl[i], CultureInfo.InvariantCulture);
 			}
-			return tmp;
+			return values;
 		}
 
 		/// <summary>
@@ -737,8 +736,8 @@ namespace Poker.UniversalPokerInterface
 
 			var eq = eqString.Split();
 
-			// 1326 is the number of two-card combos. Entries beyond the solver's output stay zero.
-			var eqArray = new float[1326];
+			// One entry per two-card combo. Entries beyond the solver's output stay zero.
+			var eqArray = new float[PokerHelper.TWO_CARD_HANDS_COUNT];
 
 			for (var i = 0; i < eq.Length; i++)
 			{
@@ -761,7 +760,7 @@ namespace Poker.UniversalPokerInterface
 			//each chip the given player bet behind by was their chipsOut to lose no matter what
 			//note that 2.1.X and 3.0 seem to handle this differently
 
-			var evArray = new float[1326];
+			var evArray = new float[PokerHelper.TWO_CARD_HANDS_COUNT];
 			// chipsOut is added to every combo's EV. For example, a raw EV of -2.5 with chipsOut
 			// 10 becomes 7.5.
 			if (chipsOut == 0)
@@ -795,7 +794,7 @@ namespace Poker.UniversalPokerInterface
 			//each chip the given player bet behind by was their chipsOut to lose no matter what
 			//note that 2.1.X and 3.0 seem to handle this differently
 
-			var evArray = new float[1326];
+			var evArray = new float[PokerHelper.TWO_CARD_HANDS_COUNT];
 			for (var i = 0; i < ev.Length; i++)
 			{
 				// Values that fail to parse, such as "nan", leave that combo at zero rather than
@@ -966,7 +965,7 @@ namespace Poker.UniversalPokerInterface
 			var freqs = SendCommand("show_all_freqs " + type, true);
 			var spl = freqs.Split(_splitChars, StringSplitOptions.RemoveEmptyEntries);
 
-			var tmp = new Dictionary<string, float>();
+			var freqsByKey = new Dictionary<string, float>();
 			foreach (var freq in spl)
 			{
 				var x = freq.Split(_whitespace);
@@ -983,9 +982,9 @@ namespace Poker.UniversalPokerInterface
 					// dropped.
 					throw new ApplicationException();
 				}
-				tmp[keyT] = floatVal;
+				freqsByKey[keyT] = floatVal;
 			}
-			return tmp;
+			return freqsByKey;
 		}
 
 		public async Task<Dictionary<string, float>> ShowAllFreqsAsync(string type, CancellationToken token = default(CancellationToken))
@@ -993,7 +992,7 @@ namespace Poker.UniversalPokerInterface
 			var freqs = await SendCommandAsync("show_all_freqs " + type, true, token).ConfigureAwait(false);
 			var spl = freqs.Split(Environment.NewLine.ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
 
-			var tmp = new Dictionary<string, float>();
+			var freqsByKey = new Dictionary<string, float>();
 			foreach (var freq in spl)
 			{
 				var x = freq.Split(_whitespace);
@@ -1005,9 +1004,9 @@ namespace Poker.UniversalPokerInterface
 				{
 					throw new ApplicationException();
 				}
-				tmp[keyT] = floatVal;
+				freqsByKey[keyT] = floatVal;
 			}
-			return tmp;
+			return freqsByKey;
 		}
 
 		public List<string> PrintAllStrats()
@@ -1048,13 +1047,13 @@ namespace Poker.UniversalPokerInterface
 		/// </summary>
 		private void GetAllPreflopLines(string nodeId, List<string> allPreflopLines)
 		{
-			var nodeChildren = ShowNode(nodeId);
-			if (nodeChildren.Type == NodeType.SPLIT_NODE)
+			var node = ShowNode(nodeId);
+			if (node.Type == NodeType.SPLIT_NODE)
 			{
 				allPreflopLines.Add(nodeId);
 				return;
 			}
-			if (nodeChildren.Type == NodeType.END_NODE)
+			if (node.Type == NodeType.END_NODE)
 			{
 				return;
 			}

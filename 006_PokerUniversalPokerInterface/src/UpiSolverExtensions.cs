@@ -64,10 +64,10 @@ namespace Poker.UniversalPokerInterface
             var node = await solver.ShowNodeAsync(nodeId).ConfigureAwait(false);
             // Stacks are the effective stack minus chips invested, so both players are treated as
             // starting with the same amount.
-            var OopChipsOut = startStack - node.OOPChipsInvested;
-            var IpChipsOut = startStack - node.IPChipsInvested;
+            var oopStack = startStack - node.OOPChipsInvested;
+            var ipStack = startStack - node.IPChipsInvested;
 
-            return new Dictionary<string, int> { {"OOP", OopChipsOut }, {"IP", IpChipsOut } };
+            return new Dictionary<string, int> { {"OOP", oopStack }, {"IP", ipStack } };
 
         }
 

@@ -19,7 +19,7 @@ public partial class UpiSolverRaw : IUpiSolver
 	private Dictionary<RelativePosition, Dictionary<string, float[]>> _cachedRanges = new();
 
 	/// <summary>
-	/// Runs one task per combo, 1326 in all, and returns the EVs in hand-index order. Throws if no
+	/// Runs one task per combo and returns the EVs in hand-index order. Throws if no
 	/// sim is loaded.
 	/// </summary>
 	public async Task<float[]> CalcEvAsync(RelativePosition position, string nodeId, int chipsOut = 0, CancellationToken token = default)
@@ -29,11 +29,11 @@ public partial class UpiSolverRaw : IUpiSolver
 			throw new InvalidOperationException("Sim not loaded");
 		}
 
-		List<Task<float>> tasks = new(1326);
+		List<Task<float>> tasks = new(PokerHelper.TWO_CARD_HANDS_COUNT);
 
 		var heroEvs = (position == RelativePosition.Ip ? _sim.EvsIp : _sim.EvsOop);
 
-		for (int handIndex = 0; handIndex < 1326; handIndex++)
+		for (int handIndex = 0; handIndex < PokerHelper.TWO_CARD_HANDS_COUNT; handIndex++)
 		{
 			// Copy the loop variable so each task keeps its own hand index.
 			int innerHandIndex = handIndex;
@@ -90,8 +90,7 @@ public partial class UpiSolverRaw : IUpiSolver
 				var allRangeStratProductInOrder = _cachedRanges[relativePositionToActAtCurrentNode][nodeId];
 				for (int j = 0; j < allRangeStratProductInOrder.Length; j++)
 				{
-					bool b1 = blockedHands[j];
-					if (b1) continue;
+					if (blockedHands[j]) continue;
 					combosNotBlocked += allRangeStratProductInOrder[j];
 					combosSelectedForBoth += allRangeStratProductInOrder[j] * childNodeStrategy[j];
 				}
@@ -124,9 +123,9 @@ public partial class UpiSolverRaw : IUpiSolver
 		return Task.FromResult(_sim.Result);
 	}
 
-	public async Task<bool> LoadTreeAsync(string s, CancellationToken token = default)
+	public async Task<bool> LoadTreeAsync(string filePath, CancellationToken token = default)
 	{
-		return await LoadTreeAsync(await File.ReadAllBytesAsync(s, token), token).ConfigureAwait(false);
+		return await LoadTreeAsync(await File.ReadAllBytesAsync(filePath, token), token).ConfigureAwait(false);
 	}
 
 	public async Task<bool> LoadTreeAsync(byte[] data, CancellationToken token = default)
@@ -159,11 +158,11 @@ public partial class UpiSolverRaw : IUpiSolver
 		_sim.Pot = reader.ReadInt32();
 
 		// Starting Ranges (1326 * 2)
-		for (int i = 0; i < 1326; i++)
+		for (int i = 0; i < PokerHelper.TWO_CARD_HANDS_COUNT; i++)
 		{
 			_sim.StartingRangeOop[i] = reader.ReadSingle();
 		}
-		for (int i = 0; i < 1326; i++)
+		for (int i = 0; i < PokerHelper.TWO_CARD_HANDS_COUNT; i++)
 		{
 			_sim.StartingRangeIp[i] = reader.ReadSingle();
 		}
@@ -201,11 +200,10 @@ public partial class UpiSolverRaw : IUpiSolver
 			var numChildrenWithStrats = reader.ReadInt32();
 			for (var j = 0; j < numChildrenWithStrats; j++)
 			{
-				_sim.Strategies[id].Add(new float[1326]);
-				for (int k = 0; k < 1326; k++)
+				_sim.Strategies[id].Add(new float[PokerHelper.TWO_CARD_HANDS_COUNT]);
+				for (int k = 0; k < PokerHelper.TWO_CARD_HANDS_COUNT; k++)
 				{
-					var str = reader.ReadSingle();
-					_sim.Strategies[id][j][k] = str;
+					_sim.Strategies[id][j][k] = reader.ReadSingle();
 				}
 			}
 
@@ -214,10 +212,10 @@ public partial class UpiSolverRaw : IUpiSolver
 			// 0.2 for the last child.
 			if (_sim.Strategies[id].Count < _nodeChildrenLookup[id].Length)
 			{
-				var range = _nodeLookup[id].Type == NodeType.IP_DEC ? "IP" : "OOP";
-				var startingRange = range == "IP" ? _sim.StartingRangeIp : _sim.StartingRangeOop;
-				float[] checkStrat = new float[1326];
-				for (int handIndex = 0; handIndex < 1326; handIndex++)
+				var actingPosition = _nodeLookup[id].Type == NodeType.IP_DEC ? "IP" : "OOP";
+				var startingRange = actingPosition == "IP" ? _sim.StartingRangeIp : _sim.StartingRangeOop;
+				float[] checkStrat = new float[PokerHelper.TWO_CARD_HANDS_COUNT];
+				for (int handIndex = 0; handIndex < PokerHelper.TWO_CARD_HANDS_COUNT; handIndex++)
 				{
 					// Hands the player never holds get 0 for the rebuilt child too, so they still
 					// total 0 across every child.
@@ -241,8 +239,8 @@ public partial class UpiSolverRaw : IUpiSolver
 		{
 			if (_nodeLookup[id].Type is NodeType.END_NODE or NodeType.SPLIT_NODE)
 			{
-				_sim.EvsOop[id] = new float[1326];
-				for (int i = 0; i < 1326; i++)
+				_sim.EvsOop[id] = new float[PokerHelper.TWO_CARD_HANDS_COUNT];
+				for (int i = 0; i < PokerHelper.TWO_CARD_HANDS_COUNT; i++)
 				{
 					_sim.EvsOop[id][i] = reader.ReadSingle();
 				}
@@ -254,8 +252,8 @@ public partial class UpiSolverRaw : IUpiSolver
 		{
 			if (_nodeLookup[id].Type is NodeType.END_NODE or NodeType.SPLIT_NODE)
 			{
-				_sim.EvsIp[id] = new float[1326];
-				for (int i = 0; i < 1326; i++)
+				_sim.EvsIp[id] = new float[PokerHelper.TWO_CARD_HANDS_COUNT];
+				for (int i = 0; i < PokerHelper.TWO_CARD_HANDS_COUNT; i++)
 				{
 					_sim.EvsIp[id][i] = reader.ReadSingle();
 				}
@@ -374,12 +372,12 @@ public partial class UpiSolverRaw : IUpiSolver
 		// Cached arrays are copied before they are returned, so callers can't change the cache.
 		if (_cachedRanges[pos].TryGetValue(nodeId, out float[]? cached))
 		{
-			var toRet = new float[1326];
+			var toRet = new float[PokerHelper.TWO_CARD_HANDS_COUNT];
 			cached.CopyTo(toRet, 0);
 			return toRet;
 		}
 
-		float[] range = new float[1326];
+		float[] range = new float[PokerHelper.TWO_CARD_HANDS_COUNT];
 		if (pos == RelativePosition.Ip)
 		{
 			_sim.StartingRangeIp.CopyTo(range, 0);
@@ -530,26 +528,26 @@ public partial class UpiSolverRaw : IUpiSolver
 	private void SetBlockedHandsLookup()
 	{
 		_blockedHandsLookup = new Dictionary<int, bool[]>();
-		var blockedRangeStringToRangeStrats = new Dictionary<int, List<bool>>();
-		for (int i1 = 0; i1 < Helpers.HAND_ORDER.Count; i1++)
+		var blockedByHandIndex = new Dictionary<int, List<bool>>();
+		for (int heroIndex = 0; heroIndex < Helpers.HAND_ORDER.Count; heroIndex++)
 		{
-			var heroCombo = Helpers.HAND_ORDER[i1];
-			blockedRangeStringToRangeStrats[i1] = new List<bool>();
-			for (int i2 = 0; i2 < 1326; i2++)
+			var heroCombo = Helpers.HAND_ORDER[heroIndex];
+			blockedByHandIndex[heroIndex] = new List<bool>();
+			for (int villainIndex = 0; villainIndex < PokerHelper.TWO_CARD_HANDS_COUNT; villainIndex++)
 			{
-				var villCombo = Helpers.HAND_ORDER[i2];
+				var villCombo = Helpers.HAND_ORDER[villainIndex];
 				// Marks combos that share a card with the hero's combo, reading each combo as a
 				// four-character rank-suit string. Each card of one combo is compared with each
 				// card of the other.
-				var dupes = villCombo[0] == heroCombo[0] && villCombo[1] == heroCombo[1] ||
+				var sharesCard = villCombo[0] == heroCombo[0] && villCombo[1] == heroCombo[1] ||
 							villCombo[2] == heroCombo[0] && villCombo[3] == heroCombo[1] ||
 							villCombo[0] == heroCombo[2] && villCombo[1] == heroCombo[3] ||
 							villCombo[2] == heroCombo[2] && villCombo[3] == heroCombo[3];
 
-				blockedRangeStringToRangeStrats[i1].Add(dupes);
+				blockedByHandIndex[heroIndex].Add(sharesCard);
 			}
 		}
-		foreach (var (key, value) in blockedRangeStringToRangeStrats)
+		foreach (var (key, value) in blockedByHandIndex)
 		{
 			_blockedHandsLookup[key] = value.ToArray();
 		}

@@ -191,7 +191,7 @@ namespace Poker.UniversalPokerInterface.Scripting
 
             // OOP acting first on a new street after IP was the last to bet on the previous
             // street. Sizes from the donk lists are used here.
-            bool isCheckingBack = actingPosition == RelativePosition.OOP
+            bool isDonkBet = actingPosition == RelativePosition.OOP
                                   && wasIpLastToBetPreviousStreet
                                   && !hasBetOnCurrentStreet;
 
@@ -211,7 +211,7 @@ namespace Poker.UniversalPokerInterface.Scripting
 
 
             List<string> sizesInSyntaxFormat = actingPosition == RelativePosition.OOP
-                ? GetOopSizes(betConfig, street, streetBetCount, isCheckingBack).ToList()
+                ? GetOopSizes(betConfig, street, streetBetCount, isDonkBet).ToList()
                 : GetIpSizes(betConfig, street, streetBetCount).ToList();
 
             List<float> sizesInChips = GetSizesInChips(betConfig,
@@ -225,7 +225,7 @@ namespace Poker.UniversalPokerInterface.Scripting
                                                        street,
                                                        streetBetCount,
                                                        lastBetSize,
-                                                       isDonkBet: isCheckingBack,
+                                                       isDonkBet: isDonkBet,
                                                        lastBetOnCurrentStreet);
 
             float? existingChipsOut = null;
@@ -234,8 +234,8 @@ namespace Poker.UniversalPokerInterface.Scripting
             // is offered again, merging keeps it intact.
             if (!string.IsNullOrWhiteSpace(currentLine))
             {
-                float chipsOutZ = float.Parse(currentLine.Split(' ').Last());
-                if (sizesInChips.Contains(chipsOutZ)) existingChipsOut = chipsOutZ;
+                float previousChipsOut = float.Parse(currentLine.Split(' ').Last());
+                if (sizesInChips.Contains(previousChipsOut)) existingChipsOut = previousChipsOut;
             }
 
             // A check or zero-chip action is always kept through merging, and it overrides the
@@ -365,8 +365,8 @@ namespace Poker.UniversalPokerInterface.Scripting
         {
             float higherChipsOut = chipsOut1 > chipsOut2 ? chipsOut1 : chipsOut2;
             float lowerChipsOut = chipsOut1 < chipsOut2 ? chipsOut1 : chipsOut2;
-            float lastBetOnCurrenStreet = Math.Abs(higherChipsOut - lowerChipsOut);
-            return startingPot + higherChipsOut + lowerChipsOut + lastBetOnCurrenStreet;
+            float betToCall = Math.Abs(higherChipsOut - lowerChipsOut);
+            return startingPot + higherChipsOut + lowerChipsOut + betToCall;
         }
 
         /// <summary>
@@ -552,9 +552,9 @@ namespace Poker.UniversalPokerInterface.Scripting
         {
             float lowerChipsOut = ipChipsOut < oopChipsOut ? ipChipsOut : oopChipsOut;
             float higherChipsOut = ipChipsOut > oopChipsOut ? ipChipsOut : oopChipsOut;
-            float lastBetOnCurrenStreet = Math.Abs(higherChipsOut - lowerChipsOut);
-            float potSize = startingPot + higherChipsOut + lowerChipsOut + lastBetOnCurrenStreet;       
-            float remainingStack = startingEffStack - lowerChipsOut - lastBetOnCurrenStreet; // so if oop won't call an allin or the raise in consideration is allin, the remaining stack is the current stack
+            float betToCall = Math.Abs(higherChipsOut - lowerChipsOut);
+            float potSize = startingPot + higherChipsOut + lowerChipsOut + betToCall;       
+            float remainingStack = startingEffStack - lowerChipsOut - betToCall; // so if oop won't call an allin or the raise in consideration is allin, the remaining stack is the current stack
             
             if ((remainingStack / potSize) * 100 > betConfig.AddAllinIfLessThanPercentOfPot) return false;
             
@@ -581,7 +581,7 @@ namespace Poker.UniversalPokerInterface.Scripting
         /// geometric over N bets, g snaps to the nearest geometric size, and no suffix is a pot
         /// percent. Bad numbers throw.
         /// </summary>
-        public static float ConvertSyntaxSizeToChips(float startingPot, float chipsOut1, float chipsOut2, string sizeInSyntax, float startingStack, float minBetInChips, float allinThresholdStartingStack, float allinThresholdCurrentStack, float lastBetSize, float lastBetOnCurrenStreet)
+        public static float ConvertSyntaxSizeToChips(float startingPot, float chipsOut1, float chipsOut2, string sizeInSyntax, float startingStack, float minBetInChips, float allinThresholdStartingStack, float allinThresholdCurrentStack, float lastBetSize, float lastBetOnCurrentStreet)
         {
             float higherChipsOut = Math.Max(chipsOut1, chipsOut2);
             float lowerChipsOut = Math.Min(chipsOut1, chipsOut2);
@@ -598,7 +598,7 @@ namespace Poker.UniversalPokerInterface.Scripting
                 //some solvers don't allow raises below overbet last bet, so we need a dif way of calculating this. we use last bet action militplier
                 // higherChipsOut less the last bet on the street is what each player had in
                 // before this street.
-                actionInChips = (lastBetOnCurrenStreet * multiplier) - lastBet - (lowerChipsOut - (higherChipsOut - lastBetOnCurrenStreet));
+                actionInChips = (lastBetOnCurrentStreet * multiplier) - lastBet - (lowerChipsOut - (higherChipsOut - lastBetOnCurrentStreet));
             }
             else if (sizeInSyntax.EndsWith("x"))
             {

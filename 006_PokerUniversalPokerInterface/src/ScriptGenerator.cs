@@ -186,10 +186,6 @@ namespace Poker.UniversalPokerInterface
         public float OopMes { get; set; }
         public float IpMes { get; set; }
         public float ExploitableFor { get; set; }
-
-        public SimResult()
-        {
-        }
     }
 }
 
@@ -214,20 +210,20 @@ namespace Poker.UniversalPokerInterface
             Poker.Enums.Street street = PokerHelper.GetStreetFromCardCount(Config.Board.Count);
 
             // On the flop the converter receives the regular turn and river bet sizes.
-            string turn_betSizes = Config.TurnConfig_BetSize;
-            string river_betSizes = Config.RiverConfig_BetSize;
+            string turnBetSizes = Config.TurnConfig_BetSize;
+            string riverBetSizes = Config.RiverConfig_BetSize;
             if (street == Poker.Enums.Street.Turn)
             {
                 // A donk first bet on the turn swaps in the turn donk sizes for the regular turn
                 // bet sizes. The river keeps its non-recalc bet sizes.
-                turn_betSizes = isFirstBetADonk ? Config.TurnConfig_DonkBetSize : Config.TurnConfig_BetSize;
-                river_betSizes = Config.RiverConfig_BetSize;
+                turnBetSizes = isFirstBetADonk ? Config.TurnConfig_DonkBetSize : Config.TurnConfig_BetSize;
+                riverBetSizes = Config.RiverConfig_BetSize;
             }
             else if (street == Poker.Enums.Street.River)
             {
                 // On the river only the _Recalc variants are sent. A donk first bet takes the donk
                 // sizes, and the turn sizes stay empty.
-                river_betSizes = isFirstBetADonk ? Config.RiverConfig_DonkBetSize_Recalc : Config.RiverConfig_BetSize_Recalc;
+                riverBetSizes = isFirstBetADonk ? Config.RiverConfig_DonkBetSize_Recalc : Config.RiverConfig_BetSize_Recalc;
             }
             // The recalc fields are used only when the board already has five cards. On the flop
             // and turn the plain river fields apply.
@@ -260,11 +256,11 @@ namespace Poker.UniversalPokerInterface
                 $"#FlopConfig.RaiseSize#{Config.FlopConfig_RaiseSize}",
                 $"#FlopConfig.AddAllin#{Config.FlopConfig_AddAllin}",
                 $"#FlopConfig.DonkBetSize#{Config.FlopConfig_DonkBetSize}",
-                $"#TurnConfig.BetSize#{turn_betSizes}",
+                $"#TurnConfig.BetSize#{turnBetSizes}",
                 $"#TurnConfig.RaiseSize#{Config.TurnConfig_RaiseSize}",
                 $"#TurnConfig.AddAllin#{Config.TurnConfig_AddAllin}",
                 $"#TurnConfig.DonkBetSize#{Config.TurnConfig_DonkBetSize}",
-                $"#RiverConfig.BetSize#{river_betSizes}",
+                $"#RiverConfig.BetSize#{riverBetSizes}",
                 $"#RiverConfig.RaiseSize#{(useRecalc ? Config.RiverConfig_RaiseSize_Recalc : Config.RiverConfig_RaiseSize)}",
                 $"#RiverConfig.AddAllin#{(useRecalc ? Config.RiverConfig_AddAllin_Recalc : Config.RiverConfig_AddAllin)}",
                 $"#RiverConfig.DonkBetSize#{(useRecalc ? Config.RiverConfig_DonkBetSize_Recalc : Config.RiverConfig_DonkBetSize)}",
@@ -356,8 +352,8 @@ namespace Poker.UniversalPokerInterface
                 // before throwing.
                 if (output.Count == 0)
                 {
-                    string stderr_output = stderrTask.Result;
-                    Log.Error("ScriptGenerator failed with {StdError}", stderr_output);
+                    string stderrOutput = stderrTask.Result;
+                    Log.Error("ScriptGenerator failed with {StdError}", stderrOutput);
                     throw new ApplicationException("Failed to create script from configuration file");
                 }
 
@@ -366,9 +362,9 @@ namespace Poker.UniversalPokerInterface
                 output.Add($"set_threads {Config.Threads}");
 
                 // Scale accuracy by pot-size, in case game has been started with non-default pot
-                float actual_accuracy = Config.Pot * (Config.Accuracy / 100f);
+                float actualAccuracy = Config.Pot * (Config.Accuracy / 100f);
 
-                output.Add(FormattableString.Invariant($"set_accuracy {actual_accuracy}"));
+                output.Add(FormattableString.Invariant($"set_accuracy {actualAccuracy}"));
                 // -1 or less means no time limit. Zero still produces "go 0 seconds".
                 if (Config.GoSeconds > -1)
                 {
