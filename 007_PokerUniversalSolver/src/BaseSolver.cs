@@ -5,9 +5,9 @@ public class BaseSolver
     public static Dictionary<string, float> ConvertRangeFloatsToDictionary(List<float> floats)
     {
         var dict = new Dictionary<string, float>();
-        // The list must hold at least 1326 entries in HandOrder order; fewer throws, extra ones
+        // The list must hold an entry for every hand in HandOrder order; fewer throws, extra ones
         // are ignored.
-        for(var i = 0; i < 1326; i++)
+        for(var i = 0; i < PokerHelper.TWO_CARD_HANDS_COUNT; i++)
         {
             var hand = PokerHelper.HandOrder[i];
             var freq = floats[i];
@@ -22,8 +22,8 @@ public class BaseSolver
         List<float> comboGroupFloats)
     {
         var dict = new Dictionary<string, float>();
-        // The list must hold at least 169 entries in ComboGroupOrder order.
-        for(var i = 0; i < 169; i++)
+        // The list must hold an entry for every combo group in ComboGroupOrder order.
+        for(var i = 0; i < PokerHelper.TWO_CARD_COMBO_GROUP_COUNT; i++)
         {
             var comboGroup = PokerHelper.ComboGroupOrder[i];
             var freq = comboGroupFloats[i];
@@ -38,14 +38,14 @@ public class BaseSolver
     {
         var floats = new Dictionary<string, float>();
         // Unlike the other helpers, this checks the exact count before reading.
-        if (comboGroupRange.Count != 169)
+        if (comboGroupRange.Count != PokerHelper.TWO_CARD_COMBO_GROUP_COUNT)
         {
             throw new ArgumentException($"List has {comboGroupRange.Count} elements but should " +
-                                        $"have {169}");
+                                        $"have {PokerHelper.TWO_CARD_COMBO_GROUP_COUNT}");
 
         }
 
-        for(var i = 0; i < 169; i++)
+        for(var i = 0; i < PokerHelper.TWO_CARD_COMBO_GROUP_COUNT; i++)
         {
             var comboGroup = PokerHelper.ComboGroupOrder[i];
             var comboGroupFreq = comboGroupRange[i];

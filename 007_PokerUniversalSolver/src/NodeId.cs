@@ -140,7 +140,7 @@ namespace Poker.UniversalSolver
             return actions;
         }
 
-        private static List<AbsolutePosition> RemovePrefopFoldedPlayers(string nodeId, int tableSize, StraddleType straddleType = StraddleType.None)
+        private static List<AbsolutePosition> RemovePreflopFoldedPlayers(string nodeId, int tableSize, StraddleType straddleType = StraddleType.None)
         {
             nodeId = nodeId.ToUpperInvariant();
             var cardExpression = "[AKQJTakqjt98765432][SDHCsdhc]";
@@ -188,7 +188,7 @@ namespace Poker.UniversalSolver
             {
                 var postflopNodeId = streets[1];
                 // Only preflop folds are replayed here, in the straddle's preflop seat order.
-                var positions = RemovePrefopFoldedPlayers(preflopNodeId, tableSize, straddleType);
+                var positions = RemovePreflopFoldedPlayers(preflopNodeId, tableSize, straddleType);
 
                 return GetActionLabelsFromPostflopNodeId(postflopNodeId, positions, straddleType, tableSize);
             }
@@ -200,10 +200,10 @@ namespace Poker.UniversalSolver
             int tableSize, float sbChipsPre, float bbChipsPre, float ante, StraddleType straddleType, float bbChipsPost = 0)
         {
             var chips = new Dictionary<string, Dictionary<AbsolutePosition, ChipsOut>>();
-            var defaultChipsOut = new Dictionary<AbsolutePosition, ChipsOut>();
-            var chipsOutStreet2 = new Dictionary<AbsolutePosition, float>();
-            var chipsOutStreet3 = new Dictionary<AbsolutePosition, float>();
-            var chipsOutStreet4 = new Dictionary<AbsolutePosition, float>();
+            var runningChipsOut = new Dictionary<AbsolutePosition, ChipsOut>();
+            var preflopChipsOut = new Dictionary<AbsolutePosition, float>();
+            var flopChipsOut = new Dictionary<AbsolutePosition, float>();
+            var turnChipsOut = new Dictionary<AbsolutePosition, float>();
             var positions = PokerHelper.GetAbsolutePositions(tableSize, straddleType);
             // With fewer than two seats, ElementAtOrDefault returns the enum default instead of
             // throwing.
@@ -211,7 +211,7 @@ namespace Poker.UniversalSolver
             var straddle2Position = positions.Last();
             foreach (var position in positions)
             {
-                chipsOutStreet3.Add(position, 0);
+                flopChipsOut.Add(position, 0);
 
                 var playerInitialChips = position switch
                 {
@@ -243,7 +243,7 @@ namespace Poker.UniversalSolver
                     playerInitialChips += bbChipsPre * 2;
                 }
 
-                defaultChipsOut.Add(position, new ChipsOut(playerInitialChips, playerInitialChips));
+                runningChipsOut.Add(position, new ChipsOut(playerInitialChips, playerInitialChips));
             }
 
 
@@ -267,20 +267,19 @@ namespace Poker.UniversalSolver
                 var position = positions[i];
 
                 // The first card token marks the end of preflop: each seat's preflop amount is
-                // saved as street-2 chips, seats are reordered for postflop, and current-street
-                // chips are cleared.
+                // saved, seats are reordered for postflop, and current-street chips are cleared.
                 if (!streetCompleted && PokerHelper.CARD_REGEX.IsMatch(id))
                 {
-                    foreach (var position2 in positions)
-                        chipsOutStreet2[position2] = defaultChipsOut[position2].CurrentStreet;
+                    foreach (var seat in positions)
+                        preflopChipsOut[seat] = runningChipsOut[seat].CurrentStreet;
                     streetCompleted = true;
                     positions = GetPostflopOrder(positions, tableSize);
                     i = 0;
                     lastAction = 0;
-                    ResetCurrentStreetChips(defaultChipsOut);
+                    ResetCurrentStreetChips(runningChipsOut);
                     // Every snapshot copies each ChipsOut, so later changes to the running state
                     // do not alter keys already stored.
-                    chips[key] = defaultChipsOut.Select(x => x).ToDictionary(x => x.Key, x => new ChipsOut(x.Value.CurrentStreet, x.Value.Total));
+                    chips[key] = runningChipsOut.Select(x => x).ToDictionary(x => x.Key, x => new ChipsOut(x.Value.CurrentStreet, x.Value.Total));
                     continue;
                 }
 
@@ -290,30 +289,29 @@ namespace Poker.UniversalSolver
                 // ended.
                 if (PokerHelper.CARD_REGEX.IsMatch(id))
                 {
-                    //copy the street 2 chips out to street3/4
                     if (street == Street.Turn)
                     {
-                        foreach (var position2 in positions)
+                        foreach (var seat in positions)
                         {
-                            chipsOutStreet3[position2] = defaultChipsOut[position2].CurrentStreet;
+                            flopChipsOut[seat] = runningChipsOut[seat].CurrentStreet;
                         }
                     }
                     if (street == Street.River)
                     {
-                        foreach (var position2 in positions)
+                        foreach (var seat in positions)
                         {
-                            chipsOutStreet4[position2] = defaultChipsOut[position2].CurrentStreet;
+                            turnChipsOut[seat] = runningChipsOut[seat].CurrentStreet;
                         }
                     }
                     lastAction = 0;
                     i = 0;
-                    ResetCurrentStreetChips(defaultChipsOut);
-                    chips[key] = defaultChipsOut.Select(x => x).ToDictionary(x => x.Key, x => new ChipsOut(x.Value.CurrentStreet, x.Value.Total));
+                    ResetCurrentStreetChips(runningChipsOut);
+                    chips[key] = runningChipsOut.Select(x => x).ToDictionary(x => x.Key, x => new ChipsOut(x.Value.CurrentStreet, x.Value.Total));
                 }
                 else if (id == "f")
                 {
                     positions.RemoveAt(i);
-                    chips[key] = defaultChipsOut.Select(x => x).ToDictionary(x => x.Key, x => new ChipsOut(x.Value.CurrentStreet, x.Value.Total));
+                    chips[key] = runningChipsOut.Select(x => x).ToDictionary(x => x.Key, x => new ChipsOut(x.Value.CurrentStreet, x.Value.Total));
                     continue;
                 }
                 else
@@ -324,26 +322,26 @@ namespace Poker.UniversalSolver
                         {
                             // A preflop call uses positions[i], which is the same seat as position
                             // here.
-                            defaultChipsOut[positions[i]].CurrentStreet = lastAction;
-                            defaultChipsOut[positions[i]].Total = lastAction + ante;
+                            runningChipsOut[positions[i]].CurrentStreet = lastAction;
+                            runningChipsOut[positions[i]].Total = lastAction + ante;
                         }
                         else if (street == Street.Flop)
                         {
-                            defaultChipsOut[position].CurrentStreet = lastAction;
+                            runningChipsOut[position].CurrentStreet = lastAction;
                             // Postflop Total is this street's amount plus the amounts saved from
                             // earlier streets, so it depends on those saved values being filled
                             // in.
-                            defaultChipsOut[position].Total = lastAction + chipsOutStreet2[position];
+                            runningChipsOut[position].Total = lastAction + preflopChipsOut[position];
                         }
                         else if (street == Street.Turn)
                         {
-                            defaultChipsOut[position].CurrentStreet = lastAction;
-                            defaultChipsOut[position].Total = lastAction + chipsOutStreet2[position] + chipsOutStreet3[position];
+                            runningChipsOut[position].CurrentStreet = lastAction;
+                            runningChipsOut[position].Total = lastAction + preflopChipsOut[position] + flopChipsOut[position];
                         }
                         else if (street == Street.River)
                         {
-                            defaultChipsOut[position].CurrentStreet = lastAction;
-                            defaultChipsOut[position].Total = lastAction + chipsOutStreet4[position] + chipsOutStreet3[position] + chipsOutStreet2[position];
+                            runningChipsOut[position].CurrentStreet = lastAction;
+                            runningChipsOut[position].Total = lastAction + turnChipsOut[position] + flopChipsOut[position] + preflopChipsOut[position];
                         }
                     }
                     else if (id[0] == 'b')
@@ -353,30 +351,30 @@ namespace Poker.UniversalSolver
 
                         if (!streetCompleted)
                         {
-                            defaultChipsOut[position].CurrentStreet = lastAction;
-                            defaultChipsOut[position].Total = lastAction + ante;
+                            runningChipsOut[position].CurrentStreet = lastAction;
+                            runningChipsOut[position].Total = lastAction + ante;
                         }
                         else if (street == Street.Flop)
                         {
-                            defaultChipsOut[position].CurrentStreet = lastAction;
-                            defaultChipsOut[position].Total = lastAction + chipsOutStreet2[position];
+                            runningChipsOut[position].CurrentStreet = lastAction;
+                            runningChipsOut[position].Total = lastAction + preflopChipsOut[position];
                         }
                         else if (street == Street.Turn)
                         {
-                            defaultChipsOut[position].CurrentStreet = lastAction;
-                            defaultChipsOut[position].Total = lastAction + chipsOutStreet2[position] + chipsOutStreet3[position];
+                            runningChipsOut[position].CurrentStreet = lastAction;
+                            runningChipsOut[position].Total = lastAction + preflopChipsOut[position] + flopChipsOut[position];
                         }
                         else if (street == Street.River)
                         {
-                            defaultChipsOut[position].CurrentStreet = lastAction;
-                            defaultChipsOut[position].Total = lastAction + chipsOutStreet4[position] + chipsOutStreet3[position] + chipsOutStreet2[position];
+                            runningChipsOut[position].CurrentStreet = lastAction;
+                            runningChipsOut[position].Total = lastAction + turnChipsOut[position] + flopChipsOut[position] + preflopChipsOut[position];
                         }
                     }
                     // Root markers do not consume a seat, but folds skip this increment because
                     // RemoveAt already shifts the next seat into index i.
                     if (id != "r" && id != "0")
                         i++;
-                    chips[key] = defaultChipsOut.Select(x => x).ToDictionary(x => x.Key, x => new ChipsOut(x.Value.CurrentStreet, x.Value.Total));
+                    chips[key] = runningChipsOut.Select(x => x).ToDictionary(x => x.Key, x => new ChipsOut(x.Value.CurrentStreet, x.Value.Total));
                 }
             }
 
@@ -563,7 +561,7 @@ namespace Poker.UniversalSolver
             // be right at the board deal, so every remaining seat is reported with zero chips.
             if (streets.Count == 1 && PokerHelper.CARD_REGEX.IsMatch(nodeId))
             {
-                var positions = RemovePrefopFoldedPlayers(preflopNodeId, tableSize, straddleType);
+                var positions = RemovePreflopFoldedPlayers(preflopNodeId, tableSize, straddleType);
 
                 return new Dictionary<string, Dictionary<AbsolutePosition, List<float>>>
                 {
@@ -574,7 +572,7 @@ namespace Poker.UniversalSolver
             if (streets.Count > 1)
             {
                 var postflopNodeId = streets[1];
-                var positions = RemovePrefopFoldedPlayers(preflopNodeId, tableSize, straddleType);
+                var positions = RemovePreflopFoldedPlayers(preflopNodeId, tableSize, straddleType);
 
                 var results = GetPlayersChipsOutPostflop(postflopNodeId, positions, straddleType, tableSize);
                 // Greedy match up to the last three-card run, so each postflop key gets back the
@@ -695,17 +693,17 @@ namespace Poker.UniversalSolver
             }
 
             var finalChipsRemaining = chipsRemaining.ToDictionary(x => x.Key, x => x.Value);
-            var foldedPositions = new Dictionary<AbsolutePosition, bool>();
+            var hasActed = new Dictionary<AbsolutePosition, bool>();
             foreach (var position in positions)
             {
-                foldedPositions.Add(position, false);
+                hasActed.Add(position, false);
             }
 
-            int i2 = 0;
+            int positionIndex = 0;
             var isPreflop = true;
             // Preflop, the bet to match starts at 1, that is one big blind, after the conversion
             // above.
-            var lastAction = (float)1;
+            var lastAction = 1f;
             var remainingActions = positions.Count - 1;
             foreach (var id in ids)
             {
@@ -716,12 +714,12 @@ namespace Poker.UniversalSolver
                 if (positions.Count == 1)
                     return NodeType.End;
 
-                if (i2 > positions.Count - 1)
-                    i2 = 0;
+                if (positionIndex > positions.Count - 1)
+                    positionIndex = 0;
 
                 if (PokerHelper.CARD_REGEX.IsMatch(id))
                 {
-                    i2 = 0;
+                    positionIndex = 0;
                     lastAction = 0;
                     isPreflop = false;
                     // Each street's amounts are street totals, so they come off what was left
@@ -730,37 +728,36 @@ namespace Poker.UniversalSolver
                     positions = GetPostflopOrder(positions, startingStacks.Count);
                     foreach (var position in positions)
                     {
-                        // foldedPositions actually marks whether a seat has acted on this street;
-                        // it is cleared for each new street.
-                        foldedPositions[position] = false;
+                        // hasActed is cleared for each new street.
+                        hasActed[position] = false;
                     }
                     continue;
                 }
                 if (id[0] == 'f')
                 {
                     remainingActions--;
-                    var position = positions[i2];
+                    var position = positions[positionIndex];
                     finalChipsRemaining.Remove(position);
-                    positions.RemoveAt(i2);
-                    foldedPositions.Remove(position);
+                    positions.RemoveAt(positionIndex);
+                    hasActed.Remove(position);
                     continue;
                 }
                 if (id[0] == 'b')
                 {
                     lastAction = float.Parse(id[1..], CultureInfo.InvariantCulture);
-                    var unbetChips = chipsRemaining[positions[i2]];
-                    finalChipsRemaining[positions[i2]] = unbetChips - lastAction;
+                    var unbetChips = chipsRemaining[positions[positionIndex]];
+                    finalChipsRemaining[positions[positionIndex]] = unbetChips - lastAction;
                     // A bet or raise reopens the action, so every other remaining seat must act
                     // again.
-                    foldedPositions[positions[i2]] = true;
+                    hasActed[positions[positionIndex]] = true;
                     remainingActions = positions.Count - 1;
                 }
                 else if (id[0] == 'c')
                 {
-                    var position = positions[i2];
+                    var position = positions[positionIndex];
 
                     remainingActions--;
-                    foldedPositions[position] = true;
+                    hasActed[position] = true;
                     // When the big blind calls an unraised pot, the preflop round is closed.
                     if (isPreflop && position == AbsolutePosition.BigBlind && lastAction == 1)
                     {
@@ -774,12 +771,12 @@ namespace Poker.UniversalSolver
                         finalChipsRemaining[position] = unbetChips - lastAction;
                     }
                 }
-                i2++;
+                positionIndex++;
             }
             if (positions.Count == 1)
                 return NodeType.End;
 
-            if (foldedPositions.Any(x => x.Value == false))
+            if (hasActed.Any(x => x.Value == false))
                 return NodeType.Decision;
             if (remainingActions > 0)
                 return NodeType.Decision;

@@ -1,10 +1,4 @@
 using Poker.Enums;
-using System.Diagnostics.CodeAnalysis;
-using System.Diagnostics.Contracts;
-using System.Diagnostics.Tracing;
-using System.Linq.Expressions;
-using System.Reflection.Metadata;
-using System.Runtime.CompilerServices;
 
 namespace Poker.UniversalSolver
 {

@@ -102,7 +102,7 @@ namespace Poker.UniversalSolver
             }
             else
             {
-                var activated = await _upiSolver.LoadTreeAsync(simFile.LocalFilePath!, token);
+                var loaded = await _upiSolver.LoadTreeAsync(simFile.LocalFilePath!, token);
 
                 var rootNode = await _upiSolver.ShowNodeAsync("r:0", token);
 
@@ -114,7 +114,7 @@ namespace Poker.UniversalSolver
                     _preOopChips = rootNode.OOPChipsInvested;
                 }
 
-                return activated;
+                return loaded;
             }
         }
 
@@ -156,9 +156,7 @@ namespace Poker.UniversalSolver
 
             // Solved scripts are always recorded as a PioSolver postflop sim with the given
             // positions, whatever engine actually ran.
-            var simFile = new SimFile(positions, bbInChips, false, tableSize, SimFileType.PioSolver);
-
-            this._loadedSimFile = simFile;
+            _loadedSimFile = new SimFile(positions, bbInChips, false, tableSize, SimFileType.PioSolver);
         }
 
         private static NodeType ConvertUpiNodeType(Poker.UniversalPokerInterface.NodeType nodeType)
@@ -240,7 +238,7 @@ namespace Poker.UniversalSolver
             // name must parse case-insensitively as an ActionType or an exception is thrown.
             var actionParts = parentActionName.Split(' ');
 
-            var actionType = (ActionType)Enum.Parse(typeof(ActionType), actionParts[0], true);
+            var actionType = Enum.Parse<ActionType>(actionParts[0], true);
 
             // These actions carry no size, so amount and pot fraction are zero.
             if (actionType == ActionType.Fold || actionType == ActionType.Check || actionType == ActionType.Call || actionType == ActionType.Begin || actionType == ActionType.Deal)
@@ -343,7 +341,7 @@ namespace Poker.UniversalSolver
 
                 var actionParts = parentActionName.Split(' ');
 
-                var actionType = (ActionType)Enum.Parse(typeof(ActionType), actionParts[0], true);
+                var actionType = Enum.Parse<ActionType>(actionParts[0], true);
 
                 var actionAmount = actionParts.Length > 1 ? float.Parse(actionParts[1]) : 0;
 

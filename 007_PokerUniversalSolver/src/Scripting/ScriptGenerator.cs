@@ -51,15 +51,15 @@ namespace Poker.UniversalSolver.Scripting
                 _ => throw new ApplicationException()
             };
 
-            var sizes = new List<string>();
+            var allLines = new List<string>();
             // Walks every betting sequence from an OOP first action on the starting street with no
             // chips out; the collected lines are space-separated chip totals.
-            AddScriptLines(sizes, bettingConfigurations, startingStreet, startingPot, 0, 0, startingEffStack, minBetInChips, "", RelativePosition.Oop, isFirstBetADonk, false, 0, 0, 0, 0, minimumPercentSizeDiff);
+            AddScriptLines(allLines, bettingConfigurations, startingStreet, startingPot, 0, 0, startingEffStack, minBetInChips, "", RelativePosition.Oop, isFirstBetADonk, false, 0, 0, 0, 0, minimumPercentSizeDiff);
             // Lines whose last amount equals the effective stack, matched by text, or that end in a
             // call or check-down are kept, so the stack must format the same way here as in the
             // generated lines. Each kept line still carries every earlier size, so the whole tree is
             // rebuilt from these; a fold line repeats the sizes of its call line.
-            var allIn = sizes.Where(l => l.EndsWith(startingEffStack.ToString()) || l.Split(' ').TakeLast(2).Distinct().Count() == 1).ToList();
+            var keptLines = allLines.Where(l => l.EndsWith(startingEffStack.ToString()) || l.Split(' ').TakeLast(2).Distinct().Count() == 1).ToList();
 
             var script = new List<string>();
             script.Add($"set_threads {threads}");
@@ -73,9 +73,9 @@ namespace Poker.UniversalSolver.Scripting
             script.Add("set_isomorphism 1 0");
             script.Add($"set_pot 0 0 {startingPot}");
             script.Add("clear_lines");
-            foreach (var size in allIn)
+            foreach (var line in keptLines)
             {
-                script.Add("add_line " + size);
+                script.Add("add_line " + line);
             }
 
             for (var i =0; i < boards.Count; i++)
@@ -85,10 +85,10 @@ namespace Poker.UniversalSolver.Scripting
                 {
                     // The name keeps no extension beyond ".cfr", and an empty directory gives a
                     // bare file name such as "AsKd7c.cfr".
-                    var filePathWithoutExt = Path.Combine(saveDirectory, $"{board}.cfr");
+                    var filePath = Path.Combine(saveDirectory, $"{board}.cfr");
                     // Lets a rerun jump to the "next" label for boards whose file already exists,
                     // so an interrupted script resumes.
-                    script.Add($"skip_if_done \"{filePathWithoutExt}\" next");
+                    script.Add($"skip_if_done \"{filePath}\" next");
                 }
 
                 // The first board was already set before the lines were added; later boards only
@@ -108,11 +108,11 @@ namespace Poker.UniversalSolver.Scripting
 
                 if (saveType != SaveType.None)
                 {
-                    var filePathWithoutExt = Path.Combine(saveDirectory, $"{board}.cfr");
+                    var filePath = Path.Combine(saveDirectory, $"{board}.cfr");
                     // Turn saves drop rivers, Flop saves drop turns, and every other type saves
                     // the full tree.
-                    var nodeLockType = saveType == SaveType.Turn ? "no_rivers" : (saveType == SaveType.Flop ? "no_turns" : "full");
-                    script.Add($"dump_tree \"{filePathWithoutExt}\" {nodeLockType}");
+                    var dumpOption = saveType == SaveType.Turn ? "no_rivers" : (saveType == SaveType.Flop ? "no_turns" : "full");
+                    script.Add($"dump_tree \"{filePath}\" {dumpOption}");
                 }
                 
                 // This label must follow each board's save so skip_if_done lands past the whole
@@ -138,7 +138,7 @@ namespace Poker.UniversalSolver.Scripting
         private static void AddScriptLines(List<string> lines, List<BettingConfiguration> bettingConfigurations, Street street, float startingPot,
             float oopChipsOut, float ipChipsOut, float startingEffStack, float minBetInChips, 
             string currentLine, RelativePosition actingPosition, 
-            bool wasIpLastToBetPreviousStreet, bool hasIpBetOnStreet, int streetActionCount, int streetBetCount, float lastBetSize, float lastBetOnCurrentStreet,
+            bool wasIpLastToBetPreviousStreet, bool hasBetOnCurrentStreet, int streetActionCount, int streetBetCount, float lastBetSize, float lastBetOnCurrentStreet,
             float minPercentBetSizeDiff)
         {
             if (lines == null)
@@ -147,10 +147,10 @@ namespace Poker.UniversalSolver.Scripting
             // The SPR picks the betting configuration; the first one whose range holds it wins,
             // and First throws if none matches.
             var spr = GetSpr(startingEffStack, startingPot + ipChipsOut + oopChipsOut, ipChipsOut, oopChipsOut);
-            var isDonkBet = actingPosition == RelativePosition.Oop && wasIpLastToBetPreviousStreet && !hasIpBetOnStreet;
+            var isDonkBet = actingPosition == RelativePosition.Oop && wasIpLastToBetPreviousStreet && !hasBetOnCurrentStreet;
             
             var bettingConfiguration = bettingConfigurations.First(c => spr <= c.MaxSpr && spr >= c.MinSpr);
-            var sizesAvailableInSyntax = actingPosition == RelativePosition.Oop ? GetOopSizes(bettingConfiguration, street, hasIpBetOnStreet, isDonkBet) : GetIpSizes(bettingConfiguration, street, hasIpBetOnStreet);
+            var sizesAvailableInSyntax = actingPosition == RelativePosition.Oop ? GetOopSizes(bettingConfiguration, street, hasBetOnCurrentStreet, isDonkBet) : GetIpSizes(bettingConfiguration, street, hasBetOnCurrentStreet);
 
             var sizesInChips = GetSizesInChips(bettingConfiguration, actingPosition, startingPot, oopChipsOut, ipChipsOut, 
                 minBetInChips, startingEffStack, sizesAvailableInSyntax, street, streetBetCount, lastBetSize, isDonkBet, lastBetOnCurrentStreet);
@@ -187,12 +187,12 @@ namespace Poker.UniversalSolver.Scripting
                     if (!lines.Contains(sizesLine))
                         lines.Add(sizesLine);
                 }
-                else if (hasIpBetOnStreet && actingPosition == RelativePosition.Ip && size == ipChipsOut)
+                else if (hasBetOnCurrentStreet && actingPosition == RelativePosition.Ip && size == ipChipsOut)
                 {
                     if (!lines.Contains(sizesLine))
                         lines.Add(sizesLine);
                 }
-                else if (hasIpBetOnStreet && actingPosition == RelativePosition.Oop && size == oopChipsOut)
+                else if (hasBetOnCurrentStreet && actingPosition == RelativePosition.Oop && size == oopChipsOut)
                 {
                     if (!lines.Contains(sizesLine))
                         lines.Add(sizesLine);
@@ -210,7 +210,7 @@ namespace Poker.UniversalSolver.Scripting
                         if (ipChipsOut > oopChipsOut)
                         {
                             nextStreetBetCount = streetBetCount + 1;
-                            hasIpBetOnStreet = true;
+                            hasBetOnCurrentStreet = true;
                             // The flag is updated as each action is taken and is used on the next
                             // street to spot a donk bet.
                             wasIpLastToBetPreviousStreet = true;
@@ -230,7 +230,7 @@ namespace Poker.UniversalSolver.Scripting
                         if (oopChipsOut > ipChipsOut)
                         {
                             nextStreetBetCount = streetBetCount + 1;
-                            hasIpBetOnStreet = true;
+                            hasBetOnCurrentStreet = true;
                             wasIpLastToBetPreviousStreet = false;
                             nextLastBetSize = oopChipsOut - ipChipsOut;
                             nextLastBetOnCurrentStreet += nextLastBetSize;
@@ -251,7 +251,7 @@ namespace Poker.UniversalSolver.Scripting
                         // turn, river.
                         nextStreet = street == Street.Turn ? Street.River : Street.Turn;
                         nextPosition = RelativePosition.Oop;
-                        hasIpBetOnStreet = false;
+                        hasBetOnCurrentStreet = false;
                         nextStreetActionCount = 0;
                         nextStreetBetCount = 0;
                         nextLastBetSize = 0;
@@ -260,7 +260,7 @@ namespace Poker.UniversalSolver.Scripting
 
                     AddScriptLines(lines, bettingConfigurations, nextStreet, startingPot, oopChipsOut, ipChipsOut, 
                         startingEffStack, minBetInChips, sizesLine.Trim(), nextPosition, 
-                        wasIpLastToBetPreviousStreet, hasIpBetOnStreet, nextStreetActionCount, nextStreetBetCount, nextLastBetSize, nextLastBetOnCurrentStreet,
+                        wasIpLastToBetPreviousStreet, hasBetOnCurrentStreet, nextStreetActionCount, nextStreetBetCount, nextLastBetSize, nextLastBetOnCurrentStreet,
                         minPercentBetSizeDiff);
                 }
             }
@@ -272,10 +272,10 @@ namespace Poker.UniversalSolver.Scripting
         /// </summary>
         private static float GetPotSize(float startingPot, float chipsOut1, float chipsOut2)
         {
-            var chipsIn1 = chipsOut1 > chipsOut2 ? chipsOut1 : chipsOut2;
-            var chipsIn2 = chipsOut1 < chipsOut2 ? chipsOut1 : chipsOut2;
-            var uncalled = Math.Abs(chipsIn1 - chipsIn2);
-            return startingPot + chipsIn1 + chipsIn2 + uncalled;
+            var higherChipsOut = chipsOut1 > chipsOut2 ? chipsOut1 : chipsOut2;
+            var lowerChipsOut = chipsOut1 < chipsOut2 ? chipsOut1 : chipsOut2;
+            var uncalled = Math.Abs(higherChipsOut - lowerChipsOut);
+            return startingPot + higherChipsOut + lowerChipsOut + uncalled;
         }
 
         /// <summary>
@@ -295,7 +295,7 @@ namespace Poker.UniversalSolver.Scripting
             var mergedBetSizes = new List<float>();
             foreach (var size in betSizes)
             {
-                var behind = false;
+                var isMerged = false;
                 foreach (var sizeAlreadyAdded in mergedBetSizes)
                 {
                     var potPercentageOfSizeToBeAdded = size / pot * 100.0f;
@@ -304,12 +304,12 @@ namespace Poker.UniversalSolver.Scripting
                     var betSmaller = Math.Min(potPercentageOfSizeToBeAdded, potPercentageOfSizeAlreadyAdded);
                     if ((100.0f + betBigger) / (100.0f + betSmaller) < (1.0 + ((double)mergingThreshold * 0.01)))
                     {
-                        behind = true;
+                        isMerged = true;
                         break;
                     }
                 }
 
-                if (!behind)
+                if (!isMerged)
                 {
                     mergedBetSizes.Add(size);
                 }
@@ -373,14 +373,14 @@ namespace Poker.UniversalSolver.Scripting
         private static bool CanAddAllin(BettingConfiguration betConfig, RelativePosition actingPosition, Street street,  
             float startingPot, float oopChipsOut, float ipChipsOut, float startingEffStack)
         {
-            var chipsIn1 = ipChipsOut < oopChipsOut ? ipChipsOut : oopChipsOut;
-            var chipsIn2 = ipChipsOut > oopChipsOut ? ipChipsOut : oopChipsOut;
-            var uncalledChips = Math.Abs(chipsIn2 - chipsIn1);
-            var pot = startingPot + chipsIn2 + chipsIn1 + uncalledChips;
+            var lowerChipsOut = ipChipsOut < oopChipsOut ? ipChipsOut : oopChipsOut;
+            var higherChipsOut = ipChipsOut > oopChipsOut ? ipChipsOut : oopChipsOut;
+            var uncalledChips = Math.Abs(higherChipsOut - lowerChipsOut);
+            var pot = startingPot + higherChipsOut + lowerChipsOut + uncalledChips;
                 
             // Compares the stack left to call with the pot as a percent, e.g. 50 behind with pot
             // 200 is 25.
-            var effCallSpr = (startingEffStack - chipsIn1 - uncalledChips) / pot * 100.0f;
+            var effCallSpr = (startingEffStack - lowerChipsOut - uncalledChips) / pot * 100.0f;
             if (effCallSpr > betConfig.AddAllinIfLessThanPercentOfPot)
                 return false;
             
@@ -404,12 +404,12 @@ namespace Poker.UniversalSolver.Scripting
         private static float ConvertSyntaxSizeToChips(float startingPot, float chipsOut1, float chipsOut2, string sizeInSyntax, 
             float startingStack, float minBetInChips, 
             float allinThresholdStartingStack, float allinThresholdCurrentStack,
-            float lastBetSize, float lastBetOnCurrenStreet)
+            float lastBetSize, float lastBetOnCurrentStreet)
         {
-            var chipsIn1 = chipsOut1 > chipsOut2 ? chipsOut1 : chipsOut2;
-            var chipsIn2 = chipsOut1 < chipsOut2 ? chipsOut1 : chipsOut2;
-            var uncalled = Math.Abs(chipsIn1 - chipsIn2);
-            var pot = startingPot + chipsIn1 + chipsIn2 + uncalled;
+            var higherChipsOut = chipsOut1 > chipsOut2 ? chipsOut1 : chipsOut2;
+            var lowerChipsOut = chipsOut1 < chipsOut2 ? chipsOut1 : chipsOut2;
+            var uncalled = Math.Abs(higherChipsOut - lowerChipsOut);
+            var pot = startingPot + higherChipsOut + lowerChipsOut + uncalled;
             sizeInSyntax = sizeInSyntax.ToLower();
             float size;
             if (sizeInSyntax.EndsWith("m"))
@@ -417,14 +417,14 @@ namespace Poker.UniversalSolver.Scripting
                 if (!float.TryParse(sizeInSyntax.Replace("m", ""), out var multiplyOfLastBetSize))
                     throw new ApplicationException("invalid bet size syntax " + sizeInSyntax);
                 
-                // chipsIn1 less the last bet on the street is what each player had in before
+                // higherChipsOut less the last bet on the street is what each player had in before
                 // this street.
-                size = lastBetOnCurrenStreet * multiplyOfLastBetSize - uncalled - (chipsIn2 - (chipsIn1 - lastBetOnCurrenStreet));
+                size = lastBetOnCurrentStreet * multiplyOfLastBetSize - uncalled - (lowerChipsOut - (higherChipsOut - lastBetOnCurrentStreet));
             } else if (sizeInSyntax.EndsWith("x"))
             {
-                if (!float.TryParse(sizeInSyntax.Replace("x", ""), out var multiplyOfPot))
+                if (!float.TryParse(sizeInSyntax.Replace("x", ""), out var multiplyOfLastBet))
                     throw new ApplicationException("invalid bet size syntax " + sizeInSyntax);
-                size = uncalled * multiplyOfPot - uncalled;
+                size = uncalled * multiplyOfLastBet - uncalled;
             } else if (sizeInSyntax.EndsWith("c"))
             {
                 if (!float.TryParse(sizeInSyntax.Replace("c", ""), out var cChips))
@@ -434,7 +434,7 @@ namespace Poker.UniversalSolver.Scripting
             {
                 if (!float.TryParse(sizeInSyntax.Replace("e", ""), out var eChips))
                     throw new ApplicationException("invalid bet size syntax " + sizeInSyntax);
-                var allinSize = startingStack - chipsIn1;
+                var allinSize = startingStack - higherChipsOut;
                 // For "e", pot 100, 200 behind and 2 gives U=5, so each bet is (√5−1)/2 ≈ 0.62
                 // pot.
                 var U = (pot + 2.0f * allinSize) / pot;
@@ -461,23 +461,23 @@ namespace Poker.UniversalSolver.Scripting
             if (size < minBetInChips)
                 size = minBetInChips;
 
-            var toTotalPot = size + uncalled + chipsIn2;
-            var sizeEffStack = startingStack - chipsIn2;            
+            var finalChipsOut = size + uncalled + lowerChipsOut;
+            var sizeEffStack = startingStack - lowerChipsOut;            
             // Goes all-in once the bet uses enough of the remaining stack or the total passes the
             // share of the starting stack; anything over the stack is capped at it.
             if (size / sizeEffStack >= (allinThresholdCurrentStack / 100.0f))
             {
-                toTotalPot = startingStack;
+                finalChipsOut = startingStack;
             }
-            else if (toTotalPot >= startingStack * (allinThresholdStartingStack / 100.0f))
+            else if (finalChipsOut >= startingStack * (allinThresholdStartingStack / 100.0f))
             {
-                toTotalPot = startingStack;
-            } else if (toTotalPot >= startingStack)
+                finalChipsOut = startingStack;
+            } else if (finalChipsOut >= startingStack)
             {
-                toTotalPot = startingStack;
+                finalChipsOut = startingStack;
             }
 
-            return (float) Math.Round(toTotalPot);
+            return (float) Math.Round(finalChipsOut);
         }
 
         /// <summary>
@@ -485,9 +485,9 @@ namespace Poker.UniversalSolver.Scripting
         /// </summary>
         private static int GetSpr(float startingEfStack, float pot, float chips1, float chips2)
         {
-            var a = startingEfStack - chips1;
-            var b = startingEfStack - chips2;
-            return (int) Math.Round(Math.Min(a, b) / pot);
+            var remainingStack1 = startingEfStack - chips1;
+            var remainingStack2 = startingEfStack - chips2;
+            return (int) Math.Round(Math.Min(remainingStack1, remainingStack2) / pot);
         }
 
         private static List<string> GetOopSizes(BettingConfiguration betConfig, Street street, bool hasBetOnStreet, bool isDonkBet)

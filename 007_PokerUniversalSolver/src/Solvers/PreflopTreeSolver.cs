@@ -190,9 +190,7 @@ namespace Poker.UniversalSolver.Solvers
         {
             Dictionary<string, float> range = new Dictionary<string, float>();
 
-            // 169 is the number of starting-hand groups and 1326 the number of two-card combos, so
-            // ComboGroupOrder and HandOrder must hold at least that many entries.
-            for(int i = 0; i < 169; i++)
+            for(int i = 0; i < PokerHelper.TWO_CARD_COMBO_GROUP_COUNT; i++)
             {
                 string hand = PokerHelper.ComboGroupOrder[i];
 
@@ -206,7 +204,7 @@ namespace Poker.UniversalSolver.Solvers
         {
             Dictionary<string, float> range = new Dictionary<string, float>();
 
-            for(int i = 0; i < 1326; i++)
+            for(int i = 0; i < PokerHelper.TWO_CARD_HANDS_COUNT; i++)
             {
                 string hand = PokerHelper.HandOrder[i];
 
@@ -226,14 +224,14 @@ namespace Poker.UniversalSolver.Solvers
 
             Dictionary<string, float> comboGroupFreqs = new Dictionary<string, float>();
 
-            for(int i = 0; i < 1326; i++)
+            for(int i = 0; i < PokerHelper.TWO_CARD_HANDS_COUNT; i++)
             {
-                string handOrder = PokerHelper.HandOrder[i];
+                string hand = PokerHelper.HandOrder[i];
 
-                comboFreqs.Add(handOrder, 0f);
+                comboFreqs.Add(hand, 0f);
             }
 
-            for(int i = 0; i < 169; i++)
+            for(int i = 0; i < PokerHelper.TWO_CARD_COMBO_GROUP_COUNT; i++)
             {
                 string comboGroup = PokerHelper.ComboGroupOrder[i];
 
